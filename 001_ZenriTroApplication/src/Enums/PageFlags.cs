@@ -1,0 +1,15 @@
+namespace ZenriTro.Application.Enums
+{
+    /// <summary>
+    /// Bit flags, so new values must be powers of two to combine with others.
+    /// </summary>
+    [Flags]
+    public enum PageFlags
+    {
+        None = 0,
+        /// <summary>
+        /// Marks a page that should be left out of navigation history.
+        /// </summary>
+        HistoryIgnore = 1,
+    }
+}

@@ -1,0 +1,27 @@
+using ZenriTro.Application.Dtos.WalletConnect;
+
+namespace ZenriTro.Application.Services.WalletConnect;
+
+/// <summary>
+/// Contract for the wallet side of WalletConnect sessions; InitializeAsync must run before the
+/// other members, which use the client it creates.
+/// </summary>
+public interface IWalletConnectService
+{
+    Task InitializeAsync();
+    Task PairAsync(string uri);
+    Task ApproveSessionAsync(Reown.Sign.Models.ProposalStruct proposal, string account);
+    Task ReturnSessionResponse(
+        Reown.Core.Models.MessageHandler.RequestEventArgs<XrplSignTransactionRequest, XrplSignTransactionResult> e);
+
+    IDictionary<string, Reown.Sign.Models.Session> GetActiveSessions();
+    bool SessionExist(string session);
+    Task DropSessionAsync(string topic);
+    Task ClearAsync();
+
+    /// <summary>
+    /// Returns null rather than throwing when the topic has no active session.
+    /// </summary>
+    Reown.Sign.Models.Session TryGetActiveSession(string topic);
+    List<WalletConnectSessionDto> GetAllActiveSessions();
+}

@@ -1,0 +1,12 @@
+namespace ZenriTro.Domain.Enums
+{
+    /// <summary>
+    /// Stored as numbers, so reordering or renumbering changes the meaning of saved wallets.
+    /// </summary>
+    public enum AccountKeyType{
+            None = 0,
+            Seed = 1,
+            XummNumbers = 2,
+            Mnemonic = 3
+        }
+}

@@ -1,0 +1,10 @@
+namespace DRAROVIO.Application.Core.Services;
+
+public interface IAppSysStorage
+{
+    /// <summary>
+    /// Returns null or empty when no migration is recorded.
+    /// </summary>
+    Task<string?> GetLastMigrationNameAsync();
+    Task SetLastMigrationNameAsync(string lastMigrationName);
+}

@@ -1,0 +1,65 @@
+using Microsoft.AspNetCore.Components.Authorization;
+using System.Security.Claims;
+using ZenriTro.Application.Services.Settings;
+
+namespace Wallet.UI.App.Providers;
+
+public class AuthStateProvider : AuthenticationStateProvider
+{
+    private readonly AuthenticationState _anonymous;
+    private static string _scheme = "custom-scheme";
+    private readonly IAuthService _authService;
+
+    public AuthStateProvider(IAuthService authService)
+    {
+        _anonymous = new AuthenticationState(new ClaimsPrincipal(new ClaimsIdentity()));
+        _authService = authService;
+    }
+
+    /// <summary>
+    /// Always reports the anonymous state; a signed-in state only reaches listeners through
+    /// NotifyUserAuthentication.
+    /// </summary>
+    public async override Task<AuthenticationState> GetAuthenticationStateAsync()
+    {
+        return _anonymous;
+    }
+
+    public void NotifyUserAuthentication()
+    {
+        // An identity needs an authentication type to count as authenticated, so the scheme name
+        // is passed even with no claims.
+        Task<AuthenticationState> authState = Task.FromResult(new AuthenticationState(new ClaimsPrincipal(new ClaimsIdentity(new List<Claim>(), _scheme))));
+        NotifyAuthenticationStateChanged(authState);
+    }
+
+    public void NotifyUserLogout()
+    {
+        _authService.Logout();
+        Task<AuthenticationState> authState = Task.FromResult(_anonymous);
+        NotifyAuthenticationStateChanged(authState);
+    }
+
+    /// <summary>
+    /// Compares local time with the stored auto-lock date; at or after that moment the user is
+    /// logged out.
+    /// </summary>
+    public void OnAppResume()
+    {
+        DateTime nowDate = DateTime.Now;
+        DateTime autoLockDate = _authService.GetAutoLockDate();
+        if (nowDate >= autoLockDate)
+        {
+            NotifyUserLogout();
+        }
+    }
+
+    /// <summary>
+    /// Stores the auto-lock date when the app goes to sleep for the check made on resume; the call
+    /// is not awaited.
+    /// </summary>
+    public void OnAppSleep()
+    {
+        _authService.SetAutoLockDateAsync();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Wallet.UI.App;
+
+/// <summary>
+/// Root component of the app.
+/// </summary>
+public sealed class Root
+{
+}
