@@ -11,12 +11,14 @@ public class AppLogger : ILogger
     internal static List<AppLogMessage> Messages = new();
 
     private string _name { get; }
+    private readonly Func<AppLoggerConfiguration> _getCurrentConfig;
 
     public static AppLoggerConfiguration Configuration { get; } = new();
 
     public AppLogger(string name, Func<AppLoggerConfiguration> getCurrentConfig)
     {
         _name = name;
+        _getCurrentConfig = getCurrentConfig;
     }
 
     public IDisposable BeginScope<TState>(TState state)
@@ -27,7 +29,7 @@ public class AppLogger : ILogger
     public bool IsEnabled(LogLevel logLevel)
     {
         // Levels compare by enum order, so the default Debug lets everything through except Trace.
-        return logLevel >= Configuration.MinimalLogLevel;
+        return logLevel >= _getCurrentConfig().MinimalLogLevel;
     }
 
     public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
@@ -49,7 +51,7 @@ public class AppLogger : ILogger
         // Each add can exceed the cap by at most one, so removing the single oldest entry keeps
         // the count at MaxMessageCount. With the default of 50, the 51st add drops the first
         // entry.
-        if (Messages.Count > Configuration.MaxMessageCount)
+        if (Messages.Count > _getCurrentConfig().MaxMessageCount)
         {
             Messages.RemoveAt(0);
         }

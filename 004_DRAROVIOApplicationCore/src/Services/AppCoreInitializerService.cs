@@ -25,7 +25,7 @@ internal class AppCoreInitializerService(
         }
         catch (Exception e)
         {
-            _logger.LogCritical(e.Message, e);
+            _logger.LogCritical(e, e.Message);
         }
     }
 }

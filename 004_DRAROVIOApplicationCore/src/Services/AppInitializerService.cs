@@ -73,7 +73,7 @@ internal class AppInitializerService : IAppInitializerService
         }
         catch (Exception e)
         {
-            _logger.LogError(e.Message, e);
+            _logger.LogError(e, e.Message);
             await _progress.OnErrorAsync(e);
         }
     }
