@@ -9,7 +9,7 @@ namespace ZenriTro.Domain.Repositories{
     /// Server store; base class takes storage, id, name and encryption rules from
     /// ServerConfiguration.
     /// </summary>
-    interface IServerRepository : IGenericRepository<Server, ServerConfiguration>{}
+    public interface IServerRepository : IGenericRepository<Server, ServerConfiguration>{}
     class ServerRepository : GenericRepository<Server, ServerConfiguration>, IServerRepository{
 
         public ServerRepository(ILocalStorageService storage) : base(storage){}

@@ -8,7 +8,7 @@ namespace ZenriTro.Domain.Repositories{
     /// <summary>
     /// Wallets share one generic store keyed by the int Id set through WalletConfiguration.
     /// </summary>
-    interface IWalletRepository : IGenericRepository<Entities.Wallet, WalletConfiguration>{}
+    public interface IWalletRepository : IGenericRepository<Entities.Wallet, WalletConfiguration>{}
     /// <summary>
     /// a safe
     /// </summary>
