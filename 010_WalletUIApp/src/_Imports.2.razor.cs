@@ -8,4 +8,3 @@ global using Wallet.UI.App.Components.Common;
 global using Wallet.UI.App.Components.LoadingTemplates;
 global using Wallet.UI.Components;
 global using Wallet.UI.Components.RepeatableContent;
-global using Wallet.UI.Components.FormControlRow;

@@ -43,7 +43,7 @@ namespace ZenriTro.Application.Constants
         public const string SETTINGS_SERVERS_WIZARD = "./settings/servers/wizard";
         public const string SETTINGS_DEBUG_LOGS = "./settings/debug/logs";
         public const string RULES = "./rules";
-        public const string ABOUT = "./about";
+        public const string ABOUT = "./settings/about";
         public const string TERMS = "./settings/terms";
         public const string PRIVATE_POLICY = "./settings/private-policy";
         public const string DISCLAIMER = "./settings/disclaimer";

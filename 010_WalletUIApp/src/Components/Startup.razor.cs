@@ -1,5 +1,4 @@
 using System.Text;
-using ZenriTro.Application.Localization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

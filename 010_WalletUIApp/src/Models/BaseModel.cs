@@ -1,7 +1,5 @@
 namespace Wallet.UI.App.Models;
 
-public delegate void ModelHasChangedDelegate(BaseModel model);
-
 public abstract class BaseModel
 {
 	public bool IsLoaded { get; protected set; }

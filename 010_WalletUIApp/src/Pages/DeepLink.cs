@@ -1,6 +1,5 @@
 using ZenriTro.Application.Services.AppNavigation;
 using ZenriTro.Application.Services.DeepLinks;
-using ZenriTro.Application.Services.ScanService;
 using ZenriTro.Application.Services.Snackbar;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

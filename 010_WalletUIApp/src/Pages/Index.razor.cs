@@ -3,7 +3,6 @@ using ZenriTro.Application.Dtos.Wallet;
 using ZenriTro.Application.Services.Wallet;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
-using Wallet.Ex.XRPL.Models.Enums;
 using Wallet.Images.Ex.Enums;
 using Wallet.Images.Ex.Services;
 using Wallet.UI.App.Layout;
@@ -107,6 +106,9 @@ public partial class Index : PageBase<CurrentWalletDto>, IAsyncDisposable
         }
     }
 
-    public async ValueTask DisposeAsync() 
-        => await _walletService.DisposeAsync();
+    public override async ValueTask DisposeAsync()
+    {
+        await _walletService.DisposeAsync();
+        await base.DisposeAsync();
+    }
 }

@@ -3,7 +3,6 @@ using ZenriTro.Application.Services.AppNavigation;
 using ZenriTro.Application.Services.Snackbar;
 using ZenriTro.Application.Services;
 using Microsoft.AspNetCore.Components;
-using Reown.Core;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -1,8 +1,5 @@
 using ZenriTro.Application.Constants;
-using ZenriTro.Application.Dtos.Numbers;
-using ZenriTro.Application.Dtos.XRPL;
 using ZenriTro.Application.Enums;
-using ZenriTro.Application.Models.Assets;
 using ZenriTro.Application.Services.AppNavigation;
 using ZenriTro.Application.Services.DevicePermissions;
 using ZenriTro.Application.Services.Snackbar;
@@ -15,8 +12,6 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Wallet.UI.App.Layout;
-using Wallet.UI.App.Shared.Scan;
-using Wallet.UI.Components.Buttons;
 using Wallet.UI.Components.PageLoader;
 using Wallet.UI.Components.QRCodeScanner;
 using ZenriTro.Application.Services.WalletConnect;

@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Components;
-using Wallet.Ex.XRPL.Extensions;
 using ZenriTro.Application.Services.DeviceInfo;
 
 namespace Wallet.UI.App.Components.WalletRoot;

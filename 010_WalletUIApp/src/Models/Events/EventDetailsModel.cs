@@ -78,20 +78,20 @@ public sealed class EventDetailsModel
         {
             // The when clauses require the concrete response type as well as the enum value.
             // AMMWithdraw matches on the enum alone.
-            case Wallet.Ex.XRPL.Models.Enums.TransactionType.AMMCreate when transaction is Wallet.Ex.XRPL.Models.Transactions.AMMCreateResponse:
+            case global::Wallet.Ex.XRPL.Models.Enums.TransactionType.AMMCreate when transaction is global::Wallet.Ex.XRPL.Models.Transactions.AMMCreateResponse:
                 var pass = info.AccountBalanceChanges.FirstOrDefault(c => !c.Value.StartsWith('-'))?.GetCurrency();
                 Amount3 = pass.ToDecimalFormat();
                 break;
-            case Wallet.Ex.XRPL.Models.Enums.TransactionType.AMMDelete when transaction is Wallet.Ex.XRPL.Models.Transactions.AMMDeleteResponse:
+            case global::Wallet.Ex.XRPL.Models.Enums.TransactionType.AMMDelete when transaction is global::Wallet.Ex.XRPL.Models.Transactions.AMMDeleteResponse:
                 var output4 = info.AccountBalanceChanges.FirstOrDefault(c => c.Value.StartsWith('-'))?.GetCurrency();
                 Amount3 = output4.ToDecimalFormat();
                 Amount3CssClass = "text-negative";
                 break;
-            case Wallet.Ex.XRPL.Models.Enums.TransactionType.AMMDeposit when transaction is Wallet.Ex.XRPL.Models.Transactions.AMMDepositResponse:
+            case global::Wallet.Ex.XRPL.Models.Enums.TransactionType.AMMDeposit when transaction is global::Wallet.Ex.XRPL.Models.Transactions.AMMDepositResponse:
                 var output = info.AccountBalanceChanges.FirstOrDefault(c => !c.Value.StartsWith('-'))?.GetCurrency();
                 Amount3 = output.ToDecimalFormat();
                 break;
-            case Wallet.Ex.XRPL.Models.Enums.TransactionType.AMMWithdraw:
+            case global::Wallet.Ex.XRPL.Models.Enums.TransactionType.AMMWithdraw:
                 var output2 = info.AccountBalanceChanges.FirstOrDefault(c => c.Value.StartsWith('-'))?.GetCurrency();
                 Amount3 = output2.ToDecimalFormat();
                 Amount3CssClass = "text-negative";
@@ -101,7 +101,7 @@ public sealed class EventDetailsModel
         // Payment titles are chosen by direction. A payment from the wallet to itself is a swap.
         // When the wallet is neither sender nor destination, the payment is shown as an offer that
         // this wallet's offer was consumed by.
-        if (transaction is Wallet.Ex.XRPL.Models.Transactions.PaymentResponse t1)
+        if (transaction is global::Wallet.Ex.XRPL.Models.Transactions.PaymentResponse t1)
         {
             if (t1.Account == wallet && t1.Destination == wallet)
             {
@@ -124,7 +124,7 @@ public sealed class EventDetailsModel
                 TitleIconCssClass = "icon-outcome";
             }
         }
-        else if (transaction is Wallet.Ex.XRPL.Models.Transactions.OfferCreateResponse t2)
+        else if (transaction is global::Wallet.Ex.XRPL.Models.Transactions.OfferCreateResponse t2)
         {
             // An OfferCreate sent by another account is shown as one that affected this wallet's
             // offer.

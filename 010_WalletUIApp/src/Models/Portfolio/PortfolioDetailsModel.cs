@@ -1,5 +1,6 @@
 using ZenriTro.Application.Dtos.Currency;
 using ZenriTro.Application.Dtos.Offers;
+using ZenriTro.Application.Dtos.Portfolio;
 using ZenriTro.Application.Dtos.Tokens;
 using ZenriTro.Application.Dtos.Trustline;
 using Wallet.UI.App.Models.Offers;
@@ -127,6 +128,11 @@ public sealed class PortfolioDetailsModel
     public void SelectOffer(OfferItemModel? item, uint? volumeFee, uint? totalFee)
     {
         OfferForm.SelectOffer(item, volumeFee, totalFee);
+    }
+
+    public void SelectOffer(OfferItemModel? item)
+    {
+        OfferForm.SelectOffer(item, null, null);
     }
 
     #endregion

@@ -1,5 +1,4 @@
 using ZenriTro.Application.Dtos.Tickets;
-using DRAROVIO.Application.Core.Helpers;
 
 namespace Wallet.UI.App.Models.Tickets;
 

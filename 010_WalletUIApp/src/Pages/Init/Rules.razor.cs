@@ -1,7 +1,5 @@
 using ZenriTro.Application.Enums;
-using ZenriTro.Application.Models.Config;
 using Microsoft.AspNetCore.Components;
-using Wallet.UI.App.AppCore.Services;
 using Wallet.UI.App.Layout;
 using Wallet.UI.Components.Wizard;
 

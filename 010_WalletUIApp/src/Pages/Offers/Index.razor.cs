@@ -11,7 +11,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Wallet.Storage.Storage;
 using Wallet.UI.App.Layout;
 using Wallet.UI.App.Models.Offers;
-using Wallet.UI.App.Models.Trustlines;
 using Wallet.UI.App.Pages.Offers.Components;
 using Wallet.UI.App.Pages.Trustlines.Components;
 using OfferMappers = Wallet.UI.App.Mappers.OfferMappers;

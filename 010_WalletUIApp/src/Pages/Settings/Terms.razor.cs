@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Components;
 using Wallet.UI.App.Layout;
-using Wallet.UI.Core.Infrastructure;
 
 namespace Wallet.UI.App.Pages.Settings;
 

@@ -2,7 +2,6 @@ using ZenriTro.Application.Constants;
 using ZenriTro.Application.Dtos.Transactions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Sections;
-using DRAROVIO.Blazor.Components.Layout;
 using Wallet.Storage.Storage;
 using Wallet.UI.App.Layout;
 using Wallet.UI.Components.Button;

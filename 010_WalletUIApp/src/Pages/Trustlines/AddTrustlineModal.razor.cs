@@ -12,7 +12,6 @@ using Wallet.UI.Components.NumberBox;
 using Wallet.UI.Components.Switcher;
 using Wallet.UI.Components.TextBox;
 using ZenriTro.Application.Dtos.Transactions;
-using Wallet.UI.Core.Extensions;
 
 namespace Wallet.UI.App.Pages.Trustlines;
 

@@ -18,7 +18,6 @@ using Wallet.UI.Components.PageHeader;
 using Wallet.UI.Components.RepeatableContent;
 using Wallet.UI.Components.SeparatedText;
 using Wallet.UI.App.Pages.Trustlines.Components;
-using Wallet.UI.Core.Extensions;
 
 namespace Wallet.UI.App.Pages.Trustlines;
 /// <summary>

@@ -11,7 +11,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Wallet.Storage.Storage;
 using Wallet.UI.App.Layout;
-using Wallet.UI.App.Models.Home;
 using Wallet.UI.App.Models.Settings;
 using Wallet.UI.Components.DropDown;
 using Wallet.UI.Components.PageHeader;

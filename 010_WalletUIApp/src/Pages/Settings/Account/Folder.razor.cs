@@ -1,4 +1,3 @@
-using ZenriTro.Application.Base;
 using ZenriTro.Application.Constants;
 using ZenriTro.Application.Dtos.Wallet;
 using ZenriTro.Application.Services.Wallet;

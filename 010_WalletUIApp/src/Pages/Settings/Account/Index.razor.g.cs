@@ -14,27 +14,16 @@ namespace Wallet.UI.App.Pages.Settings.Account
     using Wallet.UI.App.Layout;
     using DRAROVIO.Blazor.Components;
     using System.Security.Claims;
-    using Wallet.UI.App.Services;
-    using Wallet.UI.Core;
     using Wallet.UI.App;
     using Wallet.UI.Components;
     using Wallet.UI.Components.Accordion;
-    using Wallet.UI.Components.Buttons;
-    using Wallet.UI.Components.ButtonSelector;
-    using Wallet.UI.Components.Dialog;
     using Wallet.UI.Components.Label;
-    using Wallet.UI.Components.Footer;
     using Wallet.UI.Components.PageHeader;
-    using Wallet.UI.Components.LabelValue;
     using Wallet.UI.Components.SeparatedText;
-    using Wallet.UI.Components.ImageLoader;
-    using Wallet.UI.Components.ImageProgressiveLoader;
-    using Wallet.UI.Components.Table;
     using Microsoft.AspNetCore.Components.Sections;
     using Microsoft.AspNetCore.Components.Authorization;
     using System.ComponentModel.DataAnnotations;
     using Wallet.UI.App.Models.Settings;
-    using Wallet.UI.App.Models.Settings.Account;
     using ZenriTro.Application.Dtos.Wallet;
 
     [Microsoft.AspNetCore.Authorization.Authorize]

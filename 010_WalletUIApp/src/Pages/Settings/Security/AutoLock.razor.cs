@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Wallet.UI.App.Layout;
-using Wallet.UI.Core;
 
 namespace Wallet.UI.App.Pages.Settings.Security;
 

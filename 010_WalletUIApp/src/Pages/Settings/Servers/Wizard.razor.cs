@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Sections;
 using Microsoft.AspNetCore.Components.Web;
 using Wallet.UI.App.Layout;
-using Wallet.UI.Core;
 
 namespace Wallet.UI.App.Pages.Settings.Servers;
 

@@ -49,6 +49,7 @@ public partial class Add : PageBase<object>
 
     private void OnBackClick()
     {
+        appNavigation.Back();
     }
 
     private async Task OnNextClickAsync()

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Components.Sections;
 using Microsoft.AspNetCore.Components.Web;
 using Wallet.Storage.Storage;
 using Wallet.UI.App.Layout;
-using Wallet.UI.Core.Components;
 
 namespace Wallet.UI.App.Pages.Settings.Wallets
 {

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using ZenriTro.Application.Dtos.WalletConnect;
-using ZenriTro.Application.Base;
 using Wallet.UI.Components.SeparatedText;
 
 namespace Wallet.UI.App.Pages.Settings.Security.Components;

@@ -1,7 +1,0 @@
-using Microsoft.AspNetCore.Components;
-
-namespace Wallet.UI.App.Components.LoadingTemplates;
-
-public partial class LoadingTemplateDetails : ComponentBase
-{
-}
