@@ -1,8 +1,0 @@
-namespace Wallet.UI.Components;
-
-/// <summary>
-/// Empty sealed class in the root namespace of the component library.
-/// </summary>
-public sealed class Root
-{
-}
