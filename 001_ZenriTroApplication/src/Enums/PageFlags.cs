@@ -11,5 +11,10 @@ namespace ZenriTro.Application.Enums
         /// Marks a page that should be left out of navigation history.
         /// </summary>
         HistoryIgnore = 1,
+        NoNavigation = 2,
+        NotAffectedByCheckInit = 4,
+        Silent = 8,
+        Authorized = 16,
+        WalletRequired = 32,
     }
 }

@@ -6,6 +6,7 @@ namespace ZenriTro.Application.Enums
         /// Auto is the default 0, used when no mode is specified.
         /// </summary>
         Auto = 0,
+        Default = Auto,
         Text = 1,
         Wallet = 2,
     }

@@ -7,5 +7,6 @@ namespace ZenriTro.Application.Enums
         /// </summary>
         Xrp = 1,
         WalletConnect = 2,
+        WalletConnection = WalletConnect,
     }
 }

@@ -93,7 +93,7 @@ internal class M_2025_08_26_0900_Init : IAppMigrationAction
         });
 
         // s1 becomes the current server, as in AppStartupService.
-        await _serversService.SetCurrentServerIdAsync(ripple1.Id);
+        await _serversService.SetCurrentServerIdAsync(ripple1.Id, false);
     }
 
     private async Task<bool> HasInstalledOldVersion()

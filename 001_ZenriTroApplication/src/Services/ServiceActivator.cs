@@ -34,7 +34,7 @@ public class ServiceActivator
         bool includeXrp,
         TrustlineListDto<T> model,
         Action<T, TrustlineItemDto> mapper,
-        CancellationToken cancellationToken)
+        CancellationToken cancellationToken = default)
         where T : class, new()
     {
         return new ObservableTrustlineService<T>(
@@ -51,7 +51,7 @@ public class ServiceActivator
         string currency,
         OfferListDto<T> model, 
         Action<T, OfferDetailsDto> mapper, 
-        CancellationToken cancellationToken)
+        CancellationToken cancellationToken = default)
         where T : class, new()
     {
         return new ObservableOfferServiceV2<T>(

@@ -152,6 +152,6 @@ internal class AppStartupService : IAppStartupService
         });
 
         // The first server (s1) becomes current; the others are only alternatives.
-        await _serversService.SetCurrentServerIdAsync(ripple1.Id);
+        await _serversService.SetCurrentServerIdAsync(ripple1.Id, false);
     }
 }

@@ -228,7 +228,7 @@ internal sealed class EventsService : IEventsService
             return null;
         }
 
-        var key = $"{currency.Issuer}-{currency.CurrencyValidName}";
+        var key = $"{currency.Issuer}-{currency.CurrencyCode}";
         if (icons.TryGetValue(key, out var icon))
         {
             return icon.Base64;

@@ -22,7 +22,7 @@ namespace ZenriTro.Application.Services.Offers;
 /// Tracks the wallet's open offers, optionally filtered to one currency, and keeps Model in step
 /// with offer events.
 /// </summary>
-public class ObservableCurrencyOffersService : IObservableCurrencyOffersService
+public class ObservableCurrencyOffersService : IObservableCurrencyOffersService, IAsyncDisposable
 {
     private readonly IWalletsService _walletService;
     private readonly IXrplClientService _xrplClient;
@@ -69,7 +69,8 @@ public class ObservableCurrencyOffersService : IObservableCurrencyOffersService
         }
 
         Model = new OfferDto(orderEntries);
-        // Each call subscribes again, so repeated GetAll calls add duplicate handlers.
+        // Handlers from an earlier call are removed first, so each is attached once.
+        Unsubscribe();
         Subscribe();
 
         return Model;
@@ -143,8 +144,8 @@ public class ObservableCurrencyOffersService : IObservableCurrencyOffersService
 
     private async Task AddOffer(LOOffer offer)
     {
-        var currencyPays = new CurrencyBaseInfoDto(offer.TakerPays.Issuer, offer.TakerPays.CurrencyValidName);
-        var currencyGets = new CurrencyBaseInfoDto(offer.TakerGets.Issuer, offer.TakerGets.CurrencyValidName);
+        var currencyPays = new CurrencyBaseInfoDto(offer.TakerPays.Issuer, offer.TakerPays.CurrencyCode);
+        var currencyGets = new CurrencyBaseInfoDto(offer.TakerGets.Issuer, offer.TakerGets.CurrencyCode);
         // Icons have to be cached before ToDto, or it stores a generated icon for these keys.
         await offerHelper.UpdateIconDtos([currencyGets, currencyPays]);
 

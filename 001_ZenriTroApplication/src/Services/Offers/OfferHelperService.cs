@@ -15,7 +15,7 @@ using XRPL_Helper.Extensions;
 namespace ZenriTro.Application.Services.Offers;
 
 /// <summary>
-/// Keeps an in-memory cache of currency icons keyed "issuer-name" and turns ledger offers into
+/// Keeps an in-memory cache of currency icons keyed "issuer-code" and turns ledger offers into
 /// DTOs.
 /// </summary>
 public class OfferHelperService : IOfferHelperService
@@ -48,7 +48,7 @@ public class OfferHelperService : IOfferHelperService
                 Names = currenciesNeedToUpdate
             };
 
-            var receivedIcons = (await _tokenIconApiService.GetByNames(request)).ToDictionary(x => x.Name);
+            var receivedIcons = (await _tokenIconApiService.GetByNames(request, CancellationToken.None)).ToDictionary(x => x.Name);
         
 
             foreach (var (key, value) in receivedIcons)
@@ -74,13 +74,13 @@ public class OfferHelperService : IOfferHelperService
             // Currencies without an issuer (XRP) get no icon lookup.
             if (c.TakerGets.Issuer != null)
             {
-                var dt = new CurrencyBaseInfoDto(c.TakerGets.CurrencyValidName, c.TakerGets.Issuer);
+                var dt = new CurrencyBaseInfoDto(c.TakerGets.Issuer, c.TakerGets.CurrencyCode);
                 list.Add(dt);
             }
             
             if (c.TakerPays.Issuer != null)
             {
-                var dt = new CurrencyBaseInfoDto(c.TakerPays.CurrencyValidName, c.TakerPays.Issuer);
+                var dt = new CurrencyBaseInfoDto(c.TakerPays.Issuer, c.TakerPays.CurrencyCode);
                 list.Add(dt);
             }
             
@@ -91,7 +91,7 @@ public class OfferHelperService : IOfferHelperService
 
     public XrpCurrencyDto ToDto(Currency currency)
     {
-        var key = $"{currency.Issuer}-{currency.CurrencyValidName}";
+        var key = $"{currency.Issuer}-{currency.CurrencyCode}";
         string icon;
         if (icons.TryGetValue(key, out var iconDto))
         {

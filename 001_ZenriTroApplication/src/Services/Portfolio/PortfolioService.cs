@@ -26,7 +26,7 @@ namespace ZenriTro.Application.Services.Portfolio;
 /// Holds the wallet's token list as an observable collection that is built on first request and
 /// then patched in place from ledger account events.
 /// </summary>
-internal class PortfolioService : IPortfolioService
+internal class PortfolioService : IPortfolioService, IAsyncDisposable
 {
     private readonly ISystemService _systemService;
     private readonly IXrplClientService _xrplService;
@@ -113,7 +113,7 @@ internal class PortfolioService : IPortfolioService
             FullName = token
         };
 
-        var trustline = await _trustlinesApiService.GetByFullNameAsync(request);
+        var trustline = await _trustlinesApiService.GetByFullNameAsync(request, CancellationToken.None);
         if (trustline == null)
         {
             // A missing trustline is reported as an exception, not as a null result.
@@ -163,12 +163,22 @@ internal class PortfolioService : IPortfolioService
             mappedTrustlines.Add(dto);
         }
 
-        // This swaps in a new collection instead of filling the old one, so anything holding the
-        // previous instance stops seeing later changes.
-        _items = new ObservableCollection<PortfolioItemDto>(mappedTrustlines);
+        // A reload after a reconnect refills the same collection, so anything holding it keeps
+        // seeing later changes.
+        if (_items == null)
+        {
+            _items = new ObservableCollection<PortfolioItemDto>(mappedTrustlines);
+            return;
+        }
+
+        _items.Clear();
+        foreach (var item in mappedTrustlines)
+        {
+            _items.Add(item);
+        }
     }
 
-    private async Task OnTrustDelete(Wallet.Ex.XRPL.Models.Ledger.LORippleState state)
+    private async Task OnTrustDelete(global::Wallet.Ex.XRPL.Models.Ledger.LORippleState state)
     {
         var item = GetCurrentLine(state);
         if (item != null)
@@ -177,7 +187,7 @@ internal class PortfolioService : IPortfolioService
         }
     }
 
-    private async Task OnAddNewTrustLine(Wallet.Ex.XRPL.Models.Ledger.LORippleState state)
+    private async Task OnAddNewTrustLine(global::Wallet.Ex.XRPL.Models.Ledger.LORippleState state)
     {
         var item = GetCurrentLine(state);
         if (item == null)
@@ -190,7 +200,7 @@ internal class PortfolioService : IPortfolioService
         await item.HasChangedAsync();
     }
 
-    private async Task OnRippleStateChanged(Wallet.Ex.XRPL.Models.Ledger.LORippleState state)
+    private async Task OnRippleStateChanged(global::Wallet.Ex.XRPL.Models.Ledger.LORippleState state)
     {
         // A line where this wallet is the issuer is not one of its holdings, so it is skipped.
         if (TrustlineExtensions.GetIssuer(state) == currentWallet)
@@ -213,7 +223,7 @@ internal class PortfolioService : IPortfolioService
         }
     }
 
-    private PortfolioItemDto GetCurrentLine(Wallet.Ex.XRPL.Models.Ledger.LORippleState state)
+    private PortfolioItemDto GetCurrentLine(global::Wallet.Ex.XRPL.Models.Ledger.LORippleState state)
     {
         var issuer = TrustlineExtensions.GetIssuer(state);
         // Lines are matched by issuer plus readable currency name, which is the same pair stored
@@ -236,7 +246,7 @@ internal class PortfolioService : IPortfolioService
         };
     }
 
-    private static PortfolioItemDto MapFromRippleState(Wallet.Ex.XRPL.Models.Ledger.LORippleState loState)
+    private static PortfolioItemDto MapFromRippleState(global::Wallet.Ex.XRPL.Models.Ledger.LORippleState loState)
     {
         var issuer = TrustlineExtensions.GetIssuer(loState);
         return new PortfolioItemDto()
@@ -246,6 +256,7 @@ internal class PortfolioService : IPortfolioService
             Direction = null,
             Icon = null,
             Issuer = issuer,
+            Token = loState.Balance.CurrencyCode,
             Name = loState.Balance.CurrencyValidName,
             Price = null,
         };
@@ -281,7 +292,7 @@ internal class PortfolioService : IPortfolioService
 
         try
         {
-            var icons = (await _tokenIconApiService.GetByNames(iconRequest)).ToDictionary(x => x.Name);
+            var icons = (await _tokenIconApiService.GetByNames(iconRequest, CancellationToken.None)).ToDictionary(x => x.Name);
             return (receivedLines, icons);
         }
         catch (Exception ex)

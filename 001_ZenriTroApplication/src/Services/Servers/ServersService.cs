@@ -73,7 +73,7 @@ public sealed class ServersService : IServersService
         var server = await _serverRepo.FindByIdAsync(id);
         server.Host = host;
 
-        await _serverRepo.UpdateAsync(server, false);
+        await _serverRepo.UpdateAsync(server, true);
     }
 
     public async Task DeleteAsync(int id)

@@ -7,14 +7,16 @@ namespace ZenriTro.Application.Services.Settings;
 internal class AuthService : IAuthService
 {
     private readonly ILocalStorageService _storage;
+    private readonly ISystemService _systemService;
     private const int MaxErrorLoginCount = 10;
 
     private static bool _isAuthenticated = false;
     private static DateTime _autoLockDate = DateTime.Now;
 
-    public AuthService(ILocalStorageService storage)
+    public AuthService(ILocalStorageService storage, ISystemService systemService)
     {
         _storage = storage;
+        _systemService = systemService;
     }
 
     public async Task<bool> AuthenticateAsync(string password)
@@ -32,9 +34,13 @@ internal class AuthService : IAuthService
         bool result = passwordMD5.Equals(existPasswordMD5);
 
         await _storage.SetAsync(LocalStorageKeys.PasswordErrorCount, result ? 0 : ++errorLoginCount);
-        if (errorLoginCount >= MaxErrorLoginCount)
+        if (!result && errorLoginCount >= MaxErrorLoginCount)
         {
             bool isErasable = await _storage.GetBooleanAsync(LocalStorageKeys.EraseData, false);
+            if (isErasable)
+            {
+                await _systemService.EraseDataAsync();
+            }
         }
 
         return result;

@@ -26,6 +26,19 @@ internal sealed class SystemService : ISystemService
         return true;
     }
 
+    public async Task<SettingDto> Get()
+    {
+        return new SettingDto
+        {
+            AutolockMinutes = await _storage.GetIntAsync(LocalStorageKeys.AutoLock, 0),
+            EraseDataAfter10FailedAttempts = await GetEraseDataAsync(),
+            Server = await GetServerAsync(),
+            Language = await GetLanguageAsync(),
+            Currency = await GetCurrencyAsync(),
+            ShowBalance = !await GetHideBalanceFlagAsync()
+        };
+    }
+
     public async Task<AppInfo> GetAppInfoAsync()
     {
         return await _storage.GetAsync<AppInfo>(LocalStorageKeys.Sys);

@@ -6,6 +6,9 @@ namespace ZenriTro.Application.Services.Snackbar
     public enum SnackMessageType 
     { 
         Ok = 0, 
-        Error = 1 
+        Error = 1,
+        Success = Ok,
+        Warning = 2,
+        Info = 3
     }
 }

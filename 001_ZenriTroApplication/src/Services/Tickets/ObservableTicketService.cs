@@ -27,8 +27,8 @@ public class ObservableTicketService<T> : IObservableTicketService, IDisposable
     public async Task RequestDataAsync()
     {
         _logger.LogDebug("Requst tickets for account: " + _account);
-        var inputTickets = (await _xrplClient.AllAccountObjects(_account, Wallet.Ex.XRPL.Models.XrplObjectType.Ticket.ToString(), false))
-            .Select(v => v as Wallet.Ex.XRPL.Models.Ledger.LOTicket)
+        var inputTickets = (await _xrplClient.AllAccountObjects(_account, global::Wallet.Ex.XRPL.Models.XrplObjectType.Ticket.ToString(), false))
+            .Select(v => v as global::Wallet.Ex.XRPL.Models.Ledger.LOTicket)
             .Select(entry => _mapper(entry.TicketSequence));
         await _model.AddRange(inputTickets, string.Empty);
     }

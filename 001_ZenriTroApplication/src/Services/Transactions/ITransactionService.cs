@@ -19,8 +19,6 @@ namespace ZenriTro.Application.Services.Transactions
 
         Task<TransactionDetailsDto> PaymentAsync(TransactionPaymentCommand command);
 
-        Task<TransactionDetailsDto> SwapAsync(TransactionSwapCommand command);
-
         Task<TransactionResultDto> SignAsync(TransactionSignCommand command);
 
         Task<TransactionDetailsDto> SetTrustlineAsync(TransactionSetTrustlineCommand command);

@@ -7,10 +7,6 @@ using ZenriTro.Application.Dtos.Wallet;
 using ZenriTro.Application.Enums;
 using ZenriTro.Application.Services.Wallet;
 using ZenriTro.Application.Services.Xrpl;
-using ZenriTro.Domain.Common.Models;
-using ZenriTro.Domain.Common.Models.Nfts;
-using ZenriTro.Domain.Common.Services;
-using ZenriTro.Domain.Common.Services.Transactions;
 using Wallet.Ex.XRPL;
 using Wallet.Ex.XRPL.Extensions;
 using Wallet.Ex.XRPL.Models;
@@ -21,7 +17,6 @@ using Wallet.Ex.XRPL.Models.Methods;
 using Wallet.Ex.XRPL.Models.Transactions;
 using Wallet.Ex.XRPL.Models.Utils;
 using Wallet.Storage.Storage;
-using Wallet.Storage.Storage.Extensions;
 using XRPL_Helper.Extensions;
 
 namespace ZenriTro.Application.Services.Transactions;
@@ -197,7 +192,7 @@ internal class TransactionService : ITransactionService
             Flags = flags,
             Account = accountInfo.AccountData.Account,
             Sequence = accountInfo.AccountData.Sequence,
-            LimitAmount = new Currency { Value = "0", Issuer = command.Issuer, CurrencyCode = command.Token },
+            LimitAmount = new Currency { Value = "0", Issuer = command.Issuer, CurrencyCode = command.Token.XrplCurrencyValidCode() },
             Memos = XrplClientExtensions.GetMemos("Trustline delete tx"),
             Fee = null
         };
@@ -419,15 +414,13 @@ internal class TransactionService : ITransactionService
     }
 
     /// <summary>
-    /// The current wallet's address is resolved to its stored wallet first, and that wallet's
-    /// classic address is then used for the ledger query.
+    /// Building needs only the current wallet's address, so read-only wallets can build too.
     /// </summary>
     private async Task<AccountInfo> GetCurrentAccountInfo()
     {
         CurrentWalletDto currentWallet = await _walletsService.GetCurrentWalletAsync();
-        XrplWallet wallet = await _walletsService.GetWalletByClassicAddress(currentWallet.Address);
 
-        AccountInfo accInfo = await _xrlpClientService.AccountInfo(new AccountInfoRequest(wallet.ClassicAddress));
+        AccountInfo accInfo = await _xrlpClientService.AccountInfo(new AccountInfoRequest(currentWallet.Address));
 
         return accInfo;
     }

@@ -1,5 +1,4 @@
 using ZenriTro.Application.Dtos.Trustline;
-using ZenriTro.Application.Extensions;
 using Microsoft.Extensions.Logging;
 using Wallet.Ex.XRPL.Models.Ledger;
 using Wallet.Ex.XRPL.Models.Methods;
@@ -22,7 +21,7 @@ internal sealed partial class ObservableTrustlineService<T> : IObservableTrustli
         try
         {
             var request = new GetCoinIconsRequest { Names = names };
-            return (await _tokenIconApiService.GetByNames(request))
+            return (await _tokenIconApiService.GetByNames(request, cancellationToken))
                 .ToDictionary(x => x.Name);
         }
         catch (Exception e)
@@ -139,6 +138,29 @@ internal sealed partial class ObservableTrustlineService<T> : IObservableTrustli
             QualityIn = 0,
             QualityOut = 0,
         };
+    }
+
+    /// <summary>
+    /// Puts an XRP row with the spendable balance first in the list, or refreshes the one there.
+    /// </summary>
+    private async Task AddXrpBalanceAsync()
+    {
+        var dto = new TrustlineItemDto
+        {
+            Balance = await _walletsService.GetAccountXrpBalanceAsync(_account),
+            Icon = _imageService.GeneratePixelatedCircleBase64String(null, 25),
+            Name = "XRP",
+            CurrencyCode = "XRP",
+        };
+
+        if (_xrpItem == null)
+        {
+            _xrpItem = new T();
+            _model.Items.Insert(0, _xrpItem);
+        }
+
+        _mapper(_xrpItem, dto);
+        await _model.HasChangedAsync();
     }
 
     private T MapFromTrustLine(

@@ -1,9 +1,8 @@
 #nullable disable
 using ZenriTro.Application.Dtos.Trustline;
 using ZenriTro.Application.Services.Tickets;
+using ZenriTro.Application.Services.Wallet;
 using ZenriTro.Application.Services.Xrpl;
-using ZenriTro.Domain.Extensions;
-using ZenriTro.Domain.Helpers;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Wallet.Ex.XRPL.Models.Ledger;
@@ -18,6 +17,7 @@ namespace ZenriTro.Application.Services.Trustlines;
 internal sealed partial class ObservableTrustlineService<T> : IObservableTrustlineService, IDisposable where T : class, new()
 {
     private readonly IXrplClientService _xrplService;
+    private readonly IWalletsService _walletsService;
     private readonly ICoinIconsService _tokenIconApiService;
     private readonly ImageService _imageService;
     private readonly ILogger<ObservableTicketService<T>> _logger;
@@ -26,6 +26,7 @@ internal sealed partial class ObservableTrustlineService<T> : IObservableTrustli
     private readonly bool _includeXrp;
 
     private Dictionary<(string Currency, string Issuer), T> _itemKeys = new ();
+    private T _xrpItem;
     
     private Action<T, TrustlineItemDto> _mapper;
     private TrustlineListDto<T> _model;
@@ -37,6 +38,7 @@ internal sealed partial class ObservableTrustlineService<T> : IObservableTrustli
         CancellationToken cancellationToken)
     {
         _xrplService = sp.GetRequiredService<IXrplClientService>();
+        _walletsService = sp.GetRequiredService<IWalletsService>();
         _logger = sp.GetRequiredService<ILogger<ObservableTicketService<T>>>();
         _imageService = sp.GetRequiredService<ImageService>();
         _tokenIconApiService = sp.GetRequiredService<ICoinIconsService>();
@@ -85,10 +87,18 @@ internal sealed partial class ObservableTrustlineService<T> : IObservableTrustli
         foreach (var line in receivedLines)
         {
             var item = MapFromTrustLine(line, iconMap);
-            // Each (currency, issuer) key may be stored only once. Dictionary.Add throws if the
-            // key is already present.
-            _itemKeys.Add(BuildKey(line), item);
-            itemList.Add(item);
+            var key = BuildKey(line);
+            // A reconnect runs this again: a line already listed is replaced in place, so each
+            // (currency, issuer) key keeps one row.
+            if (_itemKeys.TryGetValue(key, out var listed))
+            {
+                _model.Items[_model.Items.IndexOf(listed)] = item;
+            }
+            else
+            {
+                itemList.Add(item);
+            }
+            _itemKeys[key] = item;
         }
         
         // Items are passed to the model in a single batch rather than one by one.

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq.Expressions;
 using ZenriTro.Application.Constants;
 using ZenriTro.Application.Dtos.Trustline;
-using ZenriTro.Application.Extensions;
 using Wallet.Ex.XRPL.Models.Ledger;
 using Wallet.Ex.XRPL.Models.Methods;
 using Wallet.Images.Ex.Services;
@@ -85,20 +84,43 @@ internal class TrustlineService : ITrustlineService, IAsyncDisposable
         return _items;
     }
 
+    /// <summary>
+    /// XRP rows dropped so far for the current query; the caller counts only the rows it gets.
+    /// </summary>
+    private int _droppedRows;
+
     public async Task<List<TrustlineImportItemDto>> GetAllAsync(string query, int skip, int take)
     {
-        var request = new GetTrustlinesRequest
+        // The page moves skip on by the rows it receives, so the XRP rows dropped here are added
+        // back to the server offset, and a page is filled up to take unless the catalogue ends.
+        if (skip == 0)
         {
-            Query = query,
-            Skip = skip,
-            Take = take
-        };
+            _droppedRows = 0;
+        }
 
-        var response = await _trustlinesApiService.GetAsync(request);
-        return response.Data
-            .Where(x => x.Name != "XRP")
-            .Select(x => ToDto(x))
-            .ToList();
+        var result = new List<TrustlineImportItemDto>();
+        while (result.Count < take)
+        {
+            var request = new GetTrustlinesRequest
+            {
+                Query = query,
+                Skip = skip + _droppedRows + result.Count,
+                Take = take - result.Count
+            };
+
+            var response = await _trustlinesApiService.GetAsync(request, CancellationToken.None);
+            var data = response.Data.ToList();
+            var rows = data.Where(x => x.Name != "XRP").ToList();
+            _droppedRows += data.Count - rows.Count;
+            result.AddRange(rows.Select(x => ToDto(x)));
+
+            if (data.Count < request.Take)
+            {
+                break;
+            }
+        }
+
+        return result;
     }
 
     public async Task<List<TrustlineItemDto>> GetAllByAccountAsync(string account)
@@ -146,9 +168,19 @@ internal class TrustlineService : ITrustlineService, IAsyncDisposable
             trustlines.Add(dto);
         }
 
-        // A reload replaces the collection with a new instance, so anyone holding the one returned
-        // earlier stops seeing later changes.
-        _items = new(trustlines);
+        // A reload after a reconnect refills the same collection, so anyone holding it keeps
+        // seeing later changes.
+        if (_items == null)
+        {
+            _items = new(trustlines);
+            return;
+        }
+
+        _items.Clear();
+        foreach (var item in trustlines)
+        {
+            _items.Add(item);
+        }
     }
 
     private TrustlineItemDto MapFromTrustLine(TrustLine trustline, Dictionary<string, IconDto> icons)
@@ -273,7 +305,7 @@ internal class TrustlineService : ITrustlineService, IAsyncDisposable
     {
         // Zero-balance lines are kept, so a trust line that was set up but holds nothing still
         // appears.
-        List<TrustLine>? receivedLines = await _xrplService.AllAccountLines(account, ignoreZeroBalanced: false);
+        List<TrustLine>? receivedLines = await _xrplService.AllAccountLines(account, includePeer: false);
         if (receivedLines.Count == 0)
         {
             // With no lines the icon service is not called.
@@ -284,7 +316,7 @@ internal class TrustlineService : ITrustlineService, IAsyncDisposable
         {
             // Icon names use the same "account-currency" form that the mapper looks up.
             var request = new GetCoinIconsRequest { Names = receivedLines.Select(x => $"{x.Account}-{x.Currency}").ToArray() };
-            var tokenIcons = (await _tokenIconApiService.GetByNames(request))
+            var tokenIcons = (await _tokenIconApiService.GetByNames(request, CancellationToken.None))
                 .ToDictionary(x => x.Name);
 
             return (receivedLines, tokenIcons);

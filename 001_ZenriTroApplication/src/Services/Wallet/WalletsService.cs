@@ -168,11 +168,9 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
             throw new Exception($"Account with id {id} not found");
         }
 
-        var currentWallet = await _storage.GetAsync<CurrentWalletDto>(LocalStorageKeys.WalletCache);
-
-        if (currentWallet is not null && currentWallet.Address == requested.ClassicAddress)
+        if (await GetCurrentWalletIdAsync() == requested.Id)
         {
-            // Both keys are blanked when the removed wallet is the cached current one, so
+            // Both keys are blanked when the removed wallet is the current one, so
             // GetCurrentWalletIdAsync falls back to the first stored wallet on its next call.
             await _storage.SetAsync(LocalStorageKeys.WalletCache, string.Empty);
             await _storage.SetAsync(LocalStorageKeys.WalletId, string.Empty);
@@ -231,13 +229,13 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
     {
         var wallet = await _walletRepo.FirstOrDefaultAsync(c => c.ClassicAddress == walletClassicAddress);
 
-        // Each stored key type is rebuilt into a signing wallet by its own method; an unknown type
-        // throws.
+        // Each stored key type is rebuilt into a signing wallet by its own method; a read-only
+        // wallet (None) has no key and throws.
         var xrplWalit = wallet.KeyType switch
         {
-            AccountKeyType.Mnemonic => await _xrplService.WalletFromSeed(wallet.KeyValue, wallet.Algorithm),
-            AccountKeyType.CredentialsXUMM => await _xrplService.WalletFromXumm(wallet.KeyValue, wallet.Algorithm),
-            AccountKeyType.SeedPhrase =>
+            AccountKeyType.Seed => await _xrplService.WalletFromSeed(wallet.KeyValue, wallet.Algorithm),
+            AccountKeyType.XummNumbers => await _xrplService.WalletFromXumm(wallet.KeyValue, wallet.Algorithm),
+            AccountKeyType.Mnemonic =>
                 await _xrplService.WalletFromMnemonic(wallet.KeyValue, wallet.DerivationPath, wallet.Algorithm),
             _ => throw new ArgumentOutOfRangeException()
         };
@@ -733,7 +731,7 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
                 Names = lines.Select(x => x.Account + "-" + x.Currency).ToArray(),
             };
 
-            var iconData = await _tokenIconApiService.GetByNames(iconsDataRequest);
+            var iconData = await _tokenIconApiService.GetByNames(iconsDataRequest, CancellationToken.None);
 
             icons = iconData.ToDictionary(x => x.Name);
         }

@@ -54,9 +54,12 @@ public interface IXrplClientService
 
     // Wallet
     Task<XrplWallet> WalletGenerate();
-    Task<XrplWallet> WalletFromSeed(string seed, string algorithm);
-    Task<XrplWallet> WalletFromMnemonic(string mnemonic, string derivationPath, string algorithm);
-    Task<XrplWallet> WalletFromXumm(string xummNumbers, string algorithm);
+    /// <summary>
+    /// A null algorithm leaves it to xrpl.js to infer.
+    /// </summary>
+    Task<XrplWallet> WalletFromSeed(string seed, string? algorithm = null);
+    Task<XrplWallet> WalletFromMnemonic(string mnemonic, string derivationPath, string? algorithm = null);
+    Task<XrplWallet> WalletFromXumm(string xummNumbers, string? algorithm = null);
 
     // 잔액 조회
     Task<decimal?> GetXrpBalance(string address, string ledgerIndex = "validated", string? ledgerHash = null);
@@ -80,9 +83,7 @@ public interface IXrplClientService
     Task<object> Unsubscribe(UnsubscribeRequest request);
     Task<object> SubscribeAccount(string account);
     /// <summary>
-    /// Takes no account, so the implementation has to remember the account given to
-    /// SubscribeAccount. Calling this with no account subscribed is outside what this contract
-    /// defines.
+    /// Takes no account: the implementation remembers the account given to SubscribeAccount.
     /// </summary>
     Task<object> UnsubscribeAccount();
 

@@ -216,8 +216,8 @@ internal class XrplClientService : IXrplClientService, IAsyncDisposable
     
     public async Task ConnectAsync()
     {
-		// The handler is added on every ConnectAsync call, and each automatic reconnect calls this
-		// method again. Each added handler triggers its own reconnect on the next disconnect.
+		// Removed first, so the handler stays attached once however often this runs.
+		_xrpJsInterop.OnDisconnect     -= ConnectionOnDisconnect;
 		_xrpJsInterop.OnDisconnect     += ConnectionOnDisconnect;
         
         await _xrpJsInterop.ConnectAsync();
@@ -229,7 +229,7 @@ internal class XrplClientService : IXrplClientService, IAsyncDisposable
         if ( !string.IsNullOrWhiteSpace( Account ) )
         {
             OnMessage?.Invoke( "Subscription to account " + Account );
-            await SubscribeAccount( Account );
+            await SendSubscribeAccount( Account );
             OnMessage?.Invoke( "Subscription successful." );
         }
     }
@@ -247,7 +247,7 @@ internal class XrplClientService : IXrplClientService, IAsyncDisposable
         
         if ( !string.IsNullOrWhiteSpace( Account ) )
         {
-            await SubscribeAccount( Account );
+            await SendSubscribeAccount( Account );
         }
 
         _xrpJsInterop.OnDisconnect += ConnectionOnDisconnect;
@@ -273,17 +273,17 @@ internal class XrplClientService : IXrplClientService, IAsyncDisposable
         return await _xrpJsInterop.WalletGenerate();
     }
 
-    public async Task< XrplWallet > WalletFromSeed( string seed, string algorithm )
+    public async Task< XrplWallet > WalletFromSeed( string seed, string? algorithm = null )
     {
         return await _xrpJsInterop.WalletFromSeed( seed, algorithm );
     }
 
-    public async Task<XrplWallet> WalletFromMnemonic( string mnemonic, string derivationPath, string algorithm )
+    public async Task<XrplWallet> WalletFromMnemonic( string mnemonic, string derivationPath, string? algorithm = null )
     {
         return await _xrpJsInterop.WalletFromMnemonic( mnemonic, derivationPath, algorithm );
     }
     
-    public async Task<XrplWallet> WalletFromXumm( string xummNumbers, string algorithm )
+    public async Task<XrplWallet> WalletFromXumm( string xummNumbers, string? algorithm = null )
     {
         return await _xrpJsInterop.WalletFromXumm( xummNumbers, algorithm );
     }
@@ -329,14 +329,13 @@ internal class XrplClientService : IXrplClientService, IAsyncDisposable
     }
     
     /// <summary>
-    /// This returns null, sending nothing, when no account is set. Callers must check for null
-    /// before awaiting.
+    /// This completes with null, sending nothing, when no account is set.
     /// </summary>
-    public Task<object?>? UnsubscribeAccount()
+    public Task<object?> UnsubscribeAccount()
     {
         if ( string.IsNullOrWhiteSpace( Account ) )
         {
-            return null;
+            return Task.FromResult<object?>( null );
         }
 
         // The notifier is cleared before the unsubscribe request is sent.
@@ -346,21 +345,28 @@ internal class XrplClientService : IXrplClientService, IAsyncDisposable
         {
             Accounts = [Account]
         };
+        Account = null;
 
         return _xrpJsInterop.Unsubscribe( request );
     }
     
     /// <summary>
-    /// This returns null without sending a request when the account equals Account. Callers must
-    /// handle a null task.
+    /// This completes with null without sending a request when the account equals Account. The
+    /// account is remembered, so each connect subscribes it again.
     /// </summary>
-    public Task<object?>? SubscribeAccount( string account )
+    public Task<object?> SubscribeAccount( string account )
     {
         if ( Account == account )
         {
-            return null;
+            return Task.FromResult<object?>( null );
         }
-        
+
+        Account = account;
+        return SendSubscribeAccount( account );
+    }
+
+    private Task<object?> SendSubscribeAccount( string account )
+    {
         // The notifier is pointed at the new account before the subscribe request is sent.
         AccountNotifier.SetAccount( account );
 
@@ -561,12 +567,21 @@ internal class XrplClientService : IXrplClientService, IAsyncDisposable
         string url = await Url();
         _logger.LogInformation( $"Connected to {url}" );
 
+        if ( OnConnected != null )
+        {
+            await OnConnected.Invoke();
+        }
     }
     
     private async Task OnDisconnectReceive( int? code )
     {
         string url = await Url();
         _logger.LogInformation( $"Disconnected from {url}. Code: {code}" );
+
+        if ( OnDisconnect != null )
+        {
+            await OnDisconnect.Invoke( code );
+        }
     }
     
     private async Task OnErrorReceive( string code, string message, BaseResponse data )
@@ -583,5 +598,10 @@ internal class XrplClientService : IXrplClientService, IAsyncDisposable
         _logger.LogError(
             "Error received from {Url}. Code: {Code}. Message: {Message}. Data: {@Data}",
             url, code, message, dataJson );
+
+        if ( OnError != null )
+        {
+            await OnError.Invoke( code, message, data );
+        }
     }
 }
