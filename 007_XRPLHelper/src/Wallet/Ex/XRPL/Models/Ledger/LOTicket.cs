@@ -1,0 +1,6 @@
+namespace Wallet.Ex.XRPL.Models.Ledger;
+
+public class LOTicket : BaseLedgerEntry
+{
+    public uint TicketSequence { get; set; }
+}

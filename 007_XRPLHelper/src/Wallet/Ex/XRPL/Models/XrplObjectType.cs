@@ -1,0 +1,10 @@
+namespace Wallet.Ex.XRPL.Models;
+
+/// <summary>
+/// account_objects "type" filter values, sent by name.
+/// </summary>
+public enum XrplObjectType
+{
+    offer,
+    Ticket
+}

@@ -1,0 +1,35 @@
+using Wallet.Ex.XRPL.Models.Common;
+using Wallet.Ex.XRPL.Models.Ledger;
+using Wallet.Ex.XRPL.Models.Subscriptions;
+using Wallet.Ex.XRPL.Models.Transactions;
+using XRPL.DataRippleService.Exchanges;
+
+namespace Wallet.Ex.XRPL.Subscribe;
+
+public delegate Task OnMessageReceived(string message);
+public delegate Task OnTransactionStreamResponse(TransactionStream response);
+public delegate Task OnOfferCancelResponse(OfferCancelResponse response);
+public delegate Task OnOfferCancelInCreateResponse(LOOffer offer);
+public delegate Task OnOfferCreateResponse(LOOffer offer);
+public delegate Task OnNotValidatedOfferCreateResponse(LOOffer offer);
+public delegate Task OnOfferFilledResponse(LOOffer offer);
+public delegate Task OnOfferPartialFilledResponse(LOOffer offer);
+public delegate Task OnAccountRootChanged(LOAccountRoot accountRoot);
+public delegate Task OnRippleStateChanged(LORippleState rippleState);
+public delegate Task OnPaymentResponse(Currency amount);
+public delegate Task OnTrustSetResponse(TrustSetResponse response);
+public delegate Task OnAddNewTrustLineResponse(LORippleState rippleState);
+public delegate Task OnRemoveTrustLineResponse(LORippleState rippleState);
+public delegate Task OnHistoryChanged(IReadOnlyList<ExchangeObject> history);
+public delegate Task OnBalanceChanged(IReadOnlyList<BalanceChangeData> balances);
+public delegate Task OnNFTokenAcceptOffer(NFTokenAcceptOfferValue value);
+public delegate Task OnNFTokenBurn(NFTokenBurnResponse response);
+public delegate Task OnNFTokenCancelOffer(NFTokenCancelOfferResponse response);
+public delegate Task OnNFTokenCreateOffer(LONFTokenOffer offer);
+public delegate Task OnNFTokenMint(LONFTokenPage page);
+public delegate Task OnNftPageCreated(LONFTokenPage page);
+public delegate Task OnNftPageDeleted(LONFTokenPage page);
+public delegate Task OnAccountCreateNtfOffer(LONFTokenOffer offer);
+public delegate Task OnAccountDeleteNtfOffer(LONFTokenOffer offer);
+public delegate Task OnTicketCreate(TicketCreateResponse response);
+public delegate Task OnTicketRemove(uint ticketSequence);

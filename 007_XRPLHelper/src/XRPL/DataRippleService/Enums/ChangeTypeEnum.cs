@@ -1,0 +1,6 @@
+namespace XRPL.DataRippleService.Enums;
+
+public enum ChangeTypeEnum
+{
+    exchange
+}
