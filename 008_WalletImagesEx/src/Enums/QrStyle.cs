@@ -7,6 +7,7 @@ namespace Wallet.Images.Ex.Enums
     {
         Transparent,
         WithBorder,
-        FilledBorder
+        FilledBorder,
+        Round
     }
 }

@@ -4,7 +4,6 @@ using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Processing;
 using Wallet.Images.Ex.Enums;
 using ZXing;
-using ZXing.ImageSharp;
 
 namespace Wallet.Images.Ex.Services
 {
@@ -35,8 +34,10 @@ namespace Wallet.Images.Ex.Services
             {
                 using var img = Image.Load<Rgba32>(qrCodeImage);
 
-                LuminanceSource source = new ImageSharpLuminanceSource<Rgba32>(img);
-                var reader = new BarcodeReader<Rgba32>();
+                var pixels = new byte[img.Width * img.Height * 4];
+                img.CopyPixelDataTo(pixels);
+                LuminanceSource source = new RGBLuminanceSource(pixels, img.Width, img.Height, RGBLuminanceSource.BitmapFormat.RGBA32);
+                var reader = new BarcodeReaderGeneric();
                 var result = reader.Decode(source);
                 if (result != null) return result.Text;
 

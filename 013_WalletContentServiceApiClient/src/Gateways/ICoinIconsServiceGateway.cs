@@ -14,5 +14,7 @@ namespace WalletContentService.Api.Client.Gateways
         /// </summary>
         [Get("/api/coin-icons/get-by-names")]
         Task<IconDto[]> GetByNames([Query] GetCoinIconsRequest request, CancellationToken token);
+
+        Task<IconDto[]> ICoinIconsService.GetByNames(GetCoinIconsRequest request, CancellationToken token) => GetByNames(request, token);
     }
 }

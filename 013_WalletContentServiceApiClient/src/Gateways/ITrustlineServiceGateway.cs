@@ -22,5 +22,9 @@ namespace WalletContentService.Api.Client.Gateways
         /// </summary>
         [Get("/api/trustlines")]
         Task<DataResult<TrustlineDto>> GetAsync([Query] GetTrustlinesRequest request, CancellationToken token);
+
+        Task<TrustlineDto> ITrustlinesService.GetByFullNameAsync(GetTrustlineByFullNameRequest request, CancellationToken token) => GetByFullNameAsync(request, token);
+
+        Task<DataResult<TrustlineDto>> ITrustlinesService.GetAsync(GetTrustlinesRequest request, CancellationToken token) => GetAsync(request, token);
     }
 }

@@ -27,9 +27,9 @@ namespace WalletContentService.Api.Client.IoC
         public static IServiceCollection ConfigureServiceGateway(this IServiceCollection services)
         {
             var serializer = SystemTextJsonContentSerializer.GetDefaultJsonSerializerOptions();
-            // Single throws unless the Refit defaults hold exactly one JsonStringEnumConverter, so
-            // this fails fast if those defaults change.
-            serializer.Converters.Remove(serializer.Converters.Single(x => x.GetType() == typeof(JsonStringEnumConverter)));
+            // Single throws unless the Refit defaults hold exactly one enum converter, so this fails
+            // fast if those defaults change.
+            serializer.Converters.Remove(serializer.Converters.Single(x => x.CanConvert(typeof(CollectionFormat))));
             // Enums are written in camelCase, and the true argument still lets integer values be
             // read.
             serializer.Converters.Add(new JsonStringEnumConverter(JsonNamingPolicy.CamelCase, true));
@@ -77,13 +77,13 @@ namespace WalletContentService.Api.Client.IoC
         }
 
         /// <summary>
-        /// Browser setup: the base address comes from serviceUrl, and the default timeout and
-        /// browser handler are kept.
+        /// Browser setup: the base address comes from ServiceApiPointsConfiguration when it is set,
+        /// otherwise from serviceUrl, and the default timeout and browser handler are kept.
         /// </summary>
         public static IServiceCollection ConfigureServiceGatewayBlazor(this IServiceCollection services, string serviceUrl)
         {
             var serializer = SystemTextJsonContentSerializer.GetDefaultJsonSerializerOptions();
-            serializer.Converters.Remove(serializer.Converters.Single(x => x.GetType() == typeof(JsonStringEnumConverter)));
+            serializer.Converters.Remove(serializer.Converters.Single(x => x.CanConvert(typeof(CollectionFormat))));
             serializer.Converters.Add(new JsonStringEnumConverter(JsonNamingPolicy.CamelCase, true));
 
             // Multi sends each collection item as its own repeated query key, for example
@@ -94,14 +94,14 @@ namespace WalletContentService.Api.Client.IoC
             .ConfigureHttpClient((sp, c) =>
             {
                 var profiles = sp.GetRequiredService<IOptions<ServiceApiPointsConfiguration>>();
-                c.BaseAddress = new Uri(serviceUrl);
+                c.BaseAddress = new Uri(string.IsNullOrWhiteSpace(profiles.Value.ContentServiceUri) ? serviceUrl : profiles.Value.ContentServiceUri);
             });
 
             services.AddRefitClient<ITrustlineServiceGateway>(refitSettings)
             .ConfigureHttpClient((sp, c) =>
             {
                 var profiles = sp.GetRequiredService<IOptions<ServiceApiPointsConfiguration>>();
-                c.BaseAddress = new Uri(serviceUrl);
+                c.BaseAddress = new Uri(string.IsNullOrWhiteSpace(profiles.Value.ContentServiceUri) ? serviceUrl : profiles.Value.ContentServiceUri);
             });
 
             services.AddTransient<ICoinIconsService>(p => p.GetRequiredService<ICoinIconsServiceGateway>());
