@@ -268,18 +268,21 @@ class Apply {
         if (q > limit || (passive && q === limit)) return { got, gave };
         if (o.Account === taker) continue;
         if (o.Expiration && o.Expiration <= this.closeTime) { this.deleteOffer(idx); continue; }
-        const fund = this.funds(o.Account, want);
+        // a token passing through its issuer costs the sender the issuer's transfer fee
+        const feeRate = (as, from, to) => as.currency === 'XRP' || from === as.issuer || to === as.issuer ? 1 : this.transferRate(as.issuer);
+        const ro = feeRate(want, o.Account, taker), rt = feeRate(give, taker, o.Account);
+        const fund = this.funds(o.Account, want) / ro;
         if (fund <= 0) { this.deleteOffer(idx); continue; }
         let g = Math.min(og, fund);
         if (!sell) g = Math.min(g, wantMax - got);
         let p = g * op / og;
-        if (p > giveMax - gave) { p = giveMax - gave; g = p * og / op; }
+        if (p * rt > giveMax - gave) { p = (giveMax - gave) / rt; g = p * og / op; }
         g = want.currency === 'XRP' ? Math.floor(g) : round15(g);
         p = give.currency === 'XRP' ? Math.min(Math.ceil(p), giveMax - gave) : round15(p);
         if (g <= 0 || p <= 0) return { got, gave };
         this.transfer(o.Account, taker, want, g);
         this.transfer(taker, o.Account, give, p);
-        got += g; gave += p;
+        got += g; gave += round15(p * rt);
         const left = round15(og - g), leftPays = round15(op - p);
         const mo = this.view.mod(idx);
         mo.TakerGets = amount(want, left); mo.TakerPays = amount(give, leftPays);
@@ -299,6 +302,7 @@ class Apply {
       if (!dstRoot) {
         if (drops < RESERVE_BASE) return 'tecNO_DST_INSUF_XRP';
       } else if ((dstRoot.Flags & lsf.RequireDestTag) && tx.DestinationTag === undefined) return 'tecDST_TAG_NEEDED';
+      else if (dstRoot.Flags & lsf.DepositAuth) return 'tecNO_PERMISSION';
       const src = this.root(tx.Account);
       const mmm = reserve(src.OwnerCount) > BigInt(tx.Fee) ? reserve(src.OwnerCount) : BigInt(tx.Fee);
       if (prior < drops + mmm) return 'tecUNFUNDED_PAYMENT';
@@ -310,6 +314,7 @@ class Apply {
     }
     if (!dstRoot) return 'tecNO_DST';
     if ((dstRoot.Flags & lsf.RequireDestTag) && tx.DestinationTag === undefined) return 'tecDST_TAG_NEEDED';
+    if ((dstRoot.Flags & lsf.DepositAuth) && dst !== tx.Account) return 'tecNO_PERMISSION';
     const partial = !!(tx.Flags & 0x20000);
     const wantV = num(tx.Amount);
     const give = tx.SendMax ? asset(tx.SendMax) : want;

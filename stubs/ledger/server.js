@@ -138,7 +138,7 @@ const commands = {
         disableMasterKey: !!(f & lsf.DisableMaster), disallowIncomingXRP: !!(f & lsf.DisallowXRP), globalFreeze: !!(f & lsf.GlobalFreeze),
         noFreeze: !!(f & lsf.NoFreeze), passwordSpent: !!(f & 0x10000), requireAuthorization: !!(f & lsf.RequireAuth),
         requireDestinationTag: !!(f & lsf.RequireDestTag) },
-      ...ledgerFields(l) };
+      ...(req.signer_lists ? { signer_lists: [] } : {}), ...ledgerFields(l) };
   },
 
   account_objects(req) {
