@@ -455,7 +455,7 @@ class Apply {
     field('EmailHash', v => /^0*$/.test(v));
     field('MessageKey', v => v === '');
     field('TransferRate', v => v === 0 || v === 1e9);
-    field('TickSize', v => v === 0 || v === 10);
+    field('TickSize', v => v === 0 || v === 15);
     return 'tesSUCCESS';
   }
 }
@@ -569,6 +569,7 @@ class Ledger extends EventEmitter {
     this.ledgers = [];
     this.txs = new Map(); // hash -> {tx, meta, ledger_index, ...}
     this.txList = [];
+    this.burnt = 0n; // fees destroyed
     const t = rippleTime();
     this.close(state, null, t - 1);
     this.close(new Map(state), null, t);
@@ -587,18 +588,20 @@ class Ledger extends EventEmitter {
     const parent = this.ledgers[this.ledgers.length - 1];
     const seq = parent ? parent.header.ledger_index + 1 : 1;
     const close_time = parent ? Math.max(closeTime, parent.header.close_time + 1) : closeTime;
-    const entries = [...state].map(([index, e]) => ({ ...e, index }));
+    // tree hashes as rippled makes them (a plain hash of the JSON should an entry not encode)
+    const treeHash = (hash, items) => {
+      try { return hash(items); } catch { return sha512Half(Buffer.from(JSON.stringify(items)).toString('hex')); }
+    };
     const header = {
-      ledger_index: seq, total_coins: String(TOTAL_DROPS - this.burnt()), parent_hash: parent ? parent.header.ledger_hash : '0'.repeat(64),
-      transaction_hash: record ? xrpl.hashes.hashTxTree([{ ...record.tx, hash: record.hash, metaData: record.meta }]) : '0'.repeat(64),
-      account_hash: xrpl.hashes.hashStateTree(entries), parent_close_time: parent ? parent.header.close_time : 0,
-      close_time, close_time_resolution: 10, close_flags: 0,
+      ledger_index: seq, total_coins: String(TOTAL_DROPS - this.burnt), parent_hash: parent ? parent.header.ledger_hash : '0'.repeat(64),
+      transaction_hash: record ? treeHash(xrpl.hashes.hashTxTree, [{ ...record.tx, hash: record.hash, metaData: record.meta }]) : '0'.repeat(64),
+      account_hash: treeHash(xrpl.hashes.hashStateTree, [...state].map(([index, e]) => ({ ...e, index }))),
+      parent_close_time: parent ? parent.header.close_time : 0, close_time, close_time_resolution: 10, close_flags: 0,
     };
     header.ledger_hash = xrpl.hashes.hashLedgerHeader(header);
     this.ledgers.push({ header, state, txs: record ? [record.hash] : [] });
     return header;
   }
-  burnt() { return this.txList.reduce((s, r) => s + BigInt(r.tx.Fee), 0n); }
 
   // apply a decoded, signature-checked transaction; returns its engine result
   submit(tx, hash) {
@@ -659,8 +662,9 @@ class Ledger extends EventEmitter {
     const next = new Map(state);
     for (const [i, e] of view.changes) e ? next.set(i, e) : next.delete(i);
     const record = { hash, tx, meta };
-    this.txList.push(record);
+    this.burnt += BigInt(tx.Fee);
     const header = this.close(next, record, closeTime);
+    this.txList.push(record);
     Object.assign(record, { ledger_index: header.ledger_index, ledger_hash: header.ledger_hash, date: header.close_time,
       accounts: affectedAccounts(tx, meta) });
     this.txs.set(hash, record);
@@ -670,4 +674,4 @@ class Ledger extends EventEmitter {
   }
 }
 
-module.exports = { Ledger, RESULTS, K, accId, iouText, lsf, isoTime, rippleTime, BASE_FEE, RESERVE_BASE, RESERVE_INC, GENESIS, ACCOUNT_ONE };
+module.exports = { Ledger, RESULTS, K, iouText, lsf, isoTime, BASE_FEE, RESERVE_BASE, RESERVE_INC };

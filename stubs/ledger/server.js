@@ -6,7 +6,7 @@
 'use strict';
 const { WebSocketServer } = require('ws');
 const xrpl = require('xrpl');
-const { Ledger, RESULTS, K, accId, iouText, lsf, isoTime, BASE_FEE, RESERVE_BASE, RESERVE_INC, ACCOUNT_ONE } = require('./ledger');
+const { Ledger, RESULTS, K, iouText, lsf, isoTime, BASE_FEE, RESERVE_BASE, RESERVE_INC } = require('./ledger');
 
 const port = Number(process.argv[2] ?? process.env.LEDGER_PORT ?? 6006);
 const ledger = new Ledger();
