@@ -52,8 +52,9 @@ function ownedObjects(l, a) {
   const dir = l.state.get(K.ownerDir(a));
   return (dir?.Indexes ?? []).map(i => [i, l.state.get(i)]);
 }
-function page(items, req, def, min, max) {
-  const limit = Math.min(max, Math.max(min, Number(req.limit ?? def)));
+const limitOf = (req, def) => Math.min(400, Number(req.limit) > 0 ? Math.floor(Number(req.limit)) : def);
+function page(items, req) {
+  const limit = limitOf(req, 200);
   let start = 0;
   if (req.marker !== undefined) {
     start = items.findIndex(([i]) => i === String(req.marker).split(',')[0]);
@@ -155,7 +156,7 @@ const commands = {
     const blockers = new Set(['RippleState', 'Check', 'Escrow', 'PayChannel', 'NFTokenPage']);
     const items = ownedObjects(l, a).filter(([, e]) => (!type || e.LedgerEntryType === type) &&
       (!req.deletion_blockers_only || blockers.has(e.LedgerEntryType)));
-    const { slice, limit, marker } = page(items, req, 200, 1, 400);
+    const { slice, limit, marker } = page(items, req);
     return { account: a, account_objects: slice.map(([i, e]) => withIndex(i, e)), ...ledgerFields(l), ...(marker ? { limit, marker } : {}) };
   },
 
@@ -165,7 +166,7 @@ const commands = {
     const peer = req.peer === undefined ? undefined : account(req, 'peer');
     const items = ownedObjects(l, a).filter(([, e]) => e.LedgerEntryType === 'RippleState' &&
       (!peer || e.LowLimit.issuer === peer || e.HighLimit.issuer === peer));
-    const { slice, limit, marker } = page(items, req, 200, 1, 400);
+    const { slice, limit, marker } = page(items, req);
     const lines = slice.map(([, e]) => {
       const low = e.LowLimit.issuer === a, [me, other] = low ? ['Low', 'High'] : ['High', 'Low'];
       const bal = Number(e.Balance.value) * (low ? 1 : -1);
@@ -207,7 +208,7 @@ const commands = {
     const lo = min < 0 ? 1 : min, hi = max < 0 ? ledger.validated.header.ledger_index : max;
     let recs = ledger.txList.filter(r => r.accounts?.includes(a) && r.ledger_index >= lo && r.ledger_index <= hi);
     if (!req.forward) recs = recs.reverse();
-    const limit = Math.min(400, Math.max(1, Number(req.limit ?? 200)));
+    const limit = limitOf(req, 200);
     let start = 0;
     if (req.marker) start = Math.max(0, recs.findIndex(r => r.ledger_index === Number(req.marker.ledger)));
     const slice = recs.slice(start, start + limit), next = recs[start + limit];
@@ -267,6 +268,7 @@ wss.on('connection', ws => {
   ws.on('message', data => {
     let req;
     try { req = JSON.parse(data); } catch { return ws.send(JSON.stringify({ error: 'jsonInvalid', error_code: 2, error_message: 'JSON parse error', status: 'error', type: 'response' })); }
+    for (const k of Object.keys(req)) if (req[k] === null) delete req[k];
     const base = { id: req.id, ...(req.api_version !== undefined ? { api_version: req.api_version } : {}) };
     const name = req.command ?? req.method;
     try {
