@@ -24,6 +24,9 @@ var builder = WebAssemblyHostBuilder.CreateDefault(args);
 builder.RootComponents.Add<Root>("#app");
 builder.RootComponents.Add<HeadOutlet>("head::after");
 
+// The container is built as the original host built it, without scope validation.
+builder.ConfigureContainer(new DefaultServiceProviderFactory(new ServiceProviderOptions { ValidateScopes = false }));
+
 builder.Services.Configure<ServiceApiPointsConfiguration>(
     builder.Configuration.GetSection(nameof(ServiceApiPointsConfiguration)));
 
