@@ -23,9 +23,10 @@ export class Scanner {
 
     async start() {
         // The component asks to start before its container is rendered.
-        while (!document.getElementById(this.containerId)) {
+        while (!document.getElementById(this.containerId) && !this.disposed) {
             await new Promise(resolve => setTimeout(resolve, 50));
         }
+        if (this.disposed) return;
         this.reader = new (html5Qrcode())(this.containerId);
         try {
             await this.reader.start({ facingMode: 'environment' }, { fps: 10, qrbox: 250 },
@@ -34,6 +35,8 @@ export class Scanner {
             // No camera or no permission: the page still offers pasting a code.
             console.error(e);
         }
+        // Left the page while the camera was starting.
+        if (this.disposed) await this.stop();
     }
 
     onCode(decodedText, decodedResult) {
@@ -44,10 +47,12 @@ export class Scanner {
     }
 
     async stop() {
-        if (this.reader?.isScanning) await this.reader.stop();
+        // getState(): 2 scanning, 3 paused; stop() throws in any other state.
+        if (this.reader?.getState() >= 2) await this.reader.stop();
     }
 
     async dispose() {
+        this.disposed = true;
         await this.stop();
         this.reader?.clear();
     }

@@ -36,6 +36,8 @@ class SwipeButton {
 
     onDown(e) {
         if (this.busy) return;
+        // No text selection or native drag, which would cancel the pointer.
+        e.preventDefault();
         this.startX = e.clientX - this.offset;
         this.dragging = true;
         this.handle.setPointerCapture(e.pointerId);
