@@ -1,6 +1,4 @@
 using ZenriTro.Application.Services.Snackbar;
-using ZenriTro.Domain.Utils.Exceptions;
-using ZenriTro.Domain.Utils.XRPL;
 using Microsoft.Extensions.Logging;
 using Microsoft.JSInterop;
 using System.Diagnostics.CodeAnalysis;
