@@ -1,0 +1,159 @@
+// Browser-test harness: starts the local ledger (stubs/ledger), the content service (stubs/content-service)
+// and the app (`dotnet run --no-build`), each unless something already listens on its port, launches
+// Debian's chromium through playwright-core, and works the app's common screens. Call setup() at the top
+// of a test file; each test takes a fresh page (fresh localStorage) from newPage(t).
+import { spawn } from 'node:child_process';
+import fs from 'node:fs';
+import net from 'node:net';
+import path from 'node:path';
+import { after, before } from 'node:test';
+import { chromium } from 'playwright-core';
+import xrpl from 'xrpl';
+
+const root = path.resolve(import.meta.dirname, '../..');
+const artifacts = path.join(import.meta.dirname, 'artifacts');
+export const APP = 'http://127.0.0.1:5000';
+export const LEDGER = 'ws://127.0.0.1:6006';
+export const GENESIS = xrpl.Wallet.fromSeed('snoPBrXtMeMyMHUVTgbuqAfg1SUTb');
+// The issuers of stubs/content-service/catalogue.json (USD..NZD, BTC..ETC, MOON..ZEN).
+export const ISSUERS = {
+  sunrise: xrpl.Wallet.fromSeed('spAaHjQXUPXEHAFndUcFg4MDXuv25'),
+  coinhold: xrpl.Wallet.fromSeed('sswt3z6Bpb9KmLqFn6eB7QPsfNpKH'),
+  moon: xrpl.Wallet.fromSeed('ssQCzEyFi8mQNj1YYUCYGSQ1t9UnJ'),
+};
+export const PASSCODE = '135790';
+
+const children = [];
+let browser;
+
+const sleep = (ms) => new Promise((r) => setTimeout(r, ms));
+const listening = (port) => new Promise((resolve) => {
+  const socket = net.connect(port, '127.0.0.1');
+  socket.once('connect', () => { socket.end(); resolve(true); });
+  socket.once('error', () => resolve(false));
+});
+
+async function serve(port, command, args) {
+  if (await listening(port)) return;
+  const child = spawn(command, args, { cwd: root, stdio: ['ignore', 'ignore', 'inherit'], detached: true });
+  children.push(child);
+  for (let i = 0; !(await listening(port)); i++) {
+    if (child.exitCode !== null || i > 1200) throw new Error(`${command} ${args.join(' ')} did not listen on ${port}`);
+    await sleep(100);
+  }
+}
+
+function stopChildren() {
+  for (const child of children.splice(0)) {
+    try { process.kill(-child.pid, 'SIGTERM'); } catch { /* already gone */ }
+  }
+}
+
+export function setup() {
+  before(async () => {
+    process.once('exit', stopChildren);
+    await Promise.all([
+      serve(6006, 'node', ['stubs/ledger/server.js']),
+      serve(5080, 'node', ['stubs/content-service/server.js']),
+      serve(5000, 'dotnet', ['run', '--project', 'Wallet.Web', '--no-build', '--urls', APP]),
+    ]);
+    browser = await chromium.launch({
+      executablePath: process.env.CHROMIUM ?? '/usr/bin/chromium',
+      headless: true,
+      // No name but 127.0.0.1 and localhost resolves (the first-run servers are public ones).
+      args: ['--no-sandbox', '--disable-gpu', '--disable-background-networking', '--disable-component-update',
+        '--disable-sync', '--host-resolver-rules=MAP * ~NOTFOUND, EXCLUDE 127.0.0.1, EXCLUDE localhost'],
+    });
+  });
+  after(async () => {
+    await browser?.close();
+    stopChildren();
+  });
+}
+
+// A fresh context per test; its screenshot and console go to tests/e2e/artifacts/ when the test ends.
+export async function newPage(t) {
+  const context = await browser.newContext({ viewport: { width: 430, height: 900 } });
+  const page = await context.newPage();
+  page.setDefaultTimeout(20000);
+  const log = [];
+  page.on('console', (m) => log.push(`${m.type()}: ${m.text()}`));
+  page.on('pageerror', (e) => log.push(`pageerror: ${e.message}`));
+  t.after(async () => {
+    const name = t.name.replace(/\W+/g, '-').slice(0, 60);
+    fs.mkdirSync(artifacts, { recursive: true });
+    fs.writeFileSync(path.join(artifacts, `${name}.log`), log.join('\n'));
+    await page.screenshot({ path: path.join(artifacts, `${name}.png`), fullPage: true }).catch(() => {});
+    await context.close();
+  });
+  return page;
+}
+
+// In-app navigation, as a link to the address would do (no reload).
+export async function go(page, address) {
+  await page.evaluate((a) => window.Blazor.navigateTo(a), address);
+  await page.waitForURL((u) => u.pathname === address.split('?')[0]);
+}
+
+export async function enterPasscode(page, code) {
+  const frame = page.locator('.passcode-frame:visible');
+  for (const digit of code) await frame.getByRole('button', { name: digit, exact: true }).click();
+}
+
+export async function acceptRules(page) {
+  await page.locator('#checkboxagreeTerms').check();
+  await page.locator('#checkboxLastRuleUnderstend').check();
+  await page.getByRole('button', { name: 'Next' }).click();
+  for (const button of ['Next', 'Next', 'Start']) {
+    await page.locator('#checkboxRuleUnderstend:not(:checked)').check();
+    await page.getByRole('button', { name: button }).click();
+  }
+}
+
+// First start: rules accepted, the passcode set twice; ends on the page that offers to add a wallet.
+export async function firstStart(page, code = PASSCODE) {
+  await page.goto(APP);
+  await page.waitForURL('**/rules');
+  await acceptRules(page);
+  await page.waitForURL('**/init/set-password');
+  await enterPasscode(page, code);
+  await page.getByText('Please confirm your passcode').waitFor();
+  await enterPasscode(page, code);
+  await page.waitForURL('**/settings/wallets/new');
+}
+
+// After a reload: the sign-in page takes the passcode and goes back to the page asked for.
+export async function signIn(page, code = PASSCODE) {
+  await page.waitForURL(/\/sign-in/);
+  await enterPasscode(page, code);
+  await page.waitForURL((u) => !u.pathname.startsWith('/sign-in'));
+}
+
+// Settings > Servers: the local ledger added and chosen; the app reports the connection.
+export async function useLocalServer(page) {
+  await go(page, '/settings/servers');
+  await page.getByRole('link', { name: 'Add new server' }).click();
+  const host = page.locator('input.form-control');
+  await host.fill(LEDGER);
+  await host.blur();
+  await page.getByRole('button', { name: 'Save and add server' }).click();
+  await page.locator('label', { hasText: LEDGER }).click();
+  await page.getByRole('button', { name: 'Back' }).click();
+  await page.locator('.snackbar-item', { hasText: 'Connected to server' }).waitFor();
+}
+
+// Signs and submits a transaction on the local ledger through xrpl.js; returns its result code.
+export async function submit(wallet, tx) {
+  const client = new xrpl.Client(LEDGER);
+  await client.connect();
+  try {
+    const result = await client.submitAndWait({ Account: wallet.address, ...tx }, { wallet });
+    return result.result.meta.TransactionResult;
+  } finally {
+    await client.disconnect();
+  }
+}
+
+export async function fund(address, xrp = '1000') {
+  return submit(GENESIS, { TransactionType: 'Payment', Destination: address, Amount: xrpl.xrpToDrops(xrp) });
+}
