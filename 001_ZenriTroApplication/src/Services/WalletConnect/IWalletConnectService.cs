@@ -4,13 +4,20 @@ namespace ZenriTro.Application.Services.WalletConnect;
 
 /// <summary>
 /// Contract for the wallet side of WalletConnect sessions; InitializeAsync must run before the
-/// other members, which use the client it creates.
+/// other members, which use the client it creates. Pairing, session approval and signing replies for
+/// apps connected through Reown.
 /// </summary>
 public interface IWalletConnectService
 {
     Task InitializeAsync();
+    /// <summary>
+    /// Pairs using a connection uri received from the external app.
+    /// </summary>
     Task PairAsync(string uri);
     Task ApproveSessionAsync(Reown.Sign.Models.ProposalStruct proposal, string account);
+    /// <summary>
+    /// Sends the result of a signing request back to the requesting app.
+    /// </summary>
     Task ReturnSessionResponse(
         Reown.Core.Models.MessageHandler.RequestEventArgs<XrplSignTransactionRequest, XrplSignTransactionResult> e);
 
@@ -20,7 +27,8 @@ public interface IWalletConnectService
     Task ClearAsync();
 
     /// <summary>
-    /// Returns null rather than throwing when the topic has no active session.
+    /// Looks up a session by topic; returns null rather than throwing when the topic has no active
+    /// session.
     /// </summary>
     Reown.Sign.Models.Session TryGetActiveSession(string topic);
     List<WalletConnectSessionDto> GetAllActiveSessions();
