@@ -3,7 +3,6 @@ using System.Linq;
 using ZenriTro.Application.Dtos.Transactions;
 using ZenriTro.Application.Dtos.Wallet;
 using ZenriTro.Application.Enums;
-using ZenriTro.Application.SplitPaymentTokens;
 using Reown.Core.Models.MessageHandler;
 using Reown.Sign.Models;
 using Wallet.UI.Components.Label;

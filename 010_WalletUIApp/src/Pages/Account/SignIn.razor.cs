@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using ZenriTro.Application.Enums;
-using ZenriTro.Application.Resources;
 using ZenriTro.Application.Services.DeepLinks;
 using ZenriTro.Application.Services.Settings;
 using Wallet.UI.App.Layout;
