@@ -1,0 +1,81 @@
+using System.Reflection;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.JSInterop;
+using Wallet.Ex.XRPL.Models;
+using Wallet.Ex.XRPL.Models.Common;
+using Wallet.Ex.XRPL.Models.Ledger;
+using Wallet.Ex.XRPL.Models.Methods;
+using Wallet.Storage.Web.IoC;
+using Wallet.Tests.Support;
+using XRPL_Helper.Subscribe;
+using ZenriTro.Application.IoC;
+using ZenriTro.Application.Services.Xrpl;
+
+namespace Wallet.Tests.App;
+
+/// <summary>
+/// The app's own registrations over in-memory browser storage. The ledger client is a Ledger
+/// unless the test registers its own.
+/// </summary>
+internal sealed class AppHost : IAsyncDisposable
+{
+    public MemoryJSRuntime Js { get; }
+    public Ledger Ledger { get; } = Ledger.Create();
+    public ServiceProvider Provider { get; }
+
+    public AppHost(MemoryJSRuntime? js = null, Action<IServiceCollection>? configure = null)
+    {
+        Js = js ?? new MemoryJSRuntime();
+        var services = new ServiceCollection()
+            .AddSingleton<IJSRuntime>(Js)
+            .AddSingleton(typeof(ILogger<>), typeof(NullLogger<>))
+            .AddStorageServices()
+            .AddAppServices()
+            .AddSingleton((IXrplClientService)(object)Ledger);
+        configure?.Invoke(services);
+        Provider = services.BuildServiceProvider();
+    }
+
+    public T Get<T>() where T : notnull => Provider.GetRequiredService<T>();
+
+    public ValueTask DisposeAsync() => Provider.DisposeAsync();
+}
+
+/// <summary>
+/// Test ledger client: answers account_info from Account, records every call with its arguments,
+/// and fails any call it does not know.
+/// </summary>
+public class Ledger : DispatchProxy
+{
+    public const string Address = "rHb9CJAWyB4rj91VRWn96DkukG4bwdtyTh";
+
+    public LOAccountRoot Account { get; } = new()
+    {
+        Account = Address, Sequence = 7, Balance = new Currency { Value = "100000000" }, OwnerCount = 2,
+    };
+
+    public List<string> Calls { get; } = new();
+
+    public static Ledger Create() => (Ledger)(object)Create<IXrplClientService, Ledger>();
+
+    protected override object? Invoke(MethodInfo? method, object?[]? args)
+    {
+        var name = method!.Name;
+        Calls.Add($"{name}({string.Join(",", args ?? [])})");
+        return name switch
+        {
+            "AccountInfo" => Task.FromResult(new AccountInfo { AccountData = Account }),
+            "get_AccountNotifier" => XrplAccountNotifier.Instance,
+            "get_LineReserveFee" => new Currency { Value = "2000000" },
+            "get_AccReserveFee" => new Currency { Value = "10000000" },
+            "AllAccountObjects" => Task.FromResult(new List<BaseLedgerEntry>()),
+            "SubscribeAccount" => Task.FromResult<object>(null!),
+            "ReconnectAsync" or "InitFeeInfo" => Task.CompletedTask,
+            "WalletFromSeed" or "WalletFromXumm" or "WalletFromMnemonic" => Task.FromResult(new XrplWallet { ClassicAddress = Address }),
+            _ when name.StartsWith("add_") || name.StartsWith("remove_") => null,
+            _ => throw new NotSupportedException(name),
+        };
+    }
+}
