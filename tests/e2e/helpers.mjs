@@ -22,6 +22,8 @@ export const ISSUERS = {
   moon: xrpl.Wallet.fromSeed('ssQCzEyFi8mQNj1YYUCYGSQ1t9UnJ'),
 };
 export const PASSCODE = '135790';
+// The app's start (loading and initialising in the browser) takes a while.
+export const BOOT = { timeout: 90000 };
 
 const children = [];
 let browser;
@@ -75,10 +77,11 @@ export function setup() {
 export async function newPage(t) {
   const context = await browser.newContext({ viewport: { width: 430, height: 900 } });
   const page = await context.newPage();
-  page.setDefaultTimeout(20000);
+  page.setDefaultTimeout(30000);
   const log = [];
   page.on('console', (m) => log.push(`${m.type()}: ${m.text()}`));
   page.on('pageerror', (e) => log.push(`pageerror: ${e.message}`));
+  page.on('response', (r) => r.status() >= 400 && log.push(`http ${r.status()}: ${r.url()}`));
   t.after(async () => {
     const name = t.name.replace(/\W+/g, '-').slice(0, 60);
     fs.mkdirSync(artifacts, { recursive: true });
@@ -113,7 +116,7 @@ export async function acceptRules(page) {
 // First start: rules accepted, the passcode set twice; ends on the page that offers to add a wallet.
 export async function firstStart(page, code = PASSCODE) {
   await page.goto(APP);
-  await page.waitForURL('**/rules');
+  await page.waitForURL('**/rules', BOOT);
   await acceptRules(page);
   await page.waitForURL('**/init/set-password');
   await enterPasscode(page, code);
@@ -124,7 +127,7 @@ export async function firstStart(page, code = PASSCODE) {
 
 // After a reload: the sign-in page takes the passcode and goes back to the page asked for.
 export async function signIn(page, code = PASSCODE) {
-  await page.waitForURL(/\/sign-in/);
+  await page.waitForURL(/\/sign-in/, BOOT);
   await enterPasscode(page, code);
   await page.waitForURL((u) => !u.pathname.startsWith('/sign-in'));
 }

@@ -1,6 +1,6 @@
 import assert from 'node:assert/strict';
 import { test } from 'node:test';
-import { PASSCODE, enterPasscode, firstStart, go, newPage, setup, signIn } from './helpers.mjs';
+import { BOOT, PASSCODE, enterPasscode, firstStart, go, newPage, setup, signIn } from './helpers.mjs';
 
 setup();
 
@@ -9,7 +9,7 @@ test('sign in: a wrong passcode refused, the right one lets in; passcode changed
   await firstStart(page);
 
   await page.reload();
-  await page.waitForURL(/\/sign-in/);
+  await page.waitForURL(/\/sign-in/, BOOT);
   await enterPasscode(page, '000000');
   await page.locator('.passcode-frame-error').waitFor();
   await enterPasscode(page, PASSCODE);

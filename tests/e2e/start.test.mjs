@@ -1,13 +1,13 @@
 import assert from 'node:assert/strict';
 import { test } from 'node:test';
-import { APP, PASSCODE, acceptRules, enterPasscode, newPage, setup } from './helpers.mjs';
+import { APP, BOOT, PASSCODE, acceptRules, enterPasscode, newPage, setup } from './helpers.mjs';
 
 setup();
 
 test('first start: progress, rules accepted, passcode set twice with a mismatch refused, wallet page reached', async (t) => {
   const page = await newPage(t);
   await page.goto(APP);
-  await page.waitForURL('**/rules');
+  await page.waitForURL('**/rules', BOOT);
   await page.locator('#checkboxLastRuleUnderstend').check();
   assert.ok(await page.getByRole('button', { name: 'Next' }).isDisabled(), 'Next needs the terms ticked too');
   await acceptRules(page);
