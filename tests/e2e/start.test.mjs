@@ -6,8 +6,12 @@ setup();
 
 test('first start: progress, rules accepted, passcode set twice with a mismatch refused, wallet page reached', async (t) => {
   const page = await newPage(t);
+  await page.addInitScript(() => new MutationObserver(() => {
+    window.progressShown ||= !!document.querySelector('.initialization-container-inner .v2-progress-bar');
+  }).observe(document, { childList: true, subtree: true }));
   await page.goto(APP);
   await page.waitForURL('**/rules', BOOT);
+  assert.ok(await page.evaluate(() => window.progressShown), 'the start shows its progress');
   await page.locator('#checkboxLastRuleUnderstend').check();
   assert.ok(await page.getByRole('button', { name: 'Next' }).isDisabled(), 'Next needs the terms ticked too');
   await acceptRules(page);
