@@ -98,6 +98,19 @@ export async function go(page, address) {
   await page.waitForURL((u) => u.pathname === address.split('?')[0]);
 }
 
+// The input of a labelled TextBox, and a value typed into it (committed on leaving the field).
+export const field = (page, label) => page.locator('label.form-label', { hasText: label }).locator('xpath=following-sibling::div[1]//input');
+export async function type(input, value) {
+  await input.fill(value);
+  await input.blur();
+}
+
+// A DropDown opened by its label and an item picked from its list.
+export async function choose(page, label, item) {
+  await page.locator('.dropdown', { has: page.locator('label.form-label', { hasText: label }) }).locator('.btn-dropdown').click();
+  await page.locator('.dropdown-list-item:visible', { hasText: item }).click();
+}
+
 export async function enterPasscode(page, code) {
   const frame = page.locator('.passcode-frame:visible');
   for (const digit of code) await frame.getByRole('button', { name: digit, exact: true }).click();
@@ -136,9 +149,7 @@ export async function signIn(page, code = PASSCODE) {
 export async function useLocalServer(page) {
   await go(page, '/settings/servers');
   await page.getByRole('link', { name: 'Add new server' }).click();
-  const host = page.locator('input.form-control');
-  await host.fill(LEDGER);
-  await host.blur();
+  await type(field(page, 'Server'), LEDGER);
   await page.getByRole('button', { name: 'Save and add server' }).click();
   await page.locator('label', { hasText: LEDGER }).click();
   await page.getByRole('button', { name: 'Back' }).click();
