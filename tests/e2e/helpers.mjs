@@ -156,6 +156,36 @@ export async function useLocalServer(page) {
   await page.locator('.snackbar-item', { hasText: 'Connected to server' }).waitFor();
 }
 
+// Home > wallets > Add new wallet.
+export async function toAddWallet(page) {
+  await page.locator('a[href="wallets/all"]').click();
+  await page.getByRole('link', { name: 'Add new wallet' }).click();
+  await page.waitForURL('**/settings/wallets/new');
+}
+
+// The wizard's last step: the wallet named and created; ends on the home page showing it.
+export async function createInWizard(page, name) {
+  await page.waitForURL('**/settings/wallets/wizard?**');
+  await type(field(page, 'short info'), name);
+  await page.getByRole('button', { name: 'Create' }).click();
+  await page.waitForURL(`${APP}/`);
+  await page.locator('h3', { hasText: name }).waitFor();
+}
+
+// From the add-wallet page: Import account > Seed, the seed entered; ends on the wizard.
+export async function enterSeed(page, seed) {
+  await page.getByRole('link', { name: 'Import account' }).click();
+  await page.locator('label[for=family-seed]').click();
+  await page.getByRole('button', { name: 'Next' }).click();
+  await type(page.getByPlaceholder('sXXX1234XXXX'), seed);
+  await page.getByRole('button', { name: 'Next' }).click();
+}
+
+export async function importSeed(page, seed, name) {
+  await enterSeed(page, seed);
+  await createInWizard(page, name);
+}
+
 // Signs and submits a transaction on the local ledger through xrpl.js; returns its result code.
 export async function submit(wallet, tx) {
   const client = new xrpl.Client(LEDGER);
