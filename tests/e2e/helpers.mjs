@@ -75,7 +75,7 @@ export function setup() {
 
 // A fresh context per test; its screenshot and console go to tests/e2e/artifacts/ when the test ends.
 export async function newPage(t) {
-  const context = await browser.newContext({ viewport: { width: 430, height: 900 } });
+  const context = await browser.newContext({ viewport: { width: 430, height: 900 }, permissions: ['clipboard-read', 'clipboard-write'] });
   const page = await context.newPage();
   page.setDefaultTimeout(30000);
   const log = [];
@@ -154,6 +154,16 @@ export async function useLocalServer(page) {
   await page.locator('label', { hasText: LEDGER }).click();
   await page.getByRole('button', { name: 'Back' }).click();
   await page.locator('.snackbar-item', { hasText: 'Connected to server' }).waitFor();
+}
+
+// From the add-wallet page: a new account generated and named; returns its address.
+export async function createWallet(page, name) {
+  await page.getByRole('link', { name: 'Create an account' }).click();
+  await page.getByRole('button', { name: 'Next' }).click();
+  await page.waitForURL('**/settings/wallets/wizard?**');
+  const address = await field(page, 'Wallet number').inputValue();
+  await createInWizard(page, name);
+  return address;
 }
 
 // Home > wallets > Add new wallet.
