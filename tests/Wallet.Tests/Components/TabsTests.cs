@@ -29,14 +29,14 @@ public class TabsTests : BunitContext
     }
 
     [Fact]
-    public void A_tab_marked_active_starts_active_and_ids_are_chosen_by_id()
+    public async Task A_tab_marked_active_starts_active_and_ids_are_chosen_by_id()
     {
         var changed = new List<string>();
         var cut = RenderTabs(changed, secondActive: true);
         Assert.Equal("second", cut.Find(".tab-content").TextContent);
 
-        cut.InvokeAsync(() => cut.Instance.SetActiveTab("overview"));
-        cut.InvokeAsync(() => cut.Instance.SetActiveTab("missing"));
+        await cut.InvokeAsync(() => cut.Instance.SetActiveTab("overview"));
+        await cut.InvokeAsync(() => cut.Instance.SetActiveTab("missing"));
         Assert.Equal("first", cut.Find(".tab-content").TextContent);
         Assert.Equal(new[] { "offers", "overview" }, changed);
     }
