@@ -7,6 +7,5 @@ namespace ZenriTro.Application.Enums
         /// </summary>
         Xrp = 1,
         WalletConnect = 2,
-        WalletConnection = WalletConnect,
     }
 }
