@@ -1,0 +1,38 @@
+// Helpers of the WalletConnect, scan and deep-link tests: the dApp side of stubs/Reown driven from the
+// page (DotNet.invokeMethodAsync('Reown', ...)), a code pasted on Scan, and the confirm page's swipe.
+
+export const XRPL = { xrpl: { chains: ['xrpl:1'], methods: ['xrpl_signTransaction'], events: [] } };
+export const METADATA = { name: 'Local dApp', description: 'A dApp on this machine', url: 'http://127.0.0.1/', icons: [] };
+
+// Reown's page calls; a Task's outcome comes back as { result, error }.
+export const reown = (page, method, ...args) =>
+  page.evaluate(([m, a]) => window.DotNet.invokeMethodAsync('Reown', m, ...a), [method, args]);
+
+// A dApp's pairing { topic, uri } with the xrpl namespace required (or the given namespaces).
+export const createPairing = (page, required = XRPL, name = METADATA.name) =>
+  reown(page, 'CreatePairing', required, {}, { ...METADATA, name });
+
+// A request started in the page; its outcome is read later with outcome(page, key).
+export async function startSign(page, key, topic, txJson) {
+  await page.evaluate(([k, t, tx]) => {
+    window[k] = window.DotNet.invokeMethodAsync('Reown', 'SignTransaction', t, tx);
+  }, [key, topic, txJson]);
+}
+export const outcome = (page, key) => page.evaluate((k) => window[k], key);
+
+// Scan's "Paste code" with this text on the clipboard.
+export async function pasteCode(page, text) {
+  await page.evaluate((t) => navigator.clipboard.writeText(t), text);
+  await page.getByRole('button', { name: 'Paste code' }).click();
+}
+
+// The confirm page's swipe button dragged to its end.
+export async function swipe(page) {
+  const handle = page.locator('.swipe-btn-touch-element');
+  const track = await page.locator('.swipe-btn').boundingBox();
+  const box = await handle.boundingBox();
+  await page.mouse.move(box.x + box.width / 2, box.y + box.height / 2);
+  await page.mouse.down();
+  await page.mouse.move(track.x + track.width, box.y + box.height / 2, { steps: 10 });
+  await page.mouse.up();
+}

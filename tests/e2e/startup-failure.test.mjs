@@ -1,0 +1,20 @@
+import assert from 'node:assert/strict';
+import { test } from 'node:test';
+import { APP, BOOT, newPage, setup } from './helpers.mjs';
+
+setup();
+
+test('start-up failure: unreadable stored app info stops the start; the error view shows the log and copies it', async (t) => {
+  const page = await newPage(t);
+  // The first migration reads the app info (_sys) to tell an old install from a new one.
+  await page.addInitScript(() => localStorage.getItem('__migration_ver') || localStorage.setItem('_sys', '{"Version":'));
+  await page.goto(APP);
+  await page.getByText('The update failed').waitFor(BOOT);
+  const log = page.locator('.box .text-secondary');
+  await log.getByText('M_2025_08_26_0900_Init').first().waitFor();
+  assert.match(await log.innerText(), /GetAppInfoAsync/);
+
+  await page.getByRole('button', { name: 'Copy log' }).click();
+  await page.waitForFunction(async () => (await navigator.clipboard.readText()).includes('M_2025_08_26_0900_Init'));
+  assert.match(await page.evaluate(() => navigator.clipboard.readText()), /GetAppInfoAsync/);
+});
