@@ -56,7 +56,14 @@ public class Ledger : DispatchProxy
         Account = Address, Sequence = 7, Balance = new Currency { Value = "100000000" }, OwnerCount = 2,
     };
 
+    public List<TrustLine> Lines { get; } = new();
+
     public List<string> Calls { get; } = new();
+
+    private readonly List<Delegate> _connected = new();
+
+    /// <summary>Raises OnConnected, as the client does after a reconnect.</summary>
+    public Task ConnectedAsync() => Task.WhenAll(_connected.Select(d => (Task)d.DynamicInvoke()!));
 
     public static Ledger Create() => (Ledger)(object)Create<IXrplClientService, Ledger>();
 
@@ -70,6 +77,8 @@ public class Ledger : DispatchProxy
             "get_AccountNotifier" => XrplAccountNotifier.Instance,
             "get_LineReserveFee" => new Currency { Value = "2000000" },
             "get_AccReserveFee" => new Currency { Value = "10000000" },
+            "AllAccountLines" => Task.FromResult(Lines.ToList()),
+            "add_OnConnected" => Add(args![0]!),
             "AllAccountObjects" => Task.FromResult(new List<BaseLedgerEntry>()),
             "SubscribeAccount" => Task.FromResult<object>(null!),
             "ReconnectAsync" or "InitFeeInfo" => Task.CompletedTask,
@@ -77,5 +86,11 @@ public class Ledger : DispatchProxy
             _ when name.StartsWith("add_") || name.StartsWith("remove_") => null,
             _ => throw new NotSupportedException(name),
         };
+    }
+
+    private object? Add(object handler)
+    {
+        _connected.Add((Delegate)handler);
+        return null;
     }
 }
