@@ -1,7 +1,7 @@
 namespace ZenriTro.Application.Dtos.Settings;
 
 /// <summary>
-/// One auto-lock option. Value is in minutes, judging by AutolockMinutes in SettingDto.
+/// One auto-lock option. Value is in seconds, as AuthService adds it to the lock time.
 /// </summary>
 public sealed class AutoLockDto(string text, int value, bool isActive)
 {

@@ -30,7 +30,7 @@ internal sealed class SystemService : ISystemService
     {
         return new SettingDto
         {
-            AutolockMinutes = await _storage.GetIntAsync(LocalStorageKeys.AutoLock, 0),
+            AutolockMinutes = await _storage.GetIntAsync(LocalStorageKeys.AutoLock, 0) / 60,
             EraseDataAfter10FailedAttempts = await GetEraseDataAsync(),
             Server = await GetServerAsync(),
             Language = await GetLanguageAsync(),
