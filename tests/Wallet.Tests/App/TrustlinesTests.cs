@@ -2,10 +2,12 @@ using Microsoft.Extensions.DependencyInjection;
 using Wallet.Ex.XRPL.Models.Methods;
 using WalletContentService.Api.Dtos;
 using WalletContentService.Api.Interfaces;
+using WalletContentService.Api.Models;
 using WalletContentService.Api.Requests;
 using ZenriTro.Application.Dtos.Currency;
 using ZenriTro.Application.Dtos.Trustline;
 using ZenriTro.Application.Services;
+using ZenriTro.Application.Services.Trustlines;
 
 namespace Wallet.Tests.App;
 
@@ -14,6 +16,32 @@ public class TrustlinesTests
     private sealed class NoIcons : ICoinIconsService
     {
         public Task<IconDto[]> GetByNames(GetCoinIconsRequest request, CancellationToken token) => Task.FromResult<IconDto[]>([]);
+    }
+
+    /// <summary>A catalogue of 25 tokens paged as the content service pages it, with XRP as its 4th row.</summary>
+    private sealed class Catalogue : ITrustlinesService
+    {
+        private readonly List<TrustlineDto> _rows = Enumerable.Range(0, 25)
+            .Select(i => new TrustlineDto { Issuer = "r" + i, Token = "T" + i, Name = i == 3 ? "XRP" : "T" + i }).ToList();
+
+        public Task<DataResult<TrustlineDto>> GetAsync(GetTrustlinesRequest request, CancellationToken token) =>
+            Task.FromResult(new DataResult<TrustlineDto> { Data = _rows.Skip(request.Skip).Take(request.Take).ToList(), Total = _rows.Count });
+
+        public Task<TrustlineDto> GetByFullNameAsync(GetTrustlineByFullNameRequest request, CancellationToken token) => throw new NotSupportedException();
+    }
+
+    [Fact]
+    public async Task TheImportListPagesPastTheDroppedXrpRowWithoutGapsOrRepeats()
+    {
+        await using var app = new AppHost(configure: s => s.AddSingleton<ITrustlinesService>(new Catalogue()));
+        var service = app.Get<ITrustlineService>();
+
+        // As the import page pages: skip moves on by the rows received, a short page ends.
+        var first = await service.GetAllAsync("", 0, 20);
+        var second = await service.GetAllAsync("", first.Count, 20);
+
+        Assert.Equal(20, first.Count);
+        Assert.Equal(Enumerable.Range(0, 25).Where(i => i != 3).Select(i => "T" + i), first.Concat(second).Select(x => x.Token));
     }
 
     [Fact]
