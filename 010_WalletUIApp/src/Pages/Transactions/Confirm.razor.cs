@@ -181,6 +181,7 @@ public class Confirm : PageBase<TransactionConfirmModel>
                     await _sessionStorageService.SetAsync(SessionStorageKeys.TransactionResult, tranResult);
                     
                     appNavigation.GoTo($"./transaction/complete", tranResult);
+                    return;
                 }
                 catch (Exception ex)
                 { 
@@ -203,6 +204,7 @@ public class Confirm : PageBase<TransactionConfirmModel>
                     await _sessionStorageService.SetAsync(SessionStorageKeys.TransactionResult, tranResult);
                     
                     appNavigation.GoTo($"./transaction/complete", tranResult);
+                    return;
                 }
                 catch (Exception ex)
                 {
@@ -210,8 +212,7 @@ public class Confirm : PageBase<TransactionConfirmModel>
                 }
             }
 
-            // This runs after every branch, including success. Whatever the later navigation does
-            // decides whether the user ends on the completion page or the home page.
+            // A signed transaction ends on the completion page; a proposal or a failure goes home.
             appNavigation.GoTo("/");
         });
     }
