@@ -212,8 +212,9 @@ public partial class DropDown<TItem> : ComponentBase {
 		if (ReferenceEquals(source, value))
 			return;
 
-		// An empty or null source also drops any pending key, so nothing is selected later.
-		if (value == null || value.Count == 0) {
+		// An empty or null source also drops any pending key, so nothing is selected later. Typed
+		// text (a synthetic item) is not from the source and stays selected.
+		if ((value == null || value.Count == 0) && _activeItem?.IsSynthetic != true) {
 			_activeItem = null;
 			_activeItemIndex = -1;
 			_activeItemKey = null;
