@@ -23,10 +23,11 @@ public sealed class LocalDapp
     private readonly TaskCompletionSource<Session> session = new(TaskCreationOptions.RunContinuationsAsynchronously);
     private readonly ConcurrentDictionary<long, TaskCompletionSource<string>> pending = new();
 
-    private LocalDapp(RequiredNamespaces requiredNamespaces, Dictionary<string, ProposedNamespace> optionalNamespaces, Metadata metadata)
+    private LocalDapp(RequiredNamespaces requiredNamespaces, Dictionary<string, ProposedNamespace> optionalNamespaces, Metadata metadata,
+        string pairingTopic, string symKey)
     {
-        PairingTopic = Hex.Random(32);
-        SymKey = Hex.Random(32);
+        PairingTopic = pairingTopic ?? Hex.Random(32);
+        SymKey = symKey ?? Hex.Random(32);
         Proposal = new ProposalStruct
         {
             Id = NextId(),
@@ -47,9 +48,11 @@ public sealed class LocalDapp
     public bool Settled => session.Task.IsCompleted;
     internal WalletKitClient Wallet { get; set; }
 
-    public static LocalDapp Create(RequiredNamespaces requiredNamespaces, Dictionary<string, ProposedNamespace> optionalNamespaces, Metadata metadata)
+    /// <summary>A dApp on a new pairing topic and key, or on the ones given (a link made before the dApp).</summary>
+    public static LocalDapp Create(RequiredNamespaces requiredNamespaces, Dictionary<string, ProposedNamespace> optionalNamespaces, Metadata metadata,
+        string pairingTopic = null, string symKey = null)
     {
-        var dapp = new LocalDapp(requiredNamespaces, optionalNamespaces, metadata);
+        var dapp = new LocalDapp(requiredNamespaces, optionalNamespaces, metadata, pairingTopic, symKey);
         LocalRelay.Offer(dapp);
         return dapp;
     }
@@ -110,6 +113,15 @@ public sealed class LocalDapp
     public static DappPairing CreatePairing(RequiredNamespaces requiredNamespaces, Dictionary<string, ProposedNamespace> optionalNamespaces, Metadata metadata)
     {
         var dapp = Create(requiredNamespaces, optionalNamespaces, metadata);
+        return new DappPairing(dapp.PairingTopic, dapp.Uri);
+    }
+
+    /// <summary>A dApp waiting on the pairing topic and key of a link the page was opened with.</summary>
+    [JSInvokable]
+    public static DappPairing CreatePairingOn(string pairingTopic, string symKey, RequiredNamespaces requiredNamespaces,
+        Dictionary<string, ProposedNamespace> optionalNamespaces, Metadata metadata)
+    {
+        var dapp = Create(requiredNamespaces, optionalNamespaces, metadata, pairingTopic.ToLowerInvariant(), symKey);
         return new DappPairing(dapp.PairingTopic, dapp.Uri);
     }
 
