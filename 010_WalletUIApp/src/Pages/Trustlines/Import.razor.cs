@@ -68,6 +68,12 @@ public class Import : PageBase<List<TrustlineImportItemDto>>
         StateHasChanged();
     }
 
+    private async Task LoadNextData()
+    {
+        if (hasData)
+            await LoadData();
+    }
+
     /// <summary>
     /// skip and Model are reset before loading, so results from an earlier query are not mixed into
     /// the new list.
@@ -75,6 +81,8 @@ public class Import : PageBase<List<TrustlineImportItemDto>>
     protected async Task OnSearch(string query)
     {
         skip = 0;
+        // No scroll load while the search's first page loads (the shrinking list scrolls).
+        hasData = false;
         searchQuery = query;
         Model.Clear();
         await LoadData();
@@ -111,12 +119,11 @@ public class Import : PageBase<List<TrustlineImportItemDto>>
         builder.AddComponentParameter(7, "OnSearchQueryChanged", EventCallback.Factory.Create<string>(this, OnSearch));
         builder.CloseComponent();
 
-        // LoadContent calls LoadData again as the container scrolls; hasData is not passed to it,
-        // so more loads can be asked for after the last page.
+        // LoadContent calls LoadData again as the container scrolls, until a page comes back short.
         builder.OpenComponent<InfinityContainer>(8);
         builder.AddComponentParameter(9, "Class", "placeholder-grow");
         builder.AddComponentParameter(10, "HeightOffset", "115px");
-        builder.AddComponentParameter(11, "LoadContent", EventCallback.Factory.Create(this, LoadData));
+        builder.AddComponentParameter(11, "LoadContent", EventCallback.Factory.Create(this, LoadNextData));
         builder.AddAttribute(12, "ChildContent", (RenderFragment)(container =>
         {
             container.OpenComponent<Accordion>(0);
