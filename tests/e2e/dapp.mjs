@@ -1,5 +1,6 @@
 // Helpers of the WalletConnect, scan and deep-link tests: the dApp side of stubs/Reown driven from the
 // page (DotNet.invokeMethodAsync('Reown', ...)), a code pasted on Scan, and the confirm page's swipe.
+import { go } from './helpers.mjs';
 
 export const XRPL = { xrpl: { chains: ['xrpl:1'], methods: ['xrpl_signTransaction'], events: [] } };
 export const METADATA = { name: 'Local dApp', description: 'A dApp on this machine', url: 'http://127.0.0.1/', icons: [] };
@@ -35,4 +36,16 @@ export async function swipe(page) {
   await page.mouse.down();
   await page.mouse.move(track.x + track.width, box.y + box.height / 2, { steps: 10 });
   await page.mouse.up();
+}
+
+// Scan > Paste code with a new dApp's URI; the proposal reviewed on confirm and approved by the swipe.
+export async function connect(page, name) {
+  const pairing = await createPairing(page, undefined, name);
+  await go(page, '/scan');
+  await pasteCode(page, pairing.uri);
+  await page.waitForURL('**/transaction/confirm');
+  await page.locator('.confirm-page--service-header-name', { hasText: name }).waitFor();
+  await page.getByText('Auth', { exact: true }).waitFor();
+  await swipe(page);
+  return pairing;
 }

@@ -1,9 +1,11 @@
 // Browser-test harness: starts the local ledger (stubs/ledger), the content service (stubs/content-service)
-// and the app (`dotnet run --no-build`), each unless something already listens on its port, launches
-// Debian's chromium through playwright-core, and works the app's common screens. Call setup() at the top
-// of a test file; each test takes a fresh page (fresh localStorage) from newPage(t).
+// and the app at APP_URL (default http://127.0.0.1:5000; `dotnet run --no-build`, or the published output
+// in APP_DIR served from here), each unless something already listens on its port, launches Debian's
+// chromium through playwright-core, and works the app's common screens. Call setup() at the top of a test
+// file; each test takes a fresh page (fresh localStorage) from newPage(t).
 import { spawn } from 'node:child_process';
 import fs from 'node:fs';
+import http from 'node:http';
 import net from 'node:net';
 import path from 'node:path';
 import { after, before } from 'node:test';
@@ -12,7 +14,8 @@ import xrpl from 'xrpl';
 
 const root = path.resolve(import.meta.dirname, '../..');
 const artifacts = path.join(import.meta.dirname, 'artifacts');
-export const APP = 'http://127.0.0.1:5000';
+export const APP = process.env.APP_URL ?? 'http://127.0.0.1:5000';
+const appPort = Number(new URL(APP).port);
 export const LEDGER = 'ws://127.0.0.1:6006';
 export const GENESIS = xrpl.Wallet.fromSeed('snoPBrXtMeMyMHUVTgbuqAfg1SUTb');
 // The issuers of stubs/content-service/catalogue.json (USD..NZD, BTC..ETC, MOON..ZEN).
@@ -27,6 +30,7 @@ export const BOOT = { timeout: 90000 };
 
 const children = [];
 let browser;
+let published;
 
 const sleep = (ms) => new Promise((r) => setTimeout(r, ms));
 const listening = (port) => new Promise((resolve) => {
@@ -45,6 +49,21 @@ async function serve(port, command, args) {
   }
 }
 
+// The published app (APP_DIR/wwwroot) as static files; addresses of pages (no extension) get index.html.
+const TYPES = { '.html': 'text/html', '.js': 'text/javascript', '.mjs': 'text/javascript', '.css': 'text/css',
+  '.json': 'application/json', '.wasm': 'application/wasm', '.png': 'image/png', '.svg': 'image/svg+xml' };
+async function servePublished(dir) {
+  if (await listening(appPort)) return;
+  published = http.createServer((req, res) => {
+    const address = decodeURIComponent(new URL(req.url, APP).pathname);
+    const file = path.join(dir, 'wwwroot', path.extname(address) ? address : 'index.html');
+    if (!fs.existsSync(file)) return res.writeHead(404).end();
+    res.writeHead(200, { 'Content-Type': TYPES[path.extname(file)] ?? 'application/octet-stream' });
+    fs.createReadStream(file).pipe(res);
+  });
+  await new Promise((resolve) => published.listen(appPort, '127.0.0.1', resolve));
+}
+
 function stopChildren() {
   for (const child of children.splice(0)) {
     try { process.kill(-child.pid, 'SIGTERM'); } catch { /* already gone */ }
@@ -57,7 +76,8 @@ export function setup() {
     await Promise.all([
       serve(6006, 'node', ['stubs/ledger/server.js']),
       serve(5080, 'node', ['stubs/content-service/server.js']),
-      serve(5000, 'dotnet', ['run', '--project', 'Wallet.Web', '--no-build', '--urls', APP]),
+      process.env.APP_DIR ? servePublished(process.env.APP_DIR)
+        : serve(appPort, 'dotnet', ['run', '--project', 'Wallet.Web', '--no-build', '--urls', APP]),
     ]);
     browser = await chromium.launch({
       executablePath: process.env.CHROMIUM ?? '/usr/bin/chromium',
@@ -69,11 +89,13 @@ export function setup() {
   });
   after(async () => {
     await browser?.close();
+    published?.closeAllConnections();
+    published?.close();
     stopChildren();
   });
 }
 
-// A fresh context per test; its screenshot and console go to tests/e2e/artifacts/ when the test ends.
+// A fresh context per test (confirm dialogs accepted); its screenshot and console go to tests/e2e/artifacts/.
 export async function newPage(t) {
   const context = await browser.newContext({ viewport: { width: 430, height: 900 }, permissions: ['clipboard-read', 'clipboard-write'] });
   const page = await context.newPage();
@@ -82,6 +104,7 @@ export async function newPage(t) {
   page.on('console', (m) => log.push(`${m.type()}: ${m.text()}`));
   page.on('pageerror', (e) => log.push(`pageerror: ${e.message}`));
   page.on('response', (r) => r.status() >= 400 && log.push(`http ${r.status()}: ${r.url()}`));
+  page.on('dialog', (d) => d.accept());
   t.after(async () => {
     const name = t.name.replace(/\W+/g, '-').slice(0, 60);
     fs.mkdirSync(artifacts, { recursive: true });
@@ -98,16 +121,17 @@ export async function go(page, address) {
   await page.waitForURL((u) => u.pathname === address.split('?')[0]);
 }
 
-// The input of a labelled TextBox, and a value typed into it (committed on leaving the field).
-export const field = (page, label) => page.locator('label.form-label', { hasText: label }).locator('xpath=following-sibling::div[1]//input');
+// The input (or textarea) under a label, and a value typed into it (committed on leaving the field).
+export const field = (page, label) => page.locator('label.form-label', { hasText: label }).locator('xpath=following-sibling::div[1]//*[self::input or self::textarea]');
 export async function type(input, value) {
   await input.fill(value);
   await input.blur();
 }
 
 // A DropDown opened by its label and an item picked from its list.
+export const dropdown = (page, label) => page.locator('.dropdown', { has: page.locator('label.form-label', { hasText: new RegExp(`^\\s*${label}\\s*$`) }) });
 export async function choose(page, label, item) {
-  await page.locator('.dropdown', { has: page.locator('label.form-label', { hasText: label }) }).locator('.btn-dropdown').click();
+  await dropdown(page, label).locator('.btn-dropdown').click();
   await page.locator('.dropdown-list-item:visible', { hasText: item }).click();
 }
 
@@ -166,6 +190,20 @@ export async function createWallet(page, name) {
   return address;
 }
 
+// The confirm page's swipe handle dragged to the end.
+export async function swipe(page) {
+  const handle = page.locator('.swipe-btn-touch-element');
+  await handle.waitFor();
+  await sleep(300);
+  const track = await page.locator('.swipe-btn').boundingBox();
+  const box = await handle.boundingBox();
+  const y = box.y + box.height / 2;
+  await page.mouse.move(box.x + box.width / 2, y);
+  await page.mouse.down();
+  await page.mouse.move(track.x + track.width, y, { steps: 10 });
+  await page.mouse.up();
+}
+
 // Home > wallets > Add new wallet.
 export async function toAddWallet(page) {
   await page.locator('a[href="wallets/all"]').click();
@@ -196,17 +234,24 @@ export async function importSeed(page, seed, name) {
   await createInWizard(page, name);
 }
 
-// Signs and submits a transaction on the local ledger through xrpl.js; returns its result code.
-export async function submit(wallet, tx) {
+async function withClient(work) {
   const client = new xrpl.Client(LEDGER);
   await client.connect();
   try {
-    const result = await client.submitAndWait({ Account: wallet.address, ...tx }, { wallet });
-    return result.result.meta.TransactionResult;
+    return await work(client);
   } finally {
     await client.disconnect();
   }
 }
+
+// A request to the local ledger through xrpl.js; returns its result.
+export const request = (req) => withClient(async (client) => (await client.request(req)).result);
+
+// Signs and submits a transaction on the local ledger through xrpl.js; returns its result code.
+export const submit = (wallet, tx) => withClient(async (client) =>
+  (await client.submitAndWait({ Account: wallet.address, ...tx }, { wallet })).result.meta.TransactionResult);
+
+export const xrpBalance = (address) => withClient((client) => client.getXrpBalance(address));
 
 export async function fund(address, xrp = '1000') {
   return submit(GENESIS, { TransactionType: 'Payment', Destination: address, Amount: xrpl.xrpToDrops(xrp) });

@@ -2,7 +2,7 @@ import assert from 'node:assert/strict';
 import { test } from 'node:test';
 import xrpl from 'xrpl';
 import { GENESIS, LEDGER, createWallet, firstStart, fund, go, newPage, setup, useLocalServer } from './helpers.mjs';
-import { createPairing, outcome, pasteCode, reown, startSign, swipe } from './dapp.mjs';
+import { connect, createPairing, outcome, pasteCode, reown, startSign, swipe } from './dapp.mjs';
 
 setup();
 
@@ -14,18 +14,6 @@ async function balance(address) {
   } finally {
     await client.disconnect();
   }
-}
-
-// Scan > Paste code with the dApp's URI; the proposal reviewed on confirm and approved by the swipe.
-async function connect(page, name) {
-  const pairing = await createPairing(page, undefined, name);
-  await go(page, '/scan');
-  await pasteCode(page, pairing.uri);
-  await page.waitForURL('**/transaction/confirm');
-  await page.locator('.confirm-page--service-header-name', { hasText: name }).waitFor();
-  await page.getByText('Auth', { exact: true }).waitFor();
-  await swipe(page);
-  return pairing;
 }
 
 test('walletconnect: paired from Scan, approved, listed; no xrpl refused; a payment signed and submitted, one cancelled; disconnected; all dropped', async (t) => {
