@@ -95,7 +95,8 @@ export function setup() {
   });
 }
 
-// A fresh context per test (confirm dialogs accepted); its screenshot and console go to tests/e2e/artifacts/.
+// A fresh context per test (confirm dialogs accepted unless the test listens for them); its screenshot and
+// console go to tests/e2e/artifacts/.
 export async function newPage(t) {
   const context = await browser.newContext({ viewport: { width: 430, height: 900 }, permissions: ['clipboard-read', 'clipboard-write'] });
   const page = await context.newPage();
@@ -104,7 +105,7 @@ export async function newPage(t) {
   page.on('console', (m) => log.push(`${m.type()}: ${m.text()}`));
   page.on('pageerror', (e) => log.push(`pageerror: ${e.message}`));
   page.on('response', (r) => r.status() >= 400 && log.push(`http ${r.status()}: ${r.url()}`));
-  page.on('dialog', (d) => d.accept());
+  page.on('dialog', (d) => page.listenerCount('dialog') === 1 && d.accept());
   t.after(async () => {
     const name = t.name.replace(/\W+/g, '-').slice(0, 60);
     fs.mkdirSync(artifacts, { recursive: true });
