@@ -1,21 +1,22 @@
 import assert from 'node:assert/strict';
 import { test } from 'node:test';
 import xrpl from 'xrpl';
-import { ISSUERS, field, go, newPage, request, setup, submit, type } from './helpers.mjs';
+import { field, go, newPage, request, setup, submit, type } from './helpers.mjs';
 import { account, confirm, issue, openWallet } from './trade.mjs';
 
 setup();
 
-const offers = async (address) => (await request({ command: 'account_offers', account: address })).offers;
+const offers = async (address) => (await request({ command: 'account_objects', account: address, type: 'offer' })).account_objects;
 
 test('offers: one placed on the account is listed, edited, filled in part by a crossing offer, and cancelled', async (t) => {
-  const { sunrise } = ISSUERS;
+  // An issuer of its own, so that no other test's offers stand in the book.
+  const issuer = xrpl.Wallet.generate();
   const holder = await account();
   const taker = await account();
-  await issue(sunrise, 'USD', [holder, taker]);
-  await submit(sunrise, { TransactionType: 'Payment', Destination: holder.address, Amount: { currency: 'USD', issuer: sunrise.address, value: '100' } });
+  await issue(issuer, 'USD', [holder, taker]);
+  await submit(issuer, { TransactionType: 'Payment', Destination: holder.address, Amount: { currency: 'USD', issuer: issuer.address, value: '100' } });
   // 10 USD offered for 20 XRP.
-  const USD = (value) => ({ currency: 'USD', issuer: sunrise.address, value });
+  const USD = (value) => ({ currency: 'USD', issuer: issuer.address, value });
   assert.equal(await submit(holder, { TransactionType: 'OfferCreate', TakerGets: USD('10'), TakerPays: xrpl.xrpToDrops('20') }), 'tesSUCCESS');
   const page = await newPage(t);
   await openWallet(page, holder);
@@ -29,7 +30,7 @@ test('offers: one placed on the account is listed, edited, filled in part by a c
   await popup.locator('.popup-footer button').click();
   assert.equal(await confirm(page), 'tesSUCCESS');
   const [edited] = await offers(holder.address);
-  assert.deepEqual([edited.taker_gets.value, edited.taker_pays], ['8', xrpl.xrpToDrops('16')]);
+  assert.deepEqual([edited.TakerGets.value, edited.TakerPays], ['8', xrpl.xrpToDrops('16')]);
 
   await go(page, '/offers');
   await offer.filter({ hasText: '8 USD' }).waitFor();
