@@ -137,7 +137,8 @@ public sealed class OfferWizardFormModel
         // a null Total, because the nullable multiplication yields null.
         Volume = volume.RoundTokenAmount(!_isGetHasIssuer);
 
-        var total = Volume * Price;
+        // A sell's price is pays per gets and a buy's is gets per pays (see SelectOffer).
+        var total = IsSellOffer ? Volume * Price : Volume / Price;
 
         Total = total.RoundTokenAmount(!_isPayHasIssuer);
         Recalculate();
@@ -167,7 +168,7 @@ public sealed class OfferWizardFormModel
     {
         Total = total.RoundTokenAmount(!_isPayHasIssuer);
 
-        var volume = Total * Price;
+        var volume = IsSellOffer ? Total / Price : Total * Price;
         Volume = volume.RoundTokenAmount(!_isGetHasIssuer);
 
         Recalculate();
