@@ -191,18 +191,24 @@ export async function createWallet(page, name) {
   return address;
 }
 
-// The confirm page's swipe handle dragged to the end.
+// The confirm page's swipe handle dragged to the end, again while the page stays (its script binds to the
+// handle some time after the page shows; a bound handle ignores drags while it submits).
 export async function swipe(page) {
   const handle = page.locator('.swipe-btn-touch-element');
+  const start = page.url();
   await handle.waitFor();
-  await sleep(300);
-  const track = await page.locator('.swipe-btn').boundingBox();
-  const box = await handle.boundingBox();
-  const y = box.y + box.height / 2;
-  await page.mouse.move(box.x + box.width / 2, y);
-  await page.mouse.down();
-  await page.mouse.move(track.x + track.width, y, { steps: 10 });
-  await page.mouse.up();
+  for (let i = 0; i < 10 && page.url() === start; i++) {
+    await sleep(300);
+    const track = await page.locator('.swipe-btn').boundingBox({ timeout: 1000 }).catch(() => null);
+    const box = await handle.boundingBox({ timeout: 1000 }).catch(() => null);
+    if (!track || !box) break;
+    const y = box.y + box.height / 2;
+    await page.mouse.move(box.x + box.width / 2, y);
+    await page.mouse.down();
+    await page.mouse.move(track.x + track.width, y, { steps: 10 });
+    await page.mouse.up();
+    await page.waitForURL((u) => u.href !== start, { timeout: 3000 }).catch(() => {});
+  }
 }
 
 // Home > wallets > Add new wallet.
