@@ -73,6 +73,8 @@ function stopChildren() {
 export function setup() {
   before(async () => {
     process.once('exit', stopChildren);
+    // A run stopped by a signal (e.g. a timeout) leaves no stand-in or app behind for the next run to reuse.
+    for (const signal of ['SIGINT', 'SIGTERM']) process.once(signal, () => process.exit(1));
     await Promise.all([
       serve(6006, 'node', ['stubs/ledger/server.js']),
       serve(5080, 'node', ['stubs/content-service/server.js']),
