@@ -1,5 +1,6 @@
 // Helpers of the WalletConnect, scan and deep-link tests: the dApp side of stubs/Reown driven from the
-// page (DotNet.invokeMethodAsync('Reown', ...)), a code pasted on Scan, and the confirm page's swipe.
+// page (DotNet.invokeMethodAsync('Reown', ...)), a code pasted on Scan, a dApp connected through it, and the
+// confirm page's swipe.
 import { go } from './helpers.mjs';
 
 export const XRPL = { xrpl: { chains: ['xrpl:1'], methods: ['xrpl_signTransaction'], events: [] } };
@@ -27,15 +28,21 @@ export async function pasteCode(page, text) {
   await page.getByRole('button', { name: 'Paste code' }).click();
 }
 
-// The confirm page's swipe button dragged to its end.
+// The confirm page's swipe handle dragged to the end; dragged again while its script has not yet taken
+// hold of it (the handle did not follow the pointer).
 export async function swipe(page) {
   const handle = page.locator('.swipe-btn-touch-element');
-  const track = await page.locator('.swipe-btn').boundingBox();
-  const box = await handle.boundingBox();
-  await page.mouse.move(box.x + box.width / 2, box.y + box.height / 2);
-  await page.mouse.down();
-  await page.mouse.move(track.x + track.width, box.y + box.height / 2, { steps: 10 });
-  await page.mouse.up();
+  for (let moved = false; !moved;) {
+    const track = await page.locator('.swipe-btn').boundingBox();
+    const box = await handle.boundingBox();
+    const y = box.y + box.height / 2;
+    await page.mouse.move(box.x + box.width / 2, y);
+    await page.mouse.down();
+    await page.mouse.move(track.x + track.width, y, { steps: 10 });
+    moved = await handle.evaluate((h) => h.style.transform !== '');
+    await page.mouse.up();
+    if (!moved) await page.waitForTimeout(200);
+  }
 }
 
 // Scan > Paste code with a new dApp's URI; the proposal reviewed on confirm and approved by the swipe.

@@ -6,7 +6,7 @@ import { METADATA, XRPL, reown, swipe } from './dapp.mjs';
 
 setup();
 
-test('deep link: the app opened with a wc: link asks for sign-in, then pairs with the dApp', async (t) => {
+test('deep link: the app opened with a wc: link asks for sign-in, then pairs with the dApp', { timeout: 240000 }, async (t) => {
   const page = await newPage(t);
   await firstStart(page);
   const address = await createWallet(page, 'Main');

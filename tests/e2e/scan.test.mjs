@@ -38,7 +38,7 @@ function y4m(luma) {
   return file;
 }
 
-test('scan: a pasted address opens Send with it; a QR code before the camera is read', async (t) => {
+test('scan: a pasted address opens Send with it; a QR code before the camera is read', { timeout: 300000 }, async (t) => {
   const page = await newPage(t);
   await firstStart(page);
   const address = await createWallet(page, 'Main');

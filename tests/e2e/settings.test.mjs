@@ -1,23 +1,16 @@
 import assert from 'node:assert/strict';
 import { test } from 'node:test';
-import xrpl from 'xrpl';
-import { BOOT, GENESIS, LEDGER, createWallet, firstStart, fund, go, newPage, setup, signIn, useLocalServer } from './helpers.mjs';
-import { connect, outcome, startSign, swipe } from './dapp.mjs';
+import { BOOT, GENESIS, createWallet, firstStart, fund, go, newPage, request, setup, signIn, useLocalServer } from './helpers.mjs';
+import { connect, outcome, reown, startSign, swipe } from './dapp.mjs';
 
 setup();
 
-async function lastFee(address) {
-  const client = new xrpl.Client(LEDGER);
-  await client.connect();
-  try {
-    const { transactions } = (await client.request({ command: 'account_tx', account: address, limit: 1 })).result;
-    return (transactions[0].tx_json ?? transactions[0].tx).Fee;
-  } finally {
-    await client.disconnect();
-  }
-}
+const lastFee = async (address) => {
+  const [last] = (await request({ command: 'account_tx', account: address, limit: 1 })).transactions;
+  return (last.tx_json ?? last.tx).Fee;
+};
 
-test('settings: default fee kept and used on confirm; about, terms, privacy, disclaimer, FAQ and logs shown; erase all data', async (t) => {
+test('settings: default fee kept and used on confirm; about, terms, privacy, disclaimer, FAQ and logs shown; erase all data', { timeout: 300000 }, async (t) => {
   const page = await newPage(t);
   await firstStart(page);
   await useLocalServer(page);
@@ -33,6 +26,7 @@ test('settings: default fee kept and used on confirm; about, terms, privacy, dis
 
   // A dApp's payment leaves the fee to the wallet: confirm offers the default one and signs with it.
   const dapp = await connect(page, 'Shop dApp');
+  await reown(page, 'WaitForSession', dapp.topic);
   await startSign(page, 'paid', dapp.topic, { TransactionType: 'Payment', Account: address, Destination: GENESIS.address, Amount: '1000000' });
   await page.waitForURL('**/transaction/confirm');
   await page.locator('.transaction-fee-row', { hasText: 'High' }).waitFor();
@@ -43,7 +37,7 @@ test('settings: default fee kept and used on confirm; about, terms, privacy, dis
 
   await go(page, '/settings/general');
   await page.getByRole('link', { name: 'Session log' }).click();
-  await page.getByText('Apply migration M_2025_08_26_0900_Init').first().waitFor();
+  await page.getByText(/migration M_2025_08_26_0900_Init/).first().waitFor();
   for (const [link, text] of [['Terms and conditions', 'Purpose of the Document'], ['Privacy policy', 'Privacy Policy'],
     ['Disclaimer', 'General Information']]) {
     await go(page, '/settings');

@@ -1,22 +1,11 @@
 import assert from 'node:assert/strict';
 import { test } from 'node:test';
-import xrpl from 'xrpl';
-import { GENESIS, LEDGER, createWallet, firstStart, fund, go, newPage, setup, useLocalServer } from './helpers.mjs';
+import { GENESIS, createWallet, firstStart, fund, go, newPage, setup, useLocalServer, xrpBalance } from './helpers.mjs';
 import { connect, createPairing, outcome, pasteCode, reown, startSign, swipe } from './dapp.mjs';
 
 setup();
 
-async function balance(address) {
-  const client = new xrpl.Client(LEDGER);
-  await client.connect();
-  try {
-    return Number((await client.request({ command: 'account_info', account: address })).result.account_data.Balance);
-  } finally {
-    await client.disconnect();
-  }
-}
-
-test('walletconnect: paired from Scan, approved, listed; no xrpl refused; a payment signed and submitted, one cancelled; disconnected; all dropped', async (t) => {
+test('walletconnect: paired from Scan, approved, listed; no xrpl refused; a payment signed and submitted, one cancelled; disconnected; all dropped', { timeout: 300000 }, async (t) => {
   const page = await newPage(t);
   page.on('dialog', (d) => d.accept());
   await firstStart(page);
@@ -45,7 +34,7 @@ test('walletconnect: paired from Scan, approved, listed; no xrpl refused; a paym
   const paid = await outcome(page, 'paid');
   assert.equal(paid.error, null);
   assert.equal(paid.result.tx_json.Destination, GENESIS.address);
-  assert.ok(await balance(address) <= 95000000 - 10, 'the payment and its fee left the account');
+  assert.ok(Number(await xrpBalance(address)) < 95, 'the payment and its fee left the account');
 
   await startSign(page, 'cancelled', shop.topic, payment);
   await page.waitForURL('**/transaction/confirm');

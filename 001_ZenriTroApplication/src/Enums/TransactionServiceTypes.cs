@@ -7,5 +7,9 @@ namespace ZenriTro.Application.Enums
         /// </summary>
         Xrp = 1,
         WalletConnect = 2,
+        /// <summary>
+        /// A transaction a connected dApp asks to sign.
+        /// </summary>
+        WalletConnection = 3,
     }
 }

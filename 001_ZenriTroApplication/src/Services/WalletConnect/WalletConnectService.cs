@@ -550,6 +550,7 @@ public sealed class WalletConnectService : IWalletConnectService
             var session = TryGetActiveSession(e.Topic);
 
             var tran = _transactionService.GetTransactionDetails(tx);
+            tran.ServiceType = TransactionServiceTypes.WalletConnection;
             // When the dApp leaves autofill unset, it defaults to true.
             tran.Autofill = request.Params.autofill ?? true;
             // Session can be null if the topic was dropped, leaving the service name and icon

@@ -68,10 +68,10 @@ public class TransactionConfirmModel
 		Details = transaction.Details.OrderBy((x) => x.Key).ToDictionary();
 		Proposal = transaction.Proposal;
 		DAppRequest = transaction.DAppRequest;
-		DisableChangeAccount = transaction.ServiceType == TransactionServiceTypes.WalletConnect;
-		// The fee row is shown only for WalletConnect requests whose details hold no "Fee" key.
+		DisableChangeAccount = transaction.ServiceType == TransactionServiceTypes.WalletConnection;
+		// The fee row is shown only for dApp requests whose details hold no "Fee" key.
 		ShowTransactionFee =
-			transaction.ServiceType == TransactionServiceTypes.WalletConnect &&
+			transaction.ServiceType == TransactionServiceTypes.WalletConnection &&
 			!Details.ContainsKey("Fee");
 		Description = transaction.Memo;
 		ShowDescription = !string.IsNullOrWhiteSpace(transaction.Memo);
