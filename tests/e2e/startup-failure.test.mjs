@@ -15,6 +15,7 @@ test('start-up failure: unreadable stored app info stops the start; the error vi
   assert.match(await log.innerText(), /GetAppInfoAsync/);
 
   await page.getByRole('button', { name: 'Copy log' }).click();
-  await page.waitForFunction(async () => (await navigator.clipboard.readText()).includes('M_2025_08_26_0900_Init'));
-  assert.match(await page.evaluate(() => navigator.clipboard.readText()), /GetAppInfoAsync/);
+  const copied = () => page.evaluate(() => navigator.clipboard.readText());
+  for (let i = 0; i < 50 && !(await copied()); i++) await page.waitForTimeout(100);
+  assert.match(await copied(), /M_2025_08_26_0900_Init[^]*GetAppInfoAsync/);
 });

@@ -112,6 +112,8 @@ public class Confirm : PageBase<TransactionConfirmModel>
 
             var transactionFeeType = await _transactionService.GetDefaultFeeAsync();
 
+            // Only the fee level is stored here. The command's fee is set only when the user picks
+            // an entry in the fee drop-down.
             Model.SetTransactionFee(transactionFeeType);
 
             // Prepare sign command
@@ -119,14 +121,6 @@ public class Confirm : PageBase<TransactionConfirmModel>
             // The sign command shares the Tx object from session storage, so later fee changes
             // write straight into the transaction that will be signed.
             command.Autofill = tran.Autofill;
-
-            // Where the fee row is shown, the default fee is on the transaction until the user
-            // picks another.
-            if (Model.ShowTransactionFee)
-            {
-                var fee = Data.TransactionFees.First(x => x.Type == transactionFeeType);
-                command.Tx.Fee = fee.Amount == 0 ? null : new Currency() { ValueAsXrp = fee.Amount };
-            }
         }
 
         StateHasChanged();
