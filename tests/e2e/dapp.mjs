@@ -1,7 +1,6 @@
 // Helpers of the WalletConnect, scan and deep-link tests: the dApp side of stubs/Reown driven from the
-// page (DotNet.invokeMethodAsync('Reown', ...)), a code pasted on Scan, a dApp connected through it, and the
-// confirm page's swipe.
-import { go } from './helpers.mjs';
+// page (DotNet.invokeMethodAsync('Reown', ...)), a code pasted on Scan, and a dApp connected through it.
+import { go, swipe } from './helpers.mjs';
 
 export const XRPL = { xrpl: { chains: ['xrpl:1'], methods: ['xrpl_signTransaction'], events: [] } };
 export const METADATA = { name: 'Local dApp', description: 'A dApp on this machine', url: 'http://127.0.0.1/', icons: [] };
@@ -26,23 +25,6 @@ export const outcome = (page, key) => page.evaluate((k) => window[k], key);
 export async function pasteCode(page, text) {
   await page.evaluate((t) => navigator.clipboard.writeText(t), text);
   await page.getByRole('button', { name: 'Paste code' }).click();
-}
-
-// The confirm page's swipe handle dragged to the end; dragged again while its script has not yet taken
-// hold of it (the handle did not follow the pointer).
-export async function swipe(page) {
-  const handle = page.locator('.swipe-btn-touch-element');
-  for (let moved = false; !moved;) {
-    const track = await page.locator('.swipe-btn').boundingBox();
-    const box = await handle.boundingBox();
-    const y = box.y + box.height / 2;
-    await page.mouse.move(box.x + box.width / 2, y);
-    await page.mouse.down();
-    await page.mouse.move(track.x + track.width, y, { steps: 10 });
-    moved = await handle.evaluate((h) => h.style.transform !== '');
-    await page.mouse.up();
-    if (!moved) await page.waitForTimeout(200);
-  }
 }
 
 // Scan > Paste code with a new dApp's URI; the proposal reviewed on confirm and approved by the swipe.

@@ -1,8 +1,8 @@
 import assert from 'node:assert/strict';
 import crypto from 'node:crypto';
 import { test } from 'node:test';
-import { APP, BOOT, PASSCODE, createWallet, enterPasscode, firstStart, newPage, setup } from './helpers.mjs';
-import { METADATA, XRPL, reown, swipe } from './dapp.mjs';
+import { APP, BOOT, PASSCODE, createWallet, enterPasscode, firstStart, newPage, setup, swipe } from './helpers.mjs';
+import { METADATA, XRPL, reown } from './dapp.mjs';
 
 setup();
 

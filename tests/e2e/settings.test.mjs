@@ -1,7 +1,7 @@
 import assert from 'node:assert/strict';
 import { test } from 'node:test';
-import { BOOT, GENESIS, createWallet, firstStart, fund, go, newPage, request, setup, signIn, useLocalServer } from './helpers.mjs';
-import { connect, outcome, reown, startSign, swipe } from './dapp.mjs';
+import { BOOT, GENESIS, createWallet, firstStart, fund, go, newPage, request, setup, signIn, swipe, useLocalServer } from './helpers.mjs';
+import { connect, outcome, reown, startSign } from './dapp.mjs';
 
 setup();
 

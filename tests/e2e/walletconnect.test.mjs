@@ -1,7 +1,7 @@
 import assert from 'node:assert/strict';
 import { test } from 'node:test';
-import { GENESIS, createWallet, firstStart, fund, go, newPage, setup, useLocalServer, xrpBalance } from './helpers.mjs';
-import { connect, createPairing, outcome, pasteCode, reown, startSign, swipe } from './dapp.mjs';
+import { GENESIS, createWallet, firstStart, fund, go, newPage, setup, swipe, useLocalServer, xrpBalance } from './helpers.mjs';
+import { connect, createPairing, outcome, pasteCode, reown, startSign } from './dapp.mjs';
 
 setup();
 
