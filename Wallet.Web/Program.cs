@@ -67,4 +67,7 @@ if (link != null && link.StartsWith("wc:", StringComparison.OrdinalIgnoreCase))
     host.Services.GetRequiredService<DeepLinkService>().Set(link);
 }
 
+// The sign-in state that the app's components use locks on resume (index.html's visibilitychange).
+AppLifecycle.AuthState = (AuthStateProvider)host.Services.GetRequiredService<AuthenticationStateProvider>();
+
 await host.RunAsync();

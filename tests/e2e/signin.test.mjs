@@ -4,7 +4,18 @@ import { BOOT, PASSCODE, enterPasscode, firstStart, go, newPage, setup, signIn }
 
 setup();
 
-test('sign in: a wrong passcode refused, the right one lets in; passcode changed; auto-lock kept', async (t) => {
+// The page hidden, then shown again after `ms`, as when the user leaves the tab and comes back.
+async function leaveTab(page, ms) {
+  const show = (hidden) => page.evaluate((h) => {
+    Object.defineProperty(document, 'hidden', { configurable: true, get: () => h });
+    document.dispatchEvent(new Event('visibilitychange'));
+  }, hidden);
+  await show(true);
+  await page.waitForTimeout(ms);
+  await show(false);
+}
+
+test('sign in: a wrong passcode refused, the right one lets in; passcode changed; auto-lock kept and locking', async (t) => {
   const page = await newPage(t);
   await firstStart(page);
 
@@ -32,4 +43,19 @@ test('sign in: a wrong passcode refused, the right one lets in; passcode changed
   await page.waitForURL('**/settings/security/auto-lock');
   assert.ok(await page.locator('#lock-300').isChecked());
   assert.ok(!(await page.locator('#lock-0').isChecked()));
+
+  // Immediately: back on the tab, the passcode is asked and lets the user back in.
+  await page.locator('label[for=lock-0]').click();
+  await page.waitForTimeout(500);
+  await leaveTab(page, 500);
+  await signIn(page, changed);
+  await page.waitForURL('**/settings/security/auto-lock');
+
+  // 1 minute: a short leave does not lock.
+  await page.locator('label[for=lock-60]').click();
+  await page.waitForTimeout(500);
+  await leaveTab(page, 1000);
+  await page.waitForTimeout(2000);
+  assert.ok(await page.locator('#lock-60').isChecked({ timeout: 1000 }));
+  assert.ok(page.url().endsWith('/settings/security/auto-lock'));
 });

@@ -32,11 +32,6 @@ public class StartUp : ComponentBase
 
     [Inject] private ILogService logService { get; set; }
 
-    protected override async Task OnInitializedAsync()
-    {
-        // Called once when the component initializes, before the first render.
-        await jsRuntime.InvokeVoidAsync("loaderTransition");
-    }
     protected override void OnParametersSet()
     {
         // The progress object is rebuilt and its callbacks rebound on every parameter set.
@@ -64,12 +59,14 @@ public class StartUp : ComponentBase
 
     /// <summary>
     /// Initialization starts only after the first render so the progress screen is visible while it
-    /// runs, and it starts only once.
+    /// runs, and it starts only once. By then the progress callbacks are bound: an app initialized
+    /// before (a sign-out) completes at once.
     /// </summary>
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
         if (firstRender)
         {
+            await jsRuntime.InvokeVoidAsync("loaderTransition");
             await appInitializerService.InitializeAsync();
         }
     }
