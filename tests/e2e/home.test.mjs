@@ -1,6 +1,6 @@
 import assert from 'node:assert/strict';
 import { test } from 'node:test';
-import { createWallet, firstStart, fund, newPage, setup, signIn, useLocalServer } from './helpers.mjs';
+import { createWallet, firstStart, fund, newPage, setup, useLocalServer } from './helpers.mjs';
 
 setup();
 
@@ -11,14 +11,13 @@ test('home: balance and activation from the ledger after funding, hide balance, 
   const address = await createWallet(page, 'Main');
   await page.getByText('Your account is not activated').waitFor();
 
-  // 120 XRP funded, 10 of them the reserve: the balance follows at once, the activation after a restart.
+  // 120 XRP funded, 10 of them the reserve: the balance and the activation follow at once.
   assert.equal(await fund(address, '120'), 'tesSUCCESS');
   await page.locator('span.font-16', { hasText: /^110$/ }).waitFor();
   await page.getByText('Locked 10 XRP').waitFor();
-  await page.reload();
-  await signIn(page);
+  await page.getByText('Your account is not activated').waitFor({ state: 'detached' });
   await page.getByText('Features').waitFor();
-  assert.equal(await page.getByText('Your account is not activated').count(), 0);
+  await page.locator('a[href="wallets/send"]').waitFor();
 
   await page.getByRole('link', { name: 'Request' }).click();
   const popup = page.locator('.popup:visible');

@@ -26,6 +26,12 @@ test('offers: one placed on the account is listed, edited, filled in part by a c
   await offer.filter({ hasText: '20 XRP/USD' }).filter({ hasText: '10 USD' }).waitFor();
   await offer.getByRole('button', { name: 'Edit' }).click();
   const popup = page.locator('.popup:visible');
+  // A zero price leaves the derived total empty, as no price does.
+  const price = await field(popup, 'Price').inputValue();
+  await type(field(popup, 'Price'), '0');
+  await type(field(popup, 'Volume'), '9');
+  assert.equal(await field(popup, 'Total').inputValue(), '');
+  await type(field(popup, 'Price'), price);
   await type(field(popup, 'Volume'), '8');
   await popup.locator('.popup-footer button').click();
   assert.equal(await confirm(page), 'tesSUCCESS');

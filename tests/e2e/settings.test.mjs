@@ -47,8 +47,9 @@ test('settings: default fee kept and used on confirm; about, terms, privacy, dis
   await go(page, '/settings/about');
   await page.getByText('End User License Agreement').waitFor();
   await go(page, '/settings/faq');
-  await page.getByRole('button', { name: 'question 1' }).waitFor();
   await page.getByText('answer 2').waitFor();
+  await page.getByRole('button', { name: 'question 1' }).click();
+  await page.getByText('answer 1').waitFor({ state: 'hidden' });
 
   page.on('dialog', (d) => d.accept());
   await go(page, '/settings/security');

@@ -13,6 +13,9 @@ test('start-up failure: unreadable stored app info stops the start; the error vi
   const log = page.locator('.box .text-secondary');
   await log.getByText('M_2025_08_26_0900_Init').first().waitFor();
   assert.match(await log.innerText(), /GetAppInfoAsync/);
+  // The log box stays inside the app's column at a phone's width.
+  const box = await page.locator('.box').boundingBox();
+  assert.ok(box.x >= 0 && box.x + box.width <= 430, JSON.stringify(box));
 
   await page.getByRole('button', { name: 'Copy log' }).click();
   const copied = () => page.evaluate(() => navigator.clipboard.readText());

@@ -620,6 +620,13 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
 
     async Task OnAccountRootChanged(LOAccountRoot account)
     {
+        // An account funded while it is shown is activated as on start.
+        if (!_currentWalletDto!.IsActive)
+        {
+            await UpdateCurrentWalletAsync();
+            return;
+        }
+
         await SetBalance(account);
     }
 

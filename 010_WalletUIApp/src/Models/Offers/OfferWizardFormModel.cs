@@ -134,11 +134,11 @@ public sealed class OfferWizardFormModel
     public void SetVolume(decimal? volume)
     {
         // Volume and Total are each rounded to the precision of their own side. A null input gives
-        // a null Total, because the nullable multiplication yields null.
+        // a null Total, because the nullable multiplication yields null; so does a zero price.
         Volume = volume.RoundTokenAmount(!_isGetHasIssuer);
 
         // A sell's price is pays per gets and a buy's is gets per pays (see SelectOffer).
-        var total = IsSellOffer ? Volume * Price : Volume / Price;
+        var total = IsSellOffer ? Volume * Price : Volume / (Price != 0 ? Price : null);
 
         Total = total.RoundTokenAmount(!_isPayHasIssuer);
         Recalculate();
@@ -168,7 +168,7 @@ public sealed class OfferWizardFormModel
     {
         Total = total.RoundTokenAmount(!_isPayHasIssuer);
 
-        var volume = IsSellOffer ? Total / Price : Total * Price;
+        var volume = IsSellOffer ? Total / (Price != 0 ? Price : null) : Total * Price;
         Volume = volume.RoundTokenAmount(!_isGetHasIssuer);
 
         Recalculate();
