@@ -71,14 +71,6 @@ public sealed class LocalDapp
         return await reply.Task;
     }
 
-    public async Task DisconnectAsync()
-    {
-        var wallet = Wallet ?? throw new InvalidOperationException("No wallet holds a session with this dApp");
-        var topic = SessionTopic;
-        Ended(new Error { Message = "Disconnected by dApp" });
-        await wallet.PeerDisconnected(topic);
-    }
-
     internal void Approved(Session approved, WalletKitClient wallet)
     {
         SessionTopic = approved.Topic;
@@ -138,14 +130,6 @@ public sealed class LocalDapp
             var reply = await Find(pairingTopic).RequestAsync("xrpl_signTransaction",
                 JsonSerializer.Serialize(new Dictionary<string, JsonElement> { ["tx_json"] = txJson }));
             return JsonDocument.Parse(reply).RootElement;
-        });
-
-    [JSInvokable]
-    public static Task<DappOutcome> Disconnect(string pairingTopic) =>
-        Outcome(async () =>
-        {
-            await Find(pairingTopic).DisconnectAsync();
-            return true;
         });
 
     private static LocalDapp Find(string pairingTopic) =>

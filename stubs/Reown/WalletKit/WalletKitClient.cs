@@ -144,9 +144,6 @@ public class WalletKitClient : IDisposable
         LocalRelay.BySession(topic)?.Ended(reason);
     }
 
-    /// <summary>The dApp ended the session.</summary>
-    internal Task PeerDisconnected(string topic) => Remove(topic);
-
     private async Task<bool> Remove(string topic)
     {
         lock (sessions)

@@ -303,8 +303,8 @@ internal class TrustlineService : ITrustlineService, IAsyncDisposable
 
     private async Task<(List<TrustLine> Trustlines, Dictionary<string, IconDto> Icons)> GetTrustlineData(string account)
     {
-        // Zero-balance lines are kept, so a trust line that was set up but holds nothing still
-        // appears.
+        // Without includePeer only lines whose peer limit is zero are listed: the account's own
+        // trust lines toward their issuers.
         List<TrustLine>? receivedLines = await _xrplService.AllAccountLines(account, includePeer: false);
         if (receivedLines.Count == 0)
         {
