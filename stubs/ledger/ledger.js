@@ -1,7 +1,9 @@
 // The ledger of the local XRP Ledger server (stubs/ledger/server.js): one chain of ledgers kept in memory
-// like a standalone rippled, and the transaction engine that applies submitted transactions to it
-// (Payment, TrustSet, OfferCreate, OfferCancel, TicketCreate, AccountSet) with rippled's result codes
-// and metadata. Each applied transaction closes a new validated ledger.
+// like a standalone rippled, and the transaction engine that applies submitted single-signed transactions
+// to it with rippled's result codes and metadata: Payment (XRP, or a token through its issuer), TrustSet
+// (limit, NoRipple), OfferCreate (crossing the books, tfSell, replacing by OfferSequence), OfferCancel,
+// TicketCreate and AccountSet (asfDefaultRipple), each also on a ticket. Each applied transaction closes
+// a new validated ledger.
 'use strict';
 const { createHash } = require('node:crypto');
 const { EventEmitter } = require('node:events');
@@ -29,40 +31,28 @@ const RESULTS = {
   tecNO_LINE_REDUNDANT: [127, "Can't set non-existent line to default."],
   tecPATH_DRY: [128, 'Path could not send partial amount.'],
   tecNO_ISSUER: [133, 'Issuer account does not exist.'],
-  tecNO_PERMISSION: [139, 'No permission to perform requested operation.'],
   tecINSUFFICIENT_RESERVE: [141, 'Insufficient reserve to complete requested operation.'],
-  tecDST_TAG_NEEDED: [143, 'A destination tag is required.'],
-  tecEXPIRED: [148, 'Expiration time is passed.'],
-  tecKILLED: [150, 'No funds transferred and no offer created.'],
   tefBAD_AUTH: [-196, "Transaction's public key is not authorized."],
   tefPAST_SEQ: [-190, 'This sequence number has already passed.'],
-  tefMASTER_DISABLED: [-188, 'Master key is disabled.'],
   tefMAX_LEDGER: [-187, 'Ledger sequence too high.'],
   tefNO_TICKET: [-180, 'Ticket is not in ledger.'],
-  tefNOT_MULTI_SIGNING: [-184, 'Account has no appropriate list of multi-signers.'],
   terINSUF_FEE_B: [-97, "Account balance can't pay fee."],
   terNO_ACCOUNT: [-96, 'The source account does not exist.'],
   terPRE_SEQ: [-92, 'Missing/inapplicable prior transaction.'],
   terPRE_TICKET: [-88, 'Ticket is not yet in ledger.'],
   telINSUF_FEE_P: [-394, 'Fee insufficient.'],
-  temMALFORMED: [-299, 'Malformed transaction.'],
   temBAD_AMOUNT: [-298, 'Malformed: Bad amount.'],
   temBAD_CURRENCY: [-297, 'Malformed: Bad currency.'],
-  temBAD_EXPIRATION: [-296, 'Malformed: Bad expiration.'],
   temBAD_FEE: [-295, 'Invalid fee, negative or not XRP.'],
-  temBAD_ISSUER: [-294, 'Malformed: Bad issuer.'],
   temBAD_LIMIT: [-293, 'Limits must be non-negative.'],
   temBAD_OFFER: [-292, 'Malformed: Bad offer.'],
   temBAD_SEND_XRP_MAX: [-287, 'Malformed: Send max is not allowed for XRP to XRP.'],
-  temBAD_SEND_XRP_PARTIAL: [-285, 'Malformed: Partial payment is not allowed for XRP to XRP.'],
   temBAD_SEQUENCE: [-283, 'Malformed: Sequence is not in the past.'],
-  temBAD_TRANSFER_RATE: [-280, 'Malformed: Transfer rate must be >= 1.0 and <= 2.0'],
   temDST_IS_SRC: [-279, 'Destination may not be source.'],
   temDST_NEEDED: [-278, 'Destination not specified.'],
   temINVALID_FLAG: [-276, 'The transaction has an invalid flag.'],
   temREDUNDANT: [-275, 'The transaction is redundant.'],
   temDISABLED: [-273, 'The transaction requires logic that is currently disabled.'],
-  temBAD_TICK_SIZE: [-269, 'Malformed: Tick size out of range.'],
   temINVALID_COUNT: [-266, 'Malformed: Count field outside valid range.'],
   temSEQ_AND_TICKET: [-263, 'Transaction contains a TicketSequence and a non-zero Sequence.'],
 };
@@ -72,10 +62,8 @@ const lsf = {
   RequireDestTag: 0x20000, RequireAuth: 0x40000, DisallowXRP: 0x80000, DisableMaster: 0x100000,
   NoFreeze: 0x200000, GlobalFreeze: 0x400000, DefaultRipple: 0x800000, DepositAuth: 0x1000000,
   LowReserve: 0x10000, HighReserve: 0x20000, LowNoRipple: 0x100000, HighNoRipple: 0x200000,
-  LowFreeze: 0x400000, HighFreeze: 0x800000, Passive: 0x10000, Sell: 0x20000,
+  LowFreeze: 0x400000, HighFreeze: 0x800000, Sell: 0x20000,
 };
-const ASF = { 1: lsf.RequireDestTag, 2: lsf.RequireAuth, 3: lsf.DisallowXRP, 4: lsf.DisableMaster,
-  6: lsf.NoFreeze, 7: lsf.GlobalFreeze, 8: lsf.DefaultRipple, 9: lsf.DepositAuth };
 const TF_UNIVERSAL = 0x80000000;
 
 // ---- keys and numbers ----
@@ -151,7 +139,7 @@ class View {
 
 // ---- the engine: one transaction applied to a view ----
 class Apply {
-  constructor(view, tx, hash, seq, closeTime) { Object.assign(this, { view, tx, hash, seq, closeTime }); }
+  constructor(view, tx, hash, seq) { Object.assign(this, { view, tx, hash, seq }); }
   root(a) { return this.view.get(K.account(a)); }
   modRoot(a) { return this.view.mod(K.account(a)); }
   adjOwner(a, d) { this.modRoot(a).OwnerCount += d; }
@@ -193,8 +181,7 @@ class Apply {
     const defRipple = !!(this.root(acc).Flags & lsf.DefaultRipple);
     const noRipple = !!(line.Flags & lsf[side + 'NoRipple']);
     const bal = this.lineBalance(line, acc);
-    return Number(line[side + 'Limit'].value) !== 0 || bal > 0 || noRipple === defRipple ||
-      !!(line.Flags & lsf[side + 'Freeze']) || !!line[side + 'QualityIn'] || !!line[side + 'QualityOut'];
+    return Number(line[side + 'Limit'].value) !== 0 || bal > 0 || noRipple === defRipple;
   }
   // TrustSet: set both sides' reserve flags and owner counts from the line's state; delete it when both are default
   settleLine(idx) {
@@ -229,7 +216,6 @@ class Apply {
       if (tiny(Number(line.Balance.value)) && !(line.Flags & lsf[other + 'Reserve'])) this.deleteLine(idx, line);
     }
   }
-  transferRate(issuer) { const r = this.root(issuer); return r && r.TransferRate ? r.TransferRate / 1e9 : 1; }
   // what `a` can spend of an asset
   funds(a, as) {
     if (as.currency === 'XRP') { const r = this.root(a); return Number(BigInt(r.Balance) - reserve(r.OwnerCount)); }
@@ -237,11 +223,11 @@ class Apply {
     const line = this.line(a, as.issuer, as.currency);
     return line ? Math.max(0, this.lineBalance(line, a)) : 0;
   }
-  // move an amount from a to b (tokens through their issuer, the sender paying the transfer fee)
+  // move an amount from a to b (tokens through their issuer)
   transfer(a, b, as, v) {
     if (as.currency === 'XRP') { const d = BigInt(Math.round(v)); this.addXrp(a, -d); this.addXrp(b, d); return; }
     if (a === as.issuer || b === as.issuer) return this.rippleCredit(a, b, as.currency, v);
-    this.rippleCredit(a, as.issuer, as.currency, round15(v * this.transferRate(as.issuer)));
+    this.rippleCredit(a, as.issuer, as.currency, round15(v));
     this.rippleCredit(as.issuer, b, as.currency, v);
   }
 
@@ -255,7 +241,7 @@ class Apply {
   }
   // take offers that give `want` for `give`, at their rates (up to `limit` given per unit received),
   // until wantMax is received or giveMax given
-  cross(taker, want, give, wantMax, giveMax, { sell = false, passive = false, limit = Infinity } = {}) {
+  cross(taker, want, give, wantMax, giveMax, { sell, limit }) {
     const base = K.book(give, want);
     const dirs = [...this.view.keys()].filter(i => i.startsWith(base) && this.view.get(i)).sort();
     let got = 0, gave = 0;
@@ -265,24 +251,20 @@ class Apply {
         const o = this.view.get(idx);
         const og = num(o.TakerGets), op = num(o.TakerPays);
         const q = round15(op / og);
-        if (q > limit || (passive && q === limit)) return { got, gave };
+        if (q > limit) return { got, gave };
         if (o.Account === taker) continue;
-        if (o.Expiration && o.Expiration <= this.closeTime) { this.deleteOffer(idx); continue; }
-        // a token passing through its issuer costs the sender the issuer's transfer fee
-        const feeRate = (as, from, to) => as.currency === 'XRP' || from === as.issuer || to === as.issuer ? 1 : this.transferRate(as.issuer);
-        const ro = feeRate(want, o.Account, taker), rt = feeRate(give, taker, o.Account);
-        const fund = this.funds(o.Account, want) / ro;
+        const fund = this.funds(o.Account, want);
         if (fund <= 0) { this.deleteOffer(idx); continue; }
         let g = Math.min(og, fund);
         if (!sell) g = Math.min(g, wantMax - got);
         let p = g * op / og;
-        if (p * rt > giveMax - gave) { p = (giveMax - gave) / rt; g = p * og / op; }
+        if (p > giveMax - gave) { p = giveMax - gave; g = p * og / op; }
         g = want.currency === 'XRP' ? Math.floor(g) : round15(g);
         p = give.currency === 'XRP' ? Math.min(Math.ceil(p), giveMax - gave) : round15(p);
         if (g <= 0 || p <= 0) return { got, gave };
         this.transfer(o.Account, taker, want, g);
         this.transfer(taker, o.Account, give, p);
-        got += g; gave += round15(p * rt);
+        got += g; gave += round15(p);
         const left = round15(og - g), leftPays = round15(op - p);
         const mo = this.view.mod(idx);
         mo.TakerGets = amount(want, left); mo.TakerPays = amount(give, leftPays);
@@ -299,10 +281,7 @@ class Apply {
     const dstRoot = this.root(dst);
     if (want.currency === 'XRP' && !tx.SendMax) {
       const drops = BigInt(tx.Amount);
-      if (!dstRoot) {
-        if (drops < RESERVE_BASE) return 'tecNO_DST_INSUF_XRP';
-      } else if ((dstRoot.Flags & lsf.RequireDestTag) && tx.DestinationTag === undefined) return 'tecDST_TAG_NEEDED';
-      else if (dstRoot.Flags & lsf.DepositAuth) return 'tecNO_PERMISSION';
+      if (!dstRoot && drops < RESERVE_BASE) return 'tecNO_DST_INSUF_XRP';
       const src = this.root(tx.Account);
       const mmm = reserve(src.OwnerCount) > BigInt(tx.Fee) ? reserve(src.OwnerCount) : BigInt(tx.Fee);
       if (prior < drops + mmm) return 'tecUNFUNDED_PAYMENT';
@@ -313,41 +292,25 @@ class Apply {
       return 'tesSUCCESS';
     }
     if (!dstRoot) return 'tecNO_DST';
-    if ((dstRoot.Flags & lsf.RequireDestTag) && tx.DestinationTag === undefined) return 'tecDST_TAG_NEEDED';
-    if ((dstRoot.Flags & lsf.DepositAuth) && dst !== tx.Account) return 'tecNO_PERMISSION';
-    const partial = !!(tx.Flags & 0x20000);
+    // a token (and SendMax, if any, in it): issuer to holder, holder to issuer, or holder to holder through the issuer
     const wantV = num(tx.Amount);
-    const give = tx.SendMax ? asset(tx.SendMax) : want;
-    let delivered;
-    if (!sameAsset(give, want) && !(give.currency === want.currency && give.currency !== 'XRP' && give.issuer === tx.Account)) {
-      // another currency: take offers of the books, as the sender
-      const { got } = this.cross(tx.Account, want, give, wantV, Math.min(num(tx.SendMax), this.funds(tx.Account, give)));
-      if (got <= 0) return 'tecPATH_DRY';
-      if (got < wantV && !partial) return 'tecPATH_PARTIAL';
-      if (dst !== tx.Account) this.transfer(tx.Account, dst, want, got);
-      delivered = got;
-    } else {
-      // the same token: issuer to holder, holder to issuer, or holder to holder through the issuer
-      const iss = want.issuer, as = want;
-      const through = tx.Account !== iss && dst !== iss;
-      const rate = through ? this.transferRate(iss) : 1;
-      let cap = Infinity;
-      if (dst !== iss) {
-        const l = this.line(dst, iss, as.currency);
-        cap = l ? Math.max(0, Number((l.LowLimit.issuer === dst ? l.LowLimit : l.HighLimit).value) - this.lineBalance(l, dst)) : 0;
-      }
-      if (through) {
-        const l1 = this.line(tx.Account, iss, as.currency), l2 = this.line(iss, dst, as.currency);
-        const blocked = l => l && (l.Flags & (l.LowLimit.issuer === iss ? lsf.LowNoRipple : lsf.HighNoRipple));
-        if (blocked(l1) && blocked(l2)) cap = 0;
-      }
-      const maxSend = tx.SendMax ? num(tx.SendMax) : wantV;
-      delivered = round15(Math.min(wantV, cap, this.funds(tx.Account, as) / rate, maxSend / rate));
-      if (delivered <= 0) return 'tecPATH_DRY';
-      if (delivered < wantV && !partial) return 'tecPATH_PARTIAL';
-      this.transfer(tx.Account, dst, as, delivered);
+    const iss = want.issuer, as = want;
+    const through = tx.Account !== iss && dst !== iss;
+    let cap = Infinity;
+    if (dst !== iss) {
+      const l = this.line(dst, iss, as.currency);
+      cap = l ? Math.max(0, Number((l.LowLimit.issuer === dst ? l.LowLimit : l.HighLimit).value) - this.lineBalance(l, dst)) : 0;
     }
-    if (tx.DeliverMin && delivered < num(tx.DeliverMin)) return 'tecPATH_PARTIAL';
+    if (through) {
+      const l1 = this.line(tx.Account, iss, as.currency), l2 = this.line(iss, dst, as.currency);
+      const blocked = l => l && (l.Flags & (l.LowLimit.issuer === iss ? lsf.LowNoRipple : lsf.HighNoRipple));
+      if (blocked(l1) && blocked(l2)) cap = 0;
+    }
+    const maxSend = tx.SendMax ? num(tx.SendMax) : wantV;
+    const delivered = round15(Math.min(wantV, cap, this.funds(tx.Account, as), maxSend));
+    if (delivered <= 0) return 'tecPATH_DRY';
+    if (delivered < wantV) return 'tecPATH_PARTIAL';
+    this.transfer(tx.Account, dst, as, delivered);
     this.delivered = amount(want, delivered);
     return 'tesSUCCESS';
   }
@@ -358,8 +321,7 @@ class Apply {
     if (!this.root(peer)) return 'tecNO_DST';
     const idx = K.line(me, peer, lim.currency);
     const exists = !!this.view.get(idx);
-    const setting = Number(lim.value) !== 0 || (f & 0x100000) || tx.QualityIn || tx.QualityOut;
-    if (!exists && !setting) return 'tecNO_LINE_REDUNDANT';
+    if (!exists && Number(lim.value) === 0) return 'tecNO_LINE_REDUNDANT';
     const myRoot = this.root(me);
     const reserveNeeded = myRoot.OwnerCount < 2 ? 0n : reserve(myRoot.OwnerCount + 1);
     if (!exists && prior < reserveNeeded) return 'tecNO_LINE_INSUF_RESERVE';
@@ -368,12 +330,7 @@ class Apply {
     line[side + 'Limit'] = { currency: lim.currency, issuer: me, value: iouText(round15(Number(lim.value))) };
     if (f & 0x20000) line.Flags |= lsf[side + 'NoRipple'];
     if (f & 0x40000) line.Flags &= ~lsf[side + 'NoRipple'];
-    if (f & 0x100000) line.Flags |= lsf[side + 'Freeze'];
     if (f & 0x200000) line.Flags &= ~lsf[side + 'Freeze'];
-    for (const q of ['QualityIn', 'QualityOut']) {
-      if (tx[q] === undefined) continue;
-      if (tx[q] && tx[q] !== 1e9) line[side + q] = tx[q]; else delete line[side + q];
-    }
     const hadReserve = !!(line.Flags & lsf[side + 'Reserve']);
     if (exists && !hadReserve && this.sideNonDefault(line, side) && prior < reserveNeeded) return 'tecINSUF_RESERVE_LINE';
     this.settleLine(idx);
@@ -386,13 +343,10 @@ class Apply {
     const give = asset(tx.TakerGets), want = asset(tx.TakerPays);
     if (tx.OfferSequence) { const old = K.offer(tx.Account, tx.OfferSequence); if (this.view.get(old)) this.deleteOffer(old); }
     for (const as of [give, want]) if (as.currency !== 'XRP' && !this.root(as.issuer)) return 'tecNO_ISSUER';
-    if (tx.Expiration !== undefined && tx.Expiration <= this.closeTime) return 'tecEXPIRED';
     if (this.funds(tx.Account, give) <= 0) return 'tecUNFUNDED_OFFER';
     const wantV = num(tx.TakerPays), giveV = num(tx.TakerGets);
     const { got, gave } = this.cross(tx.Account, want, give, wantV, Math.min(giveV, this.funds(tx.Account, give)),
-      { sell, passive: !!(f & 0x10000), limit: round15(giveV / wantV) });
-    if ((f & 0x40000) && (sell ? gave < giveV : got < wantV)) return 'tecKILLED';
-    if (f & 0x20000) return got > 0 ? 'tesSUCCESS' : 'tecKILLED';
+      { sell, limit: round15(giveV / wantV) });
     let giveLeft, wantLeft;
     if (sell) { giveLeft = round15(giveV - gave); wantLeft = round15(giveLeft * wantV / giveV); }
     else { wantLeft = round15(wantV - got); giveLeft = round15(wantLeft * giveV / wantV); }
@@ -409,9 +363,7 @@ class Apply {
       TakerPaysCurrency: curHex(want.currency), TakerPaysIssuer: issHex(want) });
     this.dirAdd(K.ownerDir(tx.Account), idx, { Owner: tx.Account });
     const offer = { LedgerEntryType: 'Offer', Account: tx.Account, Sequence: seq, TakerPays: pays, TakerGets: gets,
-      BookDirectory: bookDir, BookNode: '0', OwnerNode: '0', Flags: (f & 0x10000 ? lsf.Passive : 0) | (sell ? lsf.Sell : 0),
-      PreviousTxnID: '0'.repeat(64), PreviousTxnLgrSeq: 0 };
-    if (tx.Expiration !== undefined) offer.Expiration = tx.Expiration;
+      BookDirectory: bookDir, BookNode: '0', OwnerNode: '0', Flags: sell ? lsf.Sell : 0, PreviousTxnID: '0'.repeat(64), PreviousTxnLgrSeq: 0 };
     this.view.insert(idx, offer);
     this.adjOwner(tx.Account, 1);
     return 'tesSUCCESS';
@@ -440,22 +392,7 @@ class Apply {
 
   AccountSet() {
     const { tx } = this, r = this.modRoot(tx.Account);
-    if (tx.SetFlag === 4 && !r.RegularKey) return 'tecNO_ALTERNATIVE_KEY';
-    if (ASF[tx.SetFlag]) r.Flags |= ASF[tx.SetFlag];
-    if (ASF[tx.ClearFlag]) r.Flags &= ~ASF[tx.ClearFlag];
-    const tf = tx.Flags ?? 0;
-    if (tf & 0x10000) r.Flags |= lsf.RequireDestTag;
-    if (tf & 0x20000) r.Flags &= ~lsf.RequireDestTag;
-    if (tf & 0x40000) r.Flags |= lsf.RequireAuth;
-    if (tf & 0x80000) r.Flags &= ~lsf.RequireAuth;
-    if (tf & 0x100000) r.Flags |= lsf.DisallowXRP;
-    if (tf & 0x200000) r.Flags &= ~lsf.DisallowXRP;
-    const field = (name, empty) => { if (tx[name] === undefined) return; if (empty(tx[name])) delete r[name]; else r[name] = tx[name]; };
-    field('Domain', v => v === '');
-    field('EmailHash', v => /^0*$/.test(v));
-    field('MessageKey', v => v === '');
-    field('TransferRate', v => v === 0 || v === 1e9);
-    field('TickSize', v => v === 0 || v === 15);
+    if (tx.SetFlag === 8) r.Flags |= lsf.DefaultRipple; // asfDefaultRipple
     return 'tesSUCCESS';
   }
 }
@@ -474,7 +411,6 @@ function preflight(tx) {
       if (badAmount(tx.Amount) || (tx.SendMax && badAmount(tx.SendMax))) return 'temBAD_AMOUNT';
       if (typeof tx.Amount === 'string' && (!tx.SendMax || typeof tx.SendMax === 'string')) {
         if (tx.SendMax) return 'temBAD_SEND_XRP_MAX';
-        if (f & 0x20000) return 'temBAD_SEND_XRP_PARTIAL';
         if (tx.Destination === tx.Account) return 'temREDUNDANT';
       } else if (tx.Destination === tx.Account && (!tx.SendMax || sameAsset(asset(tx.SendMax), asset(tx.Amount)))) return 'temREDUNDANT';
       return null;
@@ -489,20 +425,16 @@ function preflight(tx) {
     }
     case 'OfferCreate':
       if (f & ~(TF_UNIVERSAL | 0xF0000)) return 'temINVALID_FLAG';
-      if ((f & 0x20000) && (f & 0x40000)) return 'temINVALID_FLAG';
       if (badAmount(tx.TakerGets) || badAmount(tx.TakerPays)) return 'temBAD_OFFER';
       if (typeof tx.TakerGets === 'string' && typeof tx.TakerPays === 'string') return 'temBAD_OFFER';
       if (sameAsset(asset(tx.TakerGets), asset(tx.TakerPays))) return 'temREDUNDANT';
-      if (tx.Expiration === 0 || tx.OfferSequence === 0) return tx.Expiration === 0 ? 'temBAD_EXPIRATION' : 'temBAD_SEQUENCE';
+      if (tx.OfferSequence === 0) return 'temBAD_SEQUENCE';
       return null;
     case 'OfferCancel':
       return tx.OfferSequence ? null : 'temBAD_SEQUENCE';
     case 'TicketCreate':
       return tx.TicketCount >= 1 && tx.TicketCount <= 250 ? null : 'temINVALID_COUNT';
     case 'AccountSet':
-      if (tx.SetFlag && tx.SetFlag === tx.ClearFlag) return 'temINVALID_FLAG';
-      if (tx.TransferRate !== undefined && tx.TransferRate !== 0 && (tx.TransferRate < 1e9 || tx.TransferRate > 2e9)) return 'temBAD_TRANSFER_RATE';
-      if (tx.TickSize !== undefined && tx.TickSize !== 0 && (tx.TickSize < 3 || tx.TickSize > 15)) return 'temBAD_TICK_SIZE';
       return null;
     default:
       return 'temDISABLED';
@@ -599,7 +531,7 @@ class Ledger extends EventEmitter {
       parent_close_time: parent ? parent.header.close_time : 0, close_time, close_time_resolution: 10, close_flags: 0,
     };
     header.ledger_hash = xrpl.hashes.hashLedgerHeader(header);
-    this.ledgers.push({ header, state, txs: record ? [record.hash] : [] });
+    this.ledgers.push({ header, state });
     return header;
   }
 
@@ -610,12 +542,7 @@ class Ledger extends EventEmitter {
     const root = state.get(rootIdx);
     let ter = preflight(tx);
     if (!ter && !root) ter = 'terNO_ACCOUNT';
-    if (!ter && tx.Signers) ter = 'tefNOT_MULTI_SIGNING';
-    if (!ter) {
-      const signer = xrpl.deriveAddress(tx.SigningPubKey);
-      if (signer === tx.Account) { if (root.Flags & lsf.DisableMaster) ter = 'tefMASTER_DISABLED'; }
-      else if (signer !== root.RegularKey) ter = 'tefBAD_AUTH';
-    }
+    if (!ter && xrpl.deriveAddress(tx.SigningPubKey) !== tx.Account) ter = 'tefBAD_AUTH';
     if (!ter && tx.TicketSequence !== undefined) {
       if (!state.get(K.ticket(tx.Account, tx.TicketSequence))) ter = tx.TicketSequence >= root.Sequence ? 'terPRE_TICKET' : 'tefNO_TICKET';
     } else if (!ter && tx.Sequence !== root.Sequence) ter = tx.Sequence < root.Sequence ? 'tefPAST_SEQ' : 'terPRE_SEQ';
@@ -627,7 +554,7 @@ class Ledger extends EventEmitter {
     // fee and sequence (or ticket), then the transaction itself in its own sandbox
     const closeTime = Math.max(rippleTime(), v.header.close_time + 1);
     const view = new View(state);
-    const outer = new Apply(view, tx, hash, seq, closeTime);
+    const outer = new Apply(view, tx, hash, seq);
     const prior = BigInt(root.Balance);
     outer.addXrp(tx.Account, -BigInt(tx.Fee));
     if (tx.TicketSequence !== undefined) {
@@ -638,7 +565,7 @@ class Ledger extends EventEmitter {
       r.OwnerCount -= 1;
       if (--r.TicketCount === 0) delete r.TicketCount;
     } else outer.modRoot(tx.Account).Sequence += 1;
-    const inner = new Apply(new View(view), tx, hash, seq, closeTime);
+    const inner = new Apply(new View(view), tx, hash, seq);
     ter = inner[tx.TransactionType](prior);
     if (ter === 'tesSUCCESS') inner.view.commit();
 
@@ -655,10 +582,7 @@ class Ledger extends EventEmitter {
     }
     for (const [, e] of view.changes) if (e && 'PreviousTxnID' in e) { e.PreviousTxnID = hash; e.PreviousTxnLgrSeq = seq; }
     const meta = { AffectedNodes: affectedNodes(state, view.changes, view.lastSeen), TransactionIndex: 0, TransactionResult: ter };
-    if (ter === 'tesSUCCESS' && inner.delivered !== undefined) {
-      if (tx.Flags & 0x20000) meta.DeliveredAmount = inner.delivered;
-      meta.delivered_amount = inner.delivered;
-    }
+    if (ter === 'tesSUCCESS' && inner.delivered !== undefined) meta.delivered_amount = inner.delivered;
     const next = new Map(state);
     for (const [i, e] of view.changes) e ? next.set(i, e) : next.delete(i);
     const record = { hash, tx, meta };
@@ -669,7 +593,6 @@ class Ledger extends EventEmitter {
       accounts: affectedAccounts(tx, meta) });
     this.txs.set(hash, record);
     this.emit('transaction', record);
-    this.emit('ledgerClosed', header);
     return { ter, applied: true };
   }
 }

@@ -20,7 +20,6 @@ const ERRORS = {
   entryNotFound: [21, 'Entry not found.'],
   invalidParams: [31, 'Invalid parameters.'],
   lgrNotFound: [21, 'ledgerNotFound'],
-  malformedStream: [70, 'Stream malformed.'],
   txnNotFound: [29, 'Transaction not found.'],
   unknownCmd: [32, 'Unknown method.'],
 };
@@ -110,26 +109,16 @@ const commands = {
     } };
   },
 
-  fee: () => ({
-    current_ledger_size: '0', current_queue_size: '0', expected_ledger_size: '1000', ledger_current_index: ledger.currentIndex,
-    drops: { base_fee: String(BASE_FEE), median_fee: '5000', minimum_fee: String(BASE_FEE), open_ledger_fee: String(BASE_FEE) },
-    levels: { median_level: '128000', minimum_level: '256', open_ledger_level: '256', reference_level: '256' },
-    max_queue_size: '20000',
-  }),
-
   ledger(req) {
     const l = pickLedger(req), h = l.header;
     if (l.current) return { ledger: { closed: false, ledger_index: h.ledger_index, parent_hash: ledger.validated.header.ledger_hash,
-      total_coins: ledger.validated.header.total_coins, transactions: req.transactions ? [] : undefined }, ...ledgerFields(l) };
+      total_coins: ledger.validated.header.total_coins }, ...ledgerFields(l) };
     const out = { account_hash: h.account_hash, close_flags: h.close_flags, close_time: h.close_time, close_time_human: humanTime(h.close_time),
       close_time_iso: isoTime(h.close_time), close_time_resolution: h.close_time_resolution, closed: true, ledger_hash: h.ledger_hash,
       ledger_index: h.ledger_index, parent_close_time: h.parent_close_time, parent_hash: h.parent_hash, total_coins: h.total_coins,
       transaction_hash: h.transaction_hash };
-    if (req.transactions) out.transactions = l.txs.map(hash => req.expand ? (({ validated, ...e }) => e)(txEntry(ledger.txs.get(hash))) : hash);
     return { ledger: out, ...ledgerFields(l) };
   },
-  ledger_closed: () => ({ ledger_hash: ledger.validated.header.ledger_hash, ledger_index: ledger.validated.header.ledger_index }),
-  ledger_current: () => ({ ledger_current_index: ledger.currentIndex }),
 
   account_info(req) {
     const a = account(req), l = pickLedger(req), r = rootOf(l, a);
@@ -139,23 +128,19 @@ const commands = {
         disableMasterKey: !!(f & lsf.DisableMaster), disallowIncomingXRP: !!(f & lsf.DisallowXRP), globalFreeze: !!(f & lsf.GlobalFreeze),
         noFreeze: !!(f & lsf.NoFreeze), passwordSpent: !!(f & 0x10000), requireAuthorization: !!(f & lsf.RequireAuth),
         requireDestinationTag: !!(f & lsf.RequireDestTag) },
-      ...(req.signer_lists ? { signer_lists: [] } : {}), ...ledgerFields(l) };
+      ...ledgerFields(l) };
   },
 
   account_objects(req) {
     const a = account(req), l = pickLedger(req);
     rootOf(l, a);
-    const TYPES = { offer: 'Offer', state: 'RippleState', ticket: 'Ticket', check: 'Check', escrow: 'Escrow', payment_channel: 'PayChannel',
-      deposit_preauth: 'DepositPreauth', signer_list: 'SignerList', nft_offer: 'NFTokenOffer', nft_page: 'NFTokenPage', amm: 'AMM' };
+    const TYPES = { offer: 'Offer', ticket: 'Ticket' };
     let type;
     if (req.type !== undefined) {
-      const t = String(req.type).toLowerCase();
-      type = Object.entries(TYPES).find(([k, v]) => k === t || v.toLowerCase() === t)?.[1];
+      type = TYPES[String(req.type).toLowerCase()];
       if (!type) throw new RpcError('invalidParams', "Invalid field 'type'.");
     }
-    const blockers = new Set(['RippleState', 'Check', 'Escrow', 'PayChannel', 'NFTokenPage']);
-    const items = ownedObjects(l, a).filter(([, e]) => (!type || e.LedgerEntryType === type) &&
-      (!req.deletion_blockers_only || blockers.has(e.LedgerEntryType)));
+    const items = ownedObjects(l, a).filter(([, e]) => !type || e.LedgerEntryType === type);
     const { slice, limit, marker } = page(items, req);
     return { account: a, account_objects: slice.map(([i, e]) => withIndex(i, e)), ...ledgerFields(l), ...(marker ? { limit, marker } : {}) };
   },
@@ -173,12 +158,10 @@ const commands = {
       const otherAcc = e[other + 'Limit'].issuer;
       const defRipple = x => !!(l.state.get(K.account(x)).Flags & lsf.DefaultRipple);
       const line = { account: otherAcc, balance: iouText(bal), currency: e.Balance.currency, limit: e[me + 'Limit'].value,
-        limit_peer: e[other + 'Limit'].value, quality_in: e[me + 'QualityIn'] ?? 0, quality_out: e[me + 'QualityOut'] ?? 0 };
+        limit_peer: e[other + 'Limit'].value, quality_in: 0, quality_out: 0 };
       const noRipple = !!(e.Flags & lsf[me + 'NoRipple']), noRipplePeer = !!(e.Flags & lsf[other + 'NoRipple']);
       if (noRipple || !defRipple(a)) line.no_ripple = noRipple;
       if (noRipplePeer || !defRipple(otherAcc)) line.no_ripple_peer = noRipplePeer;
-      if (e.Flags & lsf[me + 'Freeze']) line.freeze = true;
-      if (e.Flags & lsf[other + 'Freeze']) line.freeze_peer = true;
       return line;
     });
     return { account: a, lines, ...ledgerFields(l), ...(marker ? { limit, marker } : {}) };
@@ -186,17 +169,11 @@ const commands = {
 
   ledger_entry(req) {
     const l = pickLedger(req);
-    let idx;
-    const rs = req.ripple_state, of = req.offer, tk = req.ticket;
-    if (typeof req.index === 'string') idx = req.index.toUpperCase();
-    else if (req.account_root !== undefined) idx = K.account(account(req, 'account_root'));
-    else if (rs !== undefined) {
-      if (!Array.isArray(rs.accounts) || rs.accounts.length !== 2 || typeof rs.currency !== 'string' ||
-        !rs.accounts.every(x => xrpl.isValidClassicAddress(x)) || rs.accounts[0] === rs.accounts[1]) throw new RpcError('malformedRequest', 'Malformed request.');
-      idx = K.line(rs.accounts[0], rs.accounts[1], rs.currency);
-    } else if (of !== undefined) idx = typeof of === 'string' ? of.toUpperCase() : K.offer(account(of), Number(of.seq));
-    else if (tk !== undefined) idx = typeof tk === 'string' ? tk.toUpperCase() : K.ticket(account(tk), Number(tk.ticket_seq));
-    else throw new RpcError('invalidParams', 'No ledger_entry params provided.');
+    const rs = req.ripple_state;
+    if (rs === undefined) throw new RpcError('invalidParams', 'No ledger_entry params provided.');
+    if (!Array.isArray(rs.accounts) || rs.accounts.length !== 2 || typeof rs.currency !== 'string' ||
+      !rs.accounts.every(x => xrpl.isValidClassicAddress(x)) || rs.accounts[0] === rs.accounts[1]) throw new RpcError('malformedRequest', 'Malformed request.');
+    const idx = K.line(rs.accounts[0], rs.accounts[1], rs.currency);
     const e = l.state.get(idx);
     if (!e) throw new RpcError('entryNotFound', undefined, ledgerFields(l));
     return { index: idx, ...ledgerFields(l), node: withIndex(idx, e) };
@@ -204,16 +181,14 @@ const commands = {
 
   account_tx(req) {
     const a = account(req);
-    const min = Number(req.ledger_index_min ?? -1), max = Number(req.ledger_index_max ?? -1);
-    const lo = min < 0 ? 1 : min, hi = max < 0 ? ledger.validated.header.ledger_index : max;
-    let recs = ledger.txList.filter(r => r.accounts?.includes(a) && r.ledger_index >= lo && r.ledger_index <= hi);
-    if (!req.forward) recs = recs.reverse();
+    // newest first (forward: false), from the first ledger to the last validated one
+    const recs = ledger.txList.filter(r => r.accounts?.includes(a)).reverse();
     const limit = limitOf(req, 200);
     let start = 0;
     if (req.marker) start = Math.max(0, recs.findIndex(r => r.ledger_index === Number(req.marker.ledger)));
     const slice = recs.slice(start, start + limit), next = recs[start + limit];
-    return { account: a, ledger_index_min: lo, ledger_index_max: hi, limit, ...(next ? { marker: { ledger: next.ledger_index, seq: 0 } } : {}),
-      transactions: slice.map(txEntry), validated: true };
+    return { account: a, ledger_index_min: 1, ledger_index_max: ledger.validated.header.ledger_index, limit,
+      ...(next ? { marker: { ledger: next.ledger_index, seq: 0 } } : {}), transactions: slice.map(txEntry), validated: true };
   },
 
   tx(req) {
@@ -226,11 +201,9 @@ const commands = {
     if (typeof req.tx_blob !== 'string') throw new RpcError('invalidParams', "Missing field 'tx_blob'.");
     let tx;
     try { tx = xrpl.decode(req.tx_blob); } catch (e) { throw new RpcError('invalidTransaction', undefined, { error_exception: e.message }); }
-    if (!tx.Signers) {
-      let ok = false;
-      try { ok = xrpl.verifySignature(req.tx_blob); } catch { ok = false; }
-      if (!ok) throw new RpcError('invalidTransaction', undefined, { error_exception: 'fails local checks: Invalid signature.' });
-    }
+    let ok = false;
+    try { ok = xrpl.verifySignature(req.tx_blob); } catch { ok = false; }
+    if (!ok) throw new RpcError('invalidTransaction', undefined, { error_exception: 'fails local checks: Invalid signature.' });
     const hash = xrpl.hashes.hashSignedTx(req.tx_blob);
     const { ter, applied } = ledger.submit(tx, hash);
     const [code, message] = RESULTS[ter];
@@ -246,17 +219,9 @@ const commands = {
 };
 
 function subscription(req, ws, on) {
-  const accounts = [...(req.accounts ?? []), ...(req.accounts_proposed ?? [])];
+  const accounts = req.accounts ?? [];
   for (const a of accounts) if (typeof a !== 'string' || !xrpl.isValidClassicAddress(a)) throw new RpcError('actMalformed');
-  const streams = req.streams ?? [];
-  for (const s of streams) if (!['ledger', 'transactions', 'server'].includes(s)) throw new RpcError('malformedStream');
   for (const a of accounts) on ? ws.accounts.add(a) : ws.accounts.delete(a);
-  for (const s of streams) on ? ws.streams.add(s) : ws.streams.delete(s);
-  if (on && streams.includes('ledger')) {
-    const h = ledger.validated.header;
-    return { fee_base: Number(BASE_FEE), ledger_hash: h.ledger_hash, ledger_index: h.ledger_index, ledger_time: h.close_time,
-      reserve_base: Number(RESERVE_BASE), reserve_inc: Number(RESERVE_INC), validated_ledgers: `1-${h.ledger_index}` };
-  }
   return {};
 }
 
@@ -264,13 +229,12 @@ function subscription(req, ws, on) {
 const wss = new WebSocketServer({ host: '127.0.0.1', port });
 wss.on('connection', ws => {
   ws.accounts = new Set();
-  ws.streams = new Set();
   ws.on('message', data => {
     let req;
     try { req = JSON.parse(data); } catch { return ws.send(JSON.stringify({ error: 'jsonInvalid', error_code: 2, error_message: 'JSON parse error', status: 'error', type: 'response' })); }
     for (const k of Object.keys(req)) if (req[k] === null) delete req[k];
     const base = { id: req.id, ...(req.api_version !== undefined ? { api_version: req.api_version } : {}) };
-    const name = req.command ?? req.method;
+    const name = req.command;
     try {
       const handler = Object.hasOwn(commands, name) ? commands[name] : null;
       if (!handler) throw new RpcError('unknownCmd');
@@ -285,18 +249,13 @@ wss.on('connection', ws => {
   });
 });
 
-// validated transactions and closed ledgers go to subscribers, after the submit answer
+// validated transactions go to the subscribers of their accounts, after the submit answer
 ledger.on('transaction', rec => setImmediate(() => {
   const [code, message] = RESULTS[rec.meta.TransactionResult];
   const msg = JSON.stringify({ close_time_iso: isoTime(rec.date), engine_result: rec.meta.TransactionResult, engine_result_code: code,
     engine_result_message: message, hash: rec.hash, ledger_hash: rec.ledger_hash, ledger_index: rec.ledger_index, meta: rec.meta,
     status: 'closed', tx_json: txJson(rec), type: 'transaction', validated: true });
-  for (const ws of wss.clients) if (ws.streams.has('transactions') || rec.accounts.some(a => ws.accounts.has(a))) ws.send(msg);
-}));
-ledger.on('ledgerClosed', h => setImmediate(() => {
-  const msg = JSON.stringify({ fee_base: Number(BASE_FEE), ledger_hash: h.ledger_hash, ledger_index: h.ledger_index, ledger_time: h.close_time,
-    reserve_base: Number(RESERVE_BASE), reserve_inc: Number(RESERVE_INC), txn_count: 1, type: 'ledgerClosed', validated_ledgers: `1-${h.ledger_index}` });
-  for (const ws of wss.clients) if (ws.streams.has('ledger')) ws.send(msg);
+  for (const ws of wss.clients) if (rec.accounts.some(a => ws.accounts.has(a))) ws.send(msg);
 }));
 
 wss.on('listening', () => console.log(`XRP Ledger server on ws://127.0.0.1:${port} (validated ledger ${ledger.validated.header.ledger_index})`));
