@@ -537,7 +537,7 @@ class Ledger extends EventEmitter {
 
   // apply a decoded, signature-checked transaction; returns its engine result
   submit(tx, hash) {
-    const v = this.validated, state = v.state, seq = this.currentIndex;
+    const state = this.validated.state, seq = this.currentIndex;
     const rootIdx = K.account(tx.Account);
     const root = state.get(rootIdx);
     let ter = preflight(tx);
@@ -552,7 +552,6 @@ class Ledger extends EventEmitter {
     if (ter) return { ter, applied: false };
 
     // fee and sequence (or ticket), then the transaction itself in its own sandbox
-    const closeTime = Math.max(rippleTime(), v.header.close_time + 1);
     const view = new View(state);
     const outer = new Apply(view, tx, hash, seq);
     const prior = BigInt(root.Balance);
@@ -587,7 +586,7 @@ class Ledger extends EventEmitter {
     for (const [i, e] of view.changes) e ? next.set(i, e) : next.delete(i);
     const record = { hash, tx, meta };
     this.burnt += BigInt(tx.Fee);
-    const header = this.close(next, record, closeTime);
+    const header = this.close(next, record, rippleTime());
     this.txList.push(record);
     Object.assign(record, { ledger_index: header.ledger_index, ledger_hash: header.ledger_hash, date: header.close_time,
       accounts: affectedAccounts(tx, meta) });
