@@ -371,11 +371,10 @@ public sealed class OfferWizardFormModel
 
         if (IsSellOffer)
         {
-            // The driving side's amount is passed together with the price. TraderCalculator
-            // returns the counter amount, which overwrites the opposite field, so the stored
-            // values follow its rounding.
-            Trade = new TraderCalculator(Volume, null, Price, !_isGetHasIssuer, !_isPayHasIssuer);
-            Total = Trade.Amount;
+            // The driving side's amount is passed with the counter amount that SetVolume, SetTotal,
+            // SetPrice or SelectOffer worked out, so a typed field keeps what was typed and the
+            // lines below show what Save sends.
+            Trade = new TraderCalculator(Volume, Total, Price, !_isGetHasIssuer, !_isPayHasIssuer);
             // The "0.################" format shows up to 16 decimals with no trailing zeros or
             // grouping.
             ToSpendValue = Trade.Volume.ToString("0.################", CultureInfo.InvariantCulture) + " " + OrderTakerGetsCurrency.Name;
@@ -383,8 +382,7 @@ public sealed class OfferWizardFormModel
         }
         else
         {
-            Trade = new TraderCalculator(Total, null, Price, !_isPayHasIssuer, !_isGetHasIssuer);
-            Volume = Trade.Amount;
+            Trade = new TraderCalculator(Total, Volume, Price, !_isPayHasIssuer, !_isGetHasIssuer);
             ToSpendValue = Trade.Amount.ToString("0.################", CultureInfo.InvariantCulture) + " " + OrderTakerGetsCurrency.Name;
             ToReceiveValue = Trade.Volume.ToString("0.################", CultureInfo.InvariantCulture) + " " + OrderTakerPaysCurrency.Name;
         }
