@@ -69,13 +69,14 @@ public class WalletConnectServiceTests
         return (service, provider);
     }
 
-    private static LocalDapp Dapp(string name, string @namespace = "xrpl") => LocalDapp.Create(
-        new RequiredNamespaces
-        {
-            [@namespace] = new() { Chains = [$"{@namespace}:1"], Methods = ["xrpl_signTransaction"], Events = [] }
-        },
-        new(),
-        new Metadata { Name = name, Url = "http://127.0.0.1:5173", Description = $"{name} dApp", Icons = ["http://127.0.0.1:5173/icon.png"] });
+    private static LocalDapp Dapp(string name, params string[] namespaces)
+    {
+        var required = new RequiredNamespaces();
+        foreach (var @namespace in namespaces.DefaultIfEmpty("xrpl"))
+            required[@namespace] = new() { Chains = [$"{@namespace}:1"], Methods = [$"{@namespace}_signTransaction"], Events = [] };
+        return LocalDapp.Create(required, new(),
+            new Metadata { Name = name, Url = "http://127.0.0.1:5173", Description = $"{name} dApp", Icons = ["http://127.0.0.1:5173/icon.png"] });
+    }
 
     private static Task<TransactionDetailsDto?> StoredDetails(ServiceProvider provider) =>
         provider.GetRequiredService<ISessionStorageService>().GetAsync<TransactionDetailsDto>(SessionStorageKeys.TransactionDetails);
@@ -89,10 +90,10 @@ public class WalletConnectServiceTests
     }
 
     [Fact]
-    public async Task PairingUri_StoresTheProposalForTheConfirmPage()
+    public async Task PairingUri_StoresTheProposalForTheConfirmPage_EveryNamespaceListed()
     {
         var (service, provider) = Start();
-        var dapp = Dapp("Exchange");
+        var dapp = Dapp("Exchange", "xrpl", "eip155");
 
         await service.PairAsync(dapp.Uri);
 
@@ -103,6 +104,10 @@ public class WalletConnectServiceTests
         Assert.Equal("xrpl", details.Details["namespace_1"]);
         Assert.Equal("xrpl:1", details.Details["chain_1"]);
         Assert.Equal("xrpl_signTransaction", details.Details["method_1"]);
+        Assert.Equal(("eip155", "eip155:1", "eip155_signTransaction"), (details.Details["namespace_2"], details.Details["chain_2"], details.Details["method_2"]));
+
+        await service.ApproveSessionAsync(details.Proposal.Value, Account);
+        Assert.Equal(["xrpl", "eip155"], (await dapp.WaitForSessionAsync()).Namespaces.Keys);
     }
 
     [Fact]

@@ -479,23 +479,20 @@ public sealed class WalletConnectService : IWalletConnectService
                 Memo = proposal.Proposer.Metadata.Description
             };
 
-            // Numbering keys per kind keeps dictionary keys unique within one namespace, e.g.
-            // chain_1, chain_2, event_1.
+            // Numbering keys per kind keeps dictionary keys unique, e.g. chain_1, chain_2, event_1.
             var i = 1;
+            int chainNo = 1, eventNo = 1, methodNo = 1;
             foreach (var namespaceSpace in requiredNamespaces)
             {
                 tran.Details.Add($"namespace_{i++}", namespaceSpace.Key);
 
-                // j restarts for each namespace, so a second namespace repeats keys like chain_1
-                // and Add throws; the catch below then reports the error.
-                var j = 1;
-                foreach (var chains in namespaceSpace.Value.Chains) tran.Details.Add($"chain_{j++}", chains);
+                // Each kind numbers on from one namespace to the next, so a second namespace adds
+                // chain_2 rather than repeating chain_1.
+                foreach (var chains in namespaceSpace.Value.Chains) tran.Details.Add($"chain_{chainNo++}", chains);
 
-                j = 1;
-                foreach (var events in namespaceSpace.Value.Events) tran.Details.Add($"event_{j++}", events);
+                foreach (var events in namespaceSpace.Value.Events) tran.Details.Add($"event_{eventNo++}", events);
 
-                j = 1;
-                foreach (var methods in namespaceSpace.Value.Methods) tran.Details.Add($"method_{j++}", methods);
+                foreach (var methods in namespaceSpace.Value.Methods) tran.Details.Add($"method_{methodNo++}", methods);
             }
 
             // Details are stored before navigating so the confirm page can load them again after a
