@@ -11,7 +11,7 @@ setup();
 
 const W = 640, H = 480;
 // A wallet whose request QR code the scanner's decoder (ZXing, in html5-qrcode) reads: it misses the finder
-// patterns of a few codes in twenty, whatever their size in the frame, so a generated address would fail at random.
+// patterns of about one code in fifteen, whatever their size in the frame, so a generated address would fail at random.
 const MAIN = { seed: 'ssv7BoySF7EybpgX1QhJyowKidMJX', address: 'r4Twd4MDHgep5qhRavuD2ukfzD1mQRP3VC' };
 
 // The request popup's QR code, drawn in the middle of a white camera frame; the frame's luma.
