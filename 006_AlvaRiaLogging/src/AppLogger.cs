@@ -39,21 +39,25 @@ public class AppLogger : ILogger
             return;
         }
 
-        Messages.Add(new AppLogMessage
+        // Loggers on other threads and the log service share the list, so each change holds its lock.
+        lock (Messages)
         {
-            Date = DateTime.UtcNow,
-            LogLevel = logLevel,
-            Location = _name,
-            Message = formatter(state, exception),
-            Exception = exception
-        });
+            Messages.Add(new AppLogMessage
+            {
+                Date = DateTime.UtcNow,
+                LogLevel = logLevel,
+                Location = _name,
+                Message = formatter(state, exception),
+                Exception = exception
+            });
 
-        // Each add can exceed the cap by at most one, so removing the single oldest entry keeps
-        // the count at MaxMessageCount. With the default of 50, the 51st add drops the first
-        // entry.
-        if (Messages.Count > _getCurrentConfig().MaxMessageCount)
-        {
-            Messages.RemoveAt(0);
+            // Each add can exceed the cap by at most one, so removing the single oldest entry keeps
+            // the count at MaxMessageCount. With the default of 50, the 51st add drops the first
+            // entry.
+            if (Messages.Count > _getCurrentConfig().MaxMessageCount)
+            {
+                Messages.RemoveAt(0);
+            }
         }
     }
 }

@@ -4,7 +4,10 @@ internal class LogService : ILogService
 {
     public void Clear()
     {
-        AppLogger.Messages.Clear();
+        lock (AppLogger.Messages)
+        {
+            AppLogger.Messages.Clear();
+        }
     }
 
     public List<AppLogMessage> GetAll()
@@ -15,7 +18,11 @@ internal class LogService : ILogService
 
     public IEnumerable<AppLogMessage> GetAllRecursive()
     {
-        // Newest first by timestamp; equal timestamps keep their insertion order.
-        return AppLogger.Messages.OrderByDescending(x => x.Date);
+        // Newest first by timestamp; equal timestamps keep their insertion order. Sorted under the
+        // loggers' lock, so an entry logged meanwhile can't break the enumeration.
+        lock (AppLogger.Messages)
+        {
+            return AppLogger.Messages.OrderByDescending(x => x.Date).ToList();
+        }
     }
 }
