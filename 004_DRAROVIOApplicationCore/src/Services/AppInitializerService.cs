@@ -93,14 +93,14 @@ internal class AppInitializerService : IAppInitializerService
     private async ValueTask ApplyMigrationsAsync(StartUpProgress progress)
     {
         // Migrations up to and including the stored name are skipped. If the stored name matches
-        // no registered type, every migration is skipped.
+        // no registered type (renamed or removed), those that sort after it still run.
         var lastMigration = await _appSysStorage.GetLastMigrationNameAsync();
         var skip = !string.IsNullOrEmpty(lastMigration);
 
         foreach (var appMigration in _migrationActions)
         {
             var migrationName = appMigration.GetType().Name;
-            if (skip)
+            if (skip && string.Compare(migrationName, lastMigration) <= 0)
             {
                 _logger.LogInformation($"Skip migration {appMigration.GetType().Name}");
                 _progress.SetMessage($"Skip migration {appMigration.GetType().Name}");
@@ -112,8 +112,8 @@ internal class AppInitializerService : IAppInitializerService
                     skip = false;
                 }
 
-                // Skipped migrations never complete a step, so Progress stays below 100 when
-                // migrations are resumed.
+                // A skipped migration completes its step, so Progress still reaches 100.
+                progress.CompleteCurrentStep();
                 continue;
             }
 

@@ -50,6 +50,7 @@ public class AppInitializerServiceTests
     [InlineData(null, "M_1,M_2,M_3")]
     [InlineData("M_1", "M_2,M_3")]
     [InlineData("M_3", "")]
+    [InlineData("M_2_Removed", "M_3")]
     public async Task Migrations_run_in_type_name_order_after_the_stored_one(string? stored, string expected)
     {
         var (initializer, journal, _) = Build(s => s.AddLogging());
