@@ -29,6 +29,12 @@ public class LocalStorageInterop
         return await _js.InvokeAsync<string>("localStorage.getItem", key);
     }
 
+    public bool Contains(string key)
+    {
+        // Synchronous, for the service's Contains: WebAssembly's runtime answers in process.
+        return ((IJSInProcessRuntime)_js).Invoke<string?>("localStorage.getItem", key) != null;
+    }
+
     public async Task SetAsync(string key, string value)
     {
         await _js.InvokeVoidAsync("localStorage.setItem", key, value);

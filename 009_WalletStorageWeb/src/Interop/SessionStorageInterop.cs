@@ -28,6 +28,12 @@ public class SessionStorageInterop
         return await _js.InvokeAsync<string>("sessionStorage.getItem", key);
     }
 
+    public bool Contains(string key)
+    {
+        // Synchronous, for the service's Contains: WebAssembly's runtime answers in process.
+        return ((IJSInProcessRuntime)_js).Invoke<string?>("sessionStorage.getItem", key) != null;
+    }
+
     public async Task SetAsync(string key, string value)
     {
         await _js.InvokeVoidAsync("sessionStorage.setItem", key, value);

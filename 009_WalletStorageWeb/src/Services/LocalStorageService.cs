@@ -48,9 +48,9 @@ internal class LocalStorageService : ILocalStorageService
 
     public bool Contains(string key)
     {
-        // Answers from the cached set only, so a key written by other code after the load reads as
-        // absent.
-        return _keys.Contains(key);
+        // Asks the browser until the keys are loaded; then answers from the cached set only, so a key
+        // written by other code after the load reads as absent.
+        return _keysLoaded ? _keys.Contains(key) : _storage.Contains(key);
     }
 
     public async Task<int> CountAsync()

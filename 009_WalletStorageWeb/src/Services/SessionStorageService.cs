@@ -43,8 +43,8 @@ internal class SessionStorageService : ISessionStorageService
 
     public bool Contains(string key)
     {
-        // Answers only from the cached set, not from the browser.
-        return _keys.Contains(key);
+        // Asks the browser until the keys are loaded, then answers only from the cached set.
+        return _keysLoaded ? _keys.Contains(key) : _storage.Contains(key);
     }
 
     public async Task<int> CountAsync()

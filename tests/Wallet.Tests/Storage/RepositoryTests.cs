@@ -20,6 +20,16 @@ public class RepositoryTests
             .BuildServiceProvider().CreateScope().ServiceProvider.GetRequiredService<T>();
 
     [Fact]
+    public void Contains_finds_a_key_stored_before_the_service_loaded_its_keys()
+    {
+        _js.Local["__migration_ver"] = "M_1";
+        var storage = Fresh<ILocalStorageService>();
+
+        Assert.True(storage.Contains("__migration_ver"));
+        Assert.False(storage.Contains("other"));
+    }
+
+    [Fact]
     public async Task Ids_follow_in_order_and_writes_reach_a_second_repository()
     {
         var servers = Fresh<IServerRepository>();

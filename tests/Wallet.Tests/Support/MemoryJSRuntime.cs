@@ -3,12 +3,12 @@ using Microsoft.JSInterop;
 namespace Wallet.Tests.Support;
 
 /// <summary>
-/// Test IJSRuntime that keeps localStorage and sessionStorage in memory and answers the calls
-/// Wallet.Storage.Web makes: "localStorage.getItem/setItem/removeItem/key/clear" (same for
+/// Test IJSRuntime, in process as WebAssembly's, that keeps localStorage and sessionStorage in memory
+/// and answers the calls Wallet.Storage.Web makes: "localStorage.getItem/setItem/removeItem/key/clear" (same for
 /// sessionStorage), "import" of its interop modules, and the modules' "...Interop.getAllKeys" and
 /// "...Interop.count". Share one instance between containers to share the storage.
 /// </summary>
-public sealed class MemoryJSRuntime : IJSRuntime
+public sealed class MemoryJSRuntime : IJSInProcessRuntime
 {
     public Dictionary<string, OrderedDictionary<string, string>> Stores { get; } = new()
     {
@@ -21,6 +21,9 @@ public sealed class MemoryJSRuntime : IJSRuntime
 
     /// <summary>Every identifier called, in order (module calls included).</summary>
     public List<string> Calls { get; } = new();
+
+    public TValue Invoke<TValue>(string identifier, params object?[]? args) =>
+        InvokeAsync<TValue>(identifier, CancellationToken.None, args).Result;
 
     public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args) =>
         InvokeAsync<TValue>(identifier, CancellationToken.None, args);
