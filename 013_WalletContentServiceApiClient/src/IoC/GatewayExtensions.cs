@@ -34,7 +34,8 @@ namespace WalletContentService.Api.Client.IoC
             // read.
             serializer.Converters.Add(new JsonStringEnumConverter(JsonNamingPolicy.CamelCase, true));
 
-            services.AddRefitClient<ICoinIconsServiceGateway>(_ => new RefitSettings { ContentSerializer = new SystemTextJsonContentSerializer(serializer), }, null)
+            // Multi sends each collection item as its own repeated query key, as in the browser setup.
+            services.AddRefitClient<ICoinIconsServiceGateway>(_ => new RefitSettings { ContentSerializer = new SystemTextJsonContentSerializer(serializer), CollectionFormat = CollectionFormat.Multi }, null)
             .ConfigureHttpClient((sp, c) =>
             {
                 var profiles = sp.GetRequiredService<IOptions<ServiceApiPointsConfiguration>>();
@@ -54,7 +55,7 @@ namespace WalletContentService.Api.Client.IoC
 
             });
 
-            services.AddRefitClient<ITrustlineServiceGateway>(_ => new RefitSettings { ContentSerializer = new SystemTextJsonContentSerializer(serializer), }, null)
+            services.AddRefitClient<ITrustlineServiceGateway>(_ => new RefitSettings { ContentSerializer = new SystemTextJsonContentSerializer(serializer), CollectionFormat = CollectionFormat.Multi }, null)
             .ConfigureHttpClient((sp, c) =>
             {
                 var profiles = sp.GetRequiredService<IOptions<ServiceApiPointsConfiguration>>();

@@ -26,12 +26,15 @@ public class ContentClientTests
         }
     }
 
-    private static ServiceProvider Build(Handler handler, string? configured)
+    private static ServiceProvider Build(Handler handler, string? configured, bool server = false)
     {
         var services = new ServiceCollection();
         if (configured != null)
             services.Configure<ServiceApiPointsConfiguration>(c => c.ContentServiceUri = configured);
-        services.ConfigureServiceGatewayBlazor("http://127.0.0.1:5080/");
+        if (server)
+            services.ConfigureServiceGateway();
+        else
+            services.ConfigureServiceGatewayBlazor("http://127.0.0.1:5080/");
         services.ConfigureAll<HttpClientFactoryOptions>(o => o.HttpMessageHandlerBuilderActions.Add(b => b.PrimaryHandler = handler));
         return services.BuildServiceProvider();
     }
@@ -75,5 +78,16 @@ public class ContentClientTests
         await provider.GetRequiredService<ICoinIconsService>().GetByNames(new GetCoinIconsRequest { Names = ["x"] }, CancellationToken.None);
 
         Assert.StartsWith("GET http://127.0.0.1:5081/api/", Assert.Single(handler.Requests));
+    }
+
+    [Fact]
+    public async Task Server_setup_sends_each_name_as_its_own_key()
+    {
+        var handler = new Handler(_ => "[]");
+        using var provider = Build(handler, "http://127.0.0.1:5081/", server: true);
+
+        await provider.GetRequiredService<ICoinIconsService>().GetByNames(new GetCoinIconsRequest { Names = ["rA-USD", "rB-EUR"] }, CancellationToken.None);
+
+        Assert.Equal("GET http://127.0.0.1:5081/api/coin-icons/get-by-names?Names=rA-USD&Names=rB-EUR", Assert.Single(handler.Requests));
     }
 }
