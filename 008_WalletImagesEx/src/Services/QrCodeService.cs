@@ -98,10 +98,12 @@ namespace Wallet.Images.Ex.Services
 
         private static byte[] GetImageByteArray(Image<Rgba32> image)
         {
-            // Disposing the stream after copying leaves the returned array usable.
+            // Disposing the stream after copying leaves the returned array usable; the image, made
+            // for this call alone, gives its pixel buffers back once saved.
             using var memoryStream = new MemoryStream();
 
             image.SaveAsPng(memoryStream);
+            image.Dispose();
 
             return memoryStream.ToArray();
         }
