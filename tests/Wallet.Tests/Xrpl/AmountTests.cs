@@ -1,8 +1,11 @@
+using System.ComponentModel;
 using Newtonsoft.Json;
 using Wallet.Ex.XRPL.Extensions;
 using Wallet.Ex.XRPL.Models.Common;
+using Wallet.Ex.XRPL.Models.Ledger;
 using Wallet.Ex.XRPL.Trades;
 using XRPL_Helper.Extensions;
+using XRPL_Helper.Extensions.Collections;
 
 namespace Wallet.Tests.Xrpl;
 
@@ -86,6 +89,28 @@ public class AmountTests
     public void CheckXummSum_RowChecksum(int row, string digits, bool valid)
     {
         Assert.Equal(valid, row.CheckXummSum(digits));
+    }
+
+    [Fact]
+    public void OfferRate_TokenForTokenIsGetsPerPays()
+    {
+        var offer = new LOOffer
+        {
+            TakerGets = new Currency { CurrencyCode = "EUR", Issuer = Issuer, Value = "50" },
+            TakerPays = new Currency { CurrencyCode = "USD", Issuer = Issuer, Value = "100" }
+        };
+        Assert.Equal(0.5m, offer.GetOfferRate());
+    }
+
+    [Fact]
+    public void SortableCollection_SortsRepeatedValues()
+    {
+        var numbers = new SortableObservableCollection<int>(new[] { 3, 1, 2, 1 }, null);
+
+        numbers.Sort(n => n, ListSortDirection.Ascending);
+        Assert.Equal(new[] { 1, 1, 2, 3 }, numbers);
+        numbers.Sort(n => n, ListSortDirection.Descending);
+        Assert.Equal(new[] { 3, 2, 1, 1 }, numbers);
     }
 
     [Fact]

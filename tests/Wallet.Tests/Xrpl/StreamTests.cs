@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Wallet.Ex.XRPL.Models.Common;
 using Wallet.Ex.XRPL.Models.Ledger;
+using Wallet.Ex.XRPL.Models.Methods;
 using Wallet.Ex.XRPL.Models.Subscriptions;
 using Wallet.Ex.XRPL.Models.Transactions;
 using XRPL.DataRippleService.Exchanges;
@@ -25,7 +26,13 @@ public class StreamTests
     private static string T(string template, params object[] values) =>
         values.Select((v, i) => (v, i)).Aggregate(template, (t, p) => t.Replace($"<{p.i}>", $"{p.v}"));
 
-    private static TransactionStream Stream(string txJson, string nodes, string extraMeta = "", bool validated = true)
+    private static TransactionStream Stream(string txJson, string nodes, string extraMeta = "", bool validated = true) =>
+        Read<TransactionStream>(txJson, nodes, extraMeta, validated);
+
+    /// <summary>
+    /// The same message read as TClass, e.g. as the TransactionSummary of a tx answer.
+    /// </summary>
+    private static TClass Read<TClass>(string txJson, string nodes, string extraMeta = "", bool validated = true)
     {
         var json = T("""
             {"type":"transaction","validated":<0>,"engine_result":"tesSUCCESS","ledger_index":40,
@@ -33,7 +40,7 @@ public class StreamTests
              "tx_json":{"Fee":"12","date":757382410,<1>},
              "meta":{"TransactionIndex":0,"TransactionResult":"tesSUCCESS",<2>"AffectedNodes":[<3>]}}
             """, (validated ? "true" : "false"), txJson, extraMeta, nodes);
-        return JsonConvert.DeserializeObject<TransactionStream>(json.Replace("@A", Alice).Replace("@B", Bob).Replace("@I", Issuer))!;
+        return JsonConvert.DeserializeObject<TClass>(json.Replace("@A", Alice).Replace("@B", Bob).Replace("@I", Issuer))!;
     }
 
     private static string Root(string kind, string account, string final, string previous) =>
@@ -94,11 +101,11 @@ public class StreamTests
     [Fact]
     public async Task TrustSet_NewLineAndLimitReported()
     {
-        var stream = Stream(
-            "\"TransactionType\":\"TrustSet\",\"Account\":\"@B\",\"Flags\":131072,\"Sequence\":3,\"LimitAmount\":" + Usd("@I", "1000"),
-            T("""{"CreatedNode":{"LedgerEntryType":"RippleState","LedgerIndex":"RS1","NewFields":{"Flags":2228224,"Balance":<0>,"HighLimit":<1>,"LowLimit":<2>}}},""", Usd("rrrrrrrrrrrrrrrrrrrrBZbvji", "0"), Usd("@B", "1000"), Usd("@I", "0")) +
+        var tx = "\"TransactionType\":\"TrustSet\",\"Account\":\"@B\",\"Flags\":131072,\"Sequence\":3,\"LimitAmount\":" + Usd("@I", "1000");
+        var nodes = T("""{"CreatedNode":{"LedgerEntryType":"RippleState","LedgerIndex":"RS1","NewFields":{"Flags":2228224,"Balance":<0>,"HighLimit":<1>,"LowLimit":<2>}}},""", Usd("rrrrrrrrrrrrrrrrrrrrBZbvji", "0"), Usd("@B", "1000"), Usd("@I", "0")) +
             """{"CreatedNode":{"LedgerEntryType":"DirectoryNode","LedgerIndex":"D1","NewFields":{"Owner":"@B","RootIndex":"D1"}}},""" +
-            Root("ModifiedNode", Bob, "\"Balance\":\"59999988\",\"OwnerCount\":1,\"Sequence\":4", "\"Balance\":\"60000000\",\"OwnerCount\":0,\"Sequence\":3"));
+            Root("ModifiedNode", Bob, "\"Balance\":\"59999988\",\"OwnerCount\":1,\"Sequence\":4", "\"Balance\":\"60000000\",\"OwnerCount\":0,\"Sequence\":3");
+        var stream = Stream(tx, nodes);
         var (bob, events) = Watch(Bob);
 
         await bob.OnTransaction(stream);
@@ -108,6 +115,19 @@ public class StreamTests
         Assert.Contains($"root:{Bob}:59.999988:1", events);
         Assert.Contains("trustset:1000", events);
         Assert.Contains(events, e => e.StartsWith("msg:Trustline SET"));
+        Assert.Single(new NodeResult(stream, Bob).CreatedRippleStates);
+        Assert.Single(new NodeResult(Read<TransactionSummary>(tx, nodes), Bob).CreatedRippleStates);
+    }
+
+    [Fact]
+    public void IssuerPayment_SenderWithOnlyItsRootIsAmongTheChanges()
+    {
+        var tx = "\"TransactionType\":\"Payment\",\"Account\":\"@I\",\"Destination\":\"@B\",\"Sequence\":7,\"Amount\":" + Usd("@I", "10");
+        var nodes = Root("ModifiedNode", Issuer, "\"Balance\":\"99999988\",\"OwnerCount\":0,\"Sequence\":8", "\"Balance\":\"100000000\",\"Sequence\":7") + "," +
+            T("""{"ModifiedNode":{"LedgerEntryType":"RippleState","LedgerIndex":"RSB","FinalFields":{"Flags":131072,"Balance":<0>,"HighLimit":<1>,"LowLimit":<2>},"PreviousFields":{"Balance":<3>}}}""", Usd("rrrrrrrrrrrrrrrrrrrrBZbvji", "-10"), Usd("@B", "1000"), Usd("@I", "0"), Usd("rrrrrrrrrrrrrrrrrrrrBZbvji", "0"));
+
+        Assert.Equal(new[] { Bob, Issuer }, new NodeResult(Stream(tx, nodes)).AccountChanges.Select(c => c.Account));
+        Assert.Equal(new[] { Bob, Issuer }, new NodeResult(Read<TransactionSummary>(tx, nodes), null).AccountChanges.Select(c => c.Account));
     }
 
     private static TransactionStream PartlyFilledOffer() => Stream(
@@ -138,6 +158,22 @@ public class StreamTests
         Assert.Equal(("HASH1", new DateTime(2024, 1, 1, 0, 0, 10, DateTimeKind.Utc)), (trade.tx_hash, trade.executed_time));
         Assert.Equal(-60m, result.BalanceChange.Single().final_balance);
         Assert.Equal(2, new NodeResult(PartlyFilledOffer()).BalanceChange.Count);
+    }
+
+    [Fact]
+    public async Task BookNotifier_OfferBridgedThroughXrpFillsTheWatchedBook()
+    {
+        var book = new XrplBookNotifier(new() { Currency = "USD", Issuer = Issuer }, new() { Currency = "XRP" });
+        var filled = new List<uint>();
+        book.OnOfferPartialFilled += o => { filled.Add(o.Sequence); return Task.CompletedTask; };
+        var bridged = Stream(
+            "\"TransactionType\":\"OfferCreate\",\"Account\":\"@A\",\"Sequence\":12,\"TakerGets\":" + T("""{"currency":"EUR","issuer":"@I","value":"10"}""") + ",\"TakerPays\":" + Usd("@I", "10"),
+            T("""{"ModifiedNode":{"LedgerEntryType":"Offer","LedgerIndex":"OF8","FinalFields":{"Account":"@B","BookDirectory":"BD","BookNode":"0","Flags":0,"OwnerNode":"0","Sequence":8,"TakerGets":<0>,"TakerPays":"30000000"},"PreviousFields":{"TakerGets":<1>,"TakerPays":"35000000"}}}""", Usd("@I", "60"), Usd("@I", "70")));
+
+        await book.OnTransaction(PartlyFilledOffer());
+        await book.OnTransaction(bridged);
+
+        Assert.Equal(new[] { 8u, 8u }, filled);
     }
 
     [Theory]

@@ -42,7 +42,7 @@ namespace XRPL_Helper.Extensions
 				// WANT монеты PAY токены
 				// 1) Указал что за 100 XCH продает 100 BTC, rate = 1;
 				// 2) покупает любой из кучи BTC, тратит 30 BTC
-				return (offer.TakerGets.ValueAsXrp ?? offer.TakerGets.ValueAsNumber / offer.TakerPays.ValueAsXrp) ?? offer.TakerPays.ValueAsNumber;
+				return (offer.TakerGets.ValueAsXrp ?? offer.TakerGets.ValueAsNumber) / (offer.TakerPays.ValueAsXrp ?? offer.TakerPays.ValueAsNumber);
 			}
 		}
 		public static Offer Map(this LOOffer offer)

@@ -99,9 +99,8 @@ namespace XRPL_Helper.Extensions
             // A trust line belongs to an account when it is the issuer of either the low or the
             // high limit.
             ModifiedRippleStates = _Account == null ? modifiedRippleStates.ToList() : modifiedRippleStates.Where(c => c.Final?.LowLimit.Issuer == _Account || c.Final?.HighLimit.Issuer == _Account).ToList();
-            // Created trust lines are filtered through Final here, while the other steps read New
-            // for created nodes.
-            CreatedRippleStates = _Account == null ? createdRippleStates.ToList() : createdRippleStates.Where(c => c.Final?.LowLimit.Issuer == _Account || c.Final?.HighLimit.Issuer == _Account).ToList();
+            // Created trust lines are filtered through New, since a created node has no Final.
+            CreatedRippleStates = _Account == null ? createdRippleStates.ToList() : createdRippleStates.Where(c => c.New?.LowLimit.Issuer == _Account || c.New?.HighLimit.Issuer == _Account).ToList();
             ModifiedOffers = _Account == null ? modifiedOffers.ToList() : modifiedOffers.Where(c => c.Final?.Account == _Account).ToList();
 
 
@@ -154,11 +153,9 @@ namespace XRPL_Helper.Extensions
                     .ToList();
 
                 // Accounts whose only change was to their account root, such as fee or XRP
-                // payments, are added with an empty trust line list; the count check skips the
-                // search when every root is already covered.
-                if (changes.Count < accountRoots.Length)
-                    foreach (var n in accountRoots.Where(c => !changes.Any(a => a.Account == c.Final!.Account)).ToArray())
-                        changes.Add(new AccountChanges(n.Final!.Account, Array.Empty<NodeInfo<LORippleState>>(), n));
+                // payments, are added with an empty trust line list.
+                foreach (var n in accountRoots.Where(c => !changes.Any(a => a.Account == c.Final!.Account)).ToArray())
+                    changes.Add(new AccountChanges(n.Final!.Account, Array.Empty<NodeInfo<LORippleState>>(), n));
 
                 // The full list is kept in changes so trades can still find the initiator and
                 // counterparties when the public result is filtered to one account.
@@ -464,7 +461,7 @@ namespace XRPL_Helper.Extensions
                 .Select(c => new NodeInfo<LOOffer>(c.ModifiedNode)).ToArray();
 
             ModifiedRippleStates = _Account == null ? modifiedRippleStates.ToList() : modifiedRippleStates.Where(c => c.Final?.LowLimit.Issuer == _Account || c.Final?.HighLimit.Issuer == _Account).ToList();
-            CreatedRippleStates = _Account == null ? createdRippleStates.ToList() : createdRippleStates.Where(c => c.Final?.LowLimit.Issuer == _Account || c.Final?.HighLimit.Issuer == _Account).ToList();
+            CreatedRippleStates = _Account == null ? createdRippleStates.ToList() : createdRippleStates.Where(c => c.New?.LowLimit.Issuer == _Account || c.New?.HighLimit.Issuer == _Account).ToList();
             ModifiedOffers = _Account == null ? modifiedOffers.ToList() : modifiedOffers.Where(c => c.Final?.Account == _Account).ToList();
 
 
@@ -503,9 +500,8 @@ namespace XRPL_Helper.Extensions
                     .Select(c => new AccountChanges(c.Key, c.Value, modifiedAccountRoots.FirstOrDefault(f => f.Final!.Account == c.Key)))
                     .ToList();
 
-                if (changes.Count < accountRoots.Length)
-                    foreach (var n in accountRoots.Where(c => !changes.Any(a => a.Account == c.Final!.Account)).ToArray())
-                        changes.Add(new AccountChanges(n.Final!.Account, Array.Empty<NodeInfo<LORippleState>>(), n));
+                foreach (var n in accountRoots.Where(c => !changes.Any(a => a.Account == c.Final!.Account)).ToArray())
+                    changes.Add(new AccountChanges(n.Final!.Account, Array.Empty<NodeInfo<LORippleState>>(), n));
 
                 AccountChanges = _Account == null ? changes : changes.Where(c => c.Account == _Account).ToList();
 

@@ -96,7 +96,11 @@ namespace XRPL_Helper.Subscribe
             this.OnNFTokenBurn = null;
             this.OnNFTokenCancelOffer = null;
             this.OnNFTokenCreateOffer = null;
+            this.OnNFTokenMint = null;
+            this.OnNftPageCreated = null;
+            this.OnNftPageDeleted = null;
             this.OnTicketCreate = null;
+            this.OnTicketRemove = null;
             this.OnAccountCreateNtfOffer = null;
             this.OnAccountDeleteNtfOffer = null;
         }
@@ -519,10 +523,9 @@ namespace XRPL_Helper.Subscribe
                         createOffer(nftokenObject);
                     break;
                 case NFTokenMintResponse nftokenMintResponse:
-                    // The && binds tighter than ||, so this reads as (sender and issuer both
-                    // differ) or (the Account field differs).
-                    if (Response.Transaction.Account != this._Account && nftokenMintResponse.Issuer != this._Account ||
-                        nftokenMintResponse.Account != this._Account)
+                    // Mints sent by this account or on behalf of this account as issuer are
+                    // reported.
+                    if (Response.Transaction.Account != this._Account && nftokenMintResponse.Issuer != this._Account)
                         break;
                     this.MintNFTPageParse(Response);
                     break;

@@ -124,10 +124,8 @@ namespace XRPL_Helper.Subscribe
 			}
 			if (Response.Transaction is OfferCreateResponse OfferResponse)
 			{
-				// The transaction's pair is checked first, then each offer node is filtered again
-				// on its own amounts.
-				if (CurrentPairOffer(OfferResponse) == false)
-					return Task.CompletedTask;
+				// Each offer node is filtered on its own amounts, not on the transaction's pair, so
+				// offers of this book consumed by an offer bridged through XRP are reported too.
 				foreach (var Node in Response.Meta.AffectedNodes)
 				{
 					if (Node.CreatedNode != null && Node.CreatedNode.LedgerEntryType == LedgerEntryType.Offer)

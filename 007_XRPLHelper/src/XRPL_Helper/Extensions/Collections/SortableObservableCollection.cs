@@ -115,7 +115,9 @@ public class SortableObservableCollection<T> : ObservableCollection<T>
        // items while the query enumerates them would change its source mid-enumeration.
        var sortedItemsList = sortedItems.ToList();
 
-
+       // Each item's target is its place in the snapshot, and it is looked up from there on, so
+       // with duplicates a copy already placed before it is not moved again.
+       var index = 0;
 
        if (_uiContext is not null)
 
@@ -125,6 +127,7 @@ public class SortableObservableCollection<T> : ObservableCollection<T>
 
            {
 
+               var target = index++;
                // Each item's move is posted as its own callback. The target indexes come from the
                // snapshot taken when this call ran, not from the state when the callback runs.
                _uiContext.Post(State =>
@@ -135,9 +138,7 @@ public class SortableObservableCollection<T> : ObservableCollection<T>
 
 					{
 
-                       // IndexOf finds the first equal element. With duplicates, the later copies
-                       // resolve to the same index.
-                       Move(IndexOf(item), sortedItemsList.IndexOf(item));
+                       Move(((List<T>)Items).IndexOf(item, target), target);
 
 
 
@@ -178,7 +179,7 @@ public class SortableObservableCollection<T> : ObservableCollection<T>
 
             {
 
-				Move(IndexOf(item), sortedItemsList.IndexOf(item));
+				Move(((List<T>)Items).IndexOf(item, index), index++);
 
             }
 
