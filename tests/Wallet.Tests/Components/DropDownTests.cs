@@ -1,5 +1,9 @@
+using System.Web;
 using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
 using Wallet.UI.Components.DropDown;
+using Wallet.UI.Components.RepeatableContent;
 
 namespace Wallet.Tests.Components;
 
@@ -53,5 +57,59 @@ public class DropDownTests : BunitContext
 
         Assert.Equal(new[] { "AN", "banana" }, cut.FindAll(".dropdown-list-item span").Select(e => e.TextContent));
         Assert.Null(cut.Instance.ActiveItem); // a new query drops the selection
+    }
+
+    [Fact]
+    public void Selects_by_key_among_filtered_items_and_scans_back_to_the_whole_address()
+    {
+        var navigation = Services.GetRequiredService<NavigationManager>();
+        navigation.NavigateTo("http://localhost/send?walletId=1&token=XRP");
+        var cut = RenderDropDown(p => p
+            .Add(x => x.AllowSearching, true)
+            .Add(x => x.AllowScanText, true)
+            .Add(x => x.SearchText, "e"));
+
+        cut.Render(p => p.Add(x => x.ActiveItemKeyValue, "cherry"));
+        Assert.Equal("cherry", cut.Instance.ActiveItem);
+
+        cut.Find(".btn-dropdown").Click();
+        cut.Find(".icon-scan-24").ParentElement!.Click();
+        Assert.Equal("http://localhost/send?walletId=1&token=XRP", HttpUtility.ParseQueryString(new Uri(navigation.Uri).Query)["callback"]);
+    }
+
+    [Fact]
+    public void RepeatableContent_keeps_a_search_sent_before_or_with_the_source()
+    {
+        var fruits = new[] { "apple", "banana", "cherry" };
+        var cut = Render<RepeatableContent<string>>(p => p
+            .Add(x => x.IsLoaded, true)
+            .Add(x => x.SearchRule, (s, q) => s.Contains(q))
+            .Add(x => x.SearchText, "an")
+            .Add(x => x.Source, fruits)
+            .Add(x => x.ItemTemplate, s => $"<i>{s}</i>"));
+        Assert.Equal(new[] { "banana" }, cut.FindAll("i").Select(e => e.TextContent));
+
+        cut.Render(p => p.Add(x => x.Source, fruits).Add(x => x.SearchText, "an")); // the parent re-renders
+        Assert.Equal(new[] { "banana" }, cut.FindAll("i").Select(e => e.TextContent));
+    }
+
+    [Fact]
+    public void RepeatableContent_loads_more_when_scrolled_to_the_bottom()
+    {
+        var loads = 0;
+        JSInterop.SetupModule("./_content/Wallet.UI.Components/virtualScrolling.js")
+            .SetupModule("VirtualScrollContainer.createInstance", new object[] { "list" })
+            .Setup<InfinityContainerInfo>("getScrollData").SetResult(new() { ScrollHeight = 1000, ScrollTop = 600, ClientHeight = 390 });
+        var cut = Render<RepeatableContent<string>>(p => p
+            .Add(x => x.Id, "list")
+            .Add(x => x.IsLoaded, true)
+            .Add(x => x.AllowVirtualScroll, true)
+            .Add(x => x.LoadContent, () => loads++)
+            .Add(x => x.Source, new[] { "apple" })
+            .Add(x => x.ItemTemplate, s => $"<i>{s}</i>"));
+
+        cut.Find("#list").TriggerEvent("onscroll", EventArgs.Empty);
+
+        Assert.Equal(1, loads);
     }
 }

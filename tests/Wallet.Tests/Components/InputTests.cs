@@ -1,4 +1,6 @@
+using AngleSharp.Dom;
 using Bunit;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using Wallet.UI.Components.CodeInput;
 using Wallet.UI.Components.NumberBox;
@@ -91,6 +93,37 @@ public class InputTests : BunitContext
         Type(2, "4");
         Assert.Equal(new[] { "123", "124" }, completed);
         Assert.Contains("invalid", cut.Find(".code-input").ClassList);
+    }
+
+    [Fact]
+    public void CodeInput_keeps_digits_on_other_keys_and_refuses_letters()
+    {
+        var completed = new List<string>();
+        var cut = Render<CodeInput>(p => p
+            .Add(x => x.Length, 2)
+            .Add(x => x.ValueComplete, v => completed.Add(v)));
+        IElement Box(int box) => cut.FindAll("input")[box];
+
+        Box(0).Input("1");
+        Box(0).KeyUp(new KeyboardEventArgs { Key = "1" });
+        Box(1).KeyUp(new KeyboardEventArgs { Key = "Tab" });   // focus moved on with Tab
+        Box(1).KeyUp(new KeyboardEventArgs { Key = "Shift" });
+        Assert.Equal('1', cut.Instance.Value[0]);
+
+        Box(1).Input("a");
+        Assert.Empty(completed);
+        Box(1).Input("2");
+        Assert.Equal(new[] { "12" }, completed);
+    }
+
+    [Fact]
+    public void NumberBox_copies_before_any_value_is_set()
+    {
+        var cut = Render<NumberBox<decimal>>(p => p.Add(x => x.ShowCopyToClipboardButton, true));
+
+        cut.Find(".input-group-text").Click();
+
+        Assert.Equal(("0", false), Assert.Single(_clipboard.Copied));
     }
 
     [Fact]

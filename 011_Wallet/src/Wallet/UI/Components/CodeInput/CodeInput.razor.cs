@@ -41,8 +41,10 @@ public partial class CodeInput : ComponentBase {
 	bool inputTriggered;
 
 	private async Task OnKeyUp(int index, KeyboardEventArgs e) {
-		// A keyup that follows an input event only clears the flag. Backspace always proceeds.
-		if (e.Key != "Backspace" && inputTriggered) {
+		// A keyup that follows an input event, or of a named key such as Tab, an arrow or Shift,
+		// only clears the flag. Backspace always proceeds, and so does an unnamed key with no input
+		// before it (a phone keyboard's delete).
+		if (e.Key != "Backspace" && (inputTriggered || e.Key != "Unidentified")) {
 			inputTriggered = false;
 			return;
 		}
@@ -60,7 +62,9 @@ public partial class CodeInput : ComponentBase {
 
 	private async Task OnInput(int index, ChangeEventArgs args) {
 		inputTriggered = true;
-		IsDigit(args.Value?.ToString(), out char c);
+		// A letter or symbol is not stored, so the box counts as empty.
+		if (!IsDigit(args.Value?.ToString(), out char c))
+			c = default;
 		_values2[index] = c;
 		if (c != default && index < Length - 1) {
 			await _elements[index + 1].FocusAsync();

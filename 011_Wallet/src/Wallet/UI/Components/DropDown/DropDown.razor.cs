@@ -186,7 +186,9 @@ public partial class DropDown<TItem> : ComponentBase {
 		// Keys are matched with Equals, so boxed value keys match by value.
 		var select = data.FirstOrDefault(x => key.Equals(x.Key));
 		if (select != null) {
-			SelectValueByIndex(select.Index);
+			// The item's place in the listed data, which a search or the typed-text entry can
+			// shift from its Index.
+			SelectValueByIndex(data.IndexOf(select));
 		}
 	}
 
@@ -227,7 +229,7 @@ public partial class DropDown<TItem> : ComponentBase {
 		// When the typed text will be inserted at slot 0, source items are numbered from 1 so the
 		// synthetic item keeps Index 0. For example, three items with search "ab" get indexes 1,
 		// 2, 3.
-		var upperIndex = (AllowInputText && !string.IsNullOrEmpty(this.SearchText) ? 1 : 0);
+		var upperIndex = (AllowInputText && !string.IsNullOrWhiteSpace(this.SearchText) ? 1 : 0);
 		if (source != null && source.Count > 0)
 		{
 			var dts = source.Select((x, i) => ToDropDownItem(x, i + upperIndex)).ToList();
@@ -308,7 +310,7 @@ public partial class DropDown<TItem> : ComponentBase {
 	private Task ScanClick() {
 		// Without ScanCallbackUrl, the scan page is given the current page URI to return to.
 		var callback = string.IsNullOrWhiteSpace(ScanCallbackUrl) ? _navigationManager.Uri : ScanCallbackUrl;
-		_navigationManager.NavigateTo("./scan?callback=" + callback);
+		_navigationManager.NavigateTo("./scan?callback=" + Uri.EscapeDataString(callback));
 		return Task.CompletedTask;
 	}
 

@@ -10,7 +10,7 @@ namespace Wallet.UI.Components.InfinityContainer
     /// bottom. It injects its own style and a script defining window.Container, which sets the box
     /// height to calc(100vh - HeightOffset).
     /// </summary>
-    public class InfinityContainer : ComponentBase
+    public class InfinityContainer : ComponentBase, IAsyncDisposable
     {
         private const string StyleMarkup =
             "<style>\r\n" +
@@ -97,6 +97,13 @@ namespace Wallet.UI.Components.InfinityContainer
             // The JS object is created after the first render, once the element exists in the DOM.
             if (firstRender)
                 containerJsRef = await JSRuntime.InvokeAsync<IJSObjectReference>("Container.createInstance", Id, HeightOffset);
+        }
+
+        // The script object made after the first render is released with the component.
+        public async ValueTask DisposeAsync()
+        {
+            if (containerJsRef != null)
+                await containerJsRef.DisposeAsync();
         }
 
         private async Task OnScroll()

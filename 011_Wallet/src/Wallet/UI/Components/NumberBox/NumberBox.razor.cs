@@ -200,7 +200,7 @@ namespace Wallet.UI.Components.NumberBox
 
         private bool TryParseInvariant(string input, out TValue result)
         {
-            input.Replace(',', '.');
+            input = input?.Replace(',', '.');
             result = default;
 
             var type = Nullable.GetUnderlyingType(typeof(TValue)) ?? typeof(TValue);
@@ -255,7 +255,7 @@ namespace Wallet.UI.Components.NumberBox
             {
                 builder.OpenElement(3, "label");
                 builder.AddAttribute(4, "class", "form-label text-secondary font-12");
-                builder.AddAttribute(5, "for");
+                builder.AddAttribute(5, "for", Id);
                 builder.AddContent(6, Label);
                 builder.CloseElement();
             }

@@ -79,8 +79,8 @@ public class RepeatableContent<TItem> : ComponentBase
         get => source;
         set
         {
-            // A non-null Source replaces data with a copy of the whole list, dropping any active
-            // search filter. A null Source leaves data unchanged.
+            // A non-null Source replaces data with a copy of the whole list, filtered by the active
+            // search if there is one. A null Source leaves data unchanged.
             ChangeDataSource(value);
         }
     }
@@ -109,6 +109,8 @@ public class RepeatableContent<TItem> : ComponentBase
         if (source is not null)
         {
             data = source.ToList();
+            if (searchQuery is not null)
+                Search(searchQuery);
         }
     }
 
@@ -118,7 +120,8 @@ public class RepeatableContent<TItem> : ComponentBase
         {
             throw new NotImplementedException("Search rule not implemented");
         }
-        data = source.Where(x => SearchRule.Invoke(x, query)).ToList();
+        // Before Source is set there is nothing to filter; Source runs the search when it comes.
+        data = source?.Where(x => SearchRule.Invoke(x, query)).ToList();
     }
 
     protected override Task OnInitializedAsync()
@@ -164,6 +167,8 @@ public class RepeatableContent<TItem> : ComponentBase
         __builder.AddAttribute(3, "class", this.Class);
         __builder.AddAttribute(4, "style", this.Style);
         __builder.AddAttribute(5, "b-eauyydxkiz");
+        if (AllowVirtualScroll)
+            __builder.AddAttribute(15, "onscroll", EventCallback.Factory.Create<EventArgs>(this, OnScroll));
         if (!IsLoaded)
         {
             for (var i = 0; i < LoadingContentRepeatCount; i++)
