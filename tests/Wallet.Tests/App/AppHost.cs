@@ -7,6 +7,7 @@ using Wallet.Ex.XRPL.Models;
 using Wallet.Ex.XRPL.Models.Common;
 using Wallet.Ex.XRPL.Models.Ledger;
 using Wallet.Ex.XRPL.Models.Methods;
+using Wallet.Ex.XRPL.Models.Utils;
 using Wallet.Storage.Web.IoC;
 using Wallet.Tests.Support;
 using XRPL_Helper.Subscribe;
@@ -44,8 +45,9 @@ internal sealed class AppHost : IAsyncDisposable
 }
 
 /// <summary>
-/// Test ledger client: answers account_info from Account, records every call with its arguments,
-/// and fails any call it does not know.
+/// Test ledger client: answers account_info from Account, account_objects from Objects and account_tx
+/// with empty pages, records every call with its arguments, and fails any call it does not know.
+/// Its own Notifier follows Address, so a test can raise ledger events.
 /// </summary>
 public class Ledger : DispatchProxy
 {
@@ -57,6 +59,13 @@ public class Ledger : DispatchProxy
     };
 
     public List<TrustLine> Lines { get; } = new();
+
+    public List<BaseLedgerEntry> Objects { get; } = new();
+
+    public XrplAccountNotifier Notifier { get; } = new(Address);
+
+    /// <summary>The marker of each account_tx request; each answer's marker counts the requests.</summary>
+    public List<object?> TxMarkers { get; } = new();
 
     public List<string> Calls { get; } = new();
 
@@ -74,18 +83,26 @@ public class Ledger : DispatchProxy
         return name switch
         {
             "AccountInfo" => Task.FromResult(new AccountInfo { AccountData = Account }),
-            "get_AccountNotifier" => XrplAccountNotifier.Instance,
+            "get_AccountNotifier" => Notifier,
             "get_LineReserveFee" => new Currency { Value = "2000000" },
             "get_AccReserveFee" => new Currency { Value = "10000000" },
             "AllAccountLines" => Task.FromResult(Lines.ToList()),
             "add_OnConnected" => Add(args![0]!),
-            "AllAccountObjects" => Task.FromResult(new List<BaseLedgerEntry>()),
+            "AllAccountObjects" => Task.FromResult(Objects.ToList()),
+            "AccountTransactions" => TxPage((AccountTransactionsRequest)args![0]!),
+            "GetBalanceChanges" => Task.FromResult<List<AccountBalanceChanges>?>([]),
             "SubscribeAccount" => Task.FromResult<object>(null!),
             "ReconnectAsync" or "InitFeeInfo" => Task.CompletedTask,
             "WalletFromSeed" or "WalletFromXumm" or "WalletFromMnemonic" => Task.FromResult(new XrplWallet { ClassicAddress = Address }),
             _ when name.StartsWith("add_") || name.StartsWith("remove_") => null,
             _ => throw new NotSupportedException(name),
         };
+    }
+
+    private Task<AccountTransactions?> TxPage(AccountTransactionsRequest request)
+    {
+        TxMarkers.Add(request.Marker);
+        return Task.FromResult<AccountTransactions?>(new AccountTransactions { Marker = TxMarkers.Count, Transactions = [] });
     }
 
     private object? Add(object handler)

@@ -100,12 +100,11 @@ internal sealed class EventsService : IEventsService
         classicAddress = walletClassicAddress;
 
         // Forward = false asks for newest transactions first, so each later page goes further back
-        // in time.
+        // in time. No marker is sent, so a refresh starts again from the newest page.
         var result = await _xrplClient.AccountTransactions(new AccountTransactionsRequest(walletClassicAddress)
         {
             Forward = false,
             Limit = Limit,
-            Marker = marker,
         });
 
         // Store the cursor before mapping, so that GetNext continues after this page even if
@@ -1114,6 +1113,8 @@ internal sealed class EventsService : IEventsService
     /// </summary>
     private async Task Subscribe()
     {
+        // Removed first, so a repeated GetAll leaves the handler attached once.
+        _xrplClient.AccountNotifier.OnNewTransaction -= OnTransaction;
         _xrplClient.AccountNotifier.OnNewTransaction += OnTransaction;
     }
 
