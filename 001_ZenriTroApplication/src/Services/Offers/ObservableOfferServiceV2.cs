@@ -105,11 +105,16 @@ namespace ZenriTro.Application.Services.Offers
                 .Select(c => c as LOOffer).Where(IsCurrentCurrencyOffer))
             {
                 var aaa = _offerHelperService.ToDto(offer);
+                // An offer that a create or partial-fill event indexed while the load ran is mapped
+                // onto its listed item, so it stays listed once.
+                if (_modelIndex.TryGetValue(offer.Sequence, out var listed))
+                {
+                    _mapper(listed, aaa);
+                    continue;
+                }
                 var item = new T();
                 _mapper(item, aaa);
                 _model.Items.Add(item);
-                // Dictionary.Add throws on a duplicate Sequence, so calling this twice, or after a
-                // create event has already indexed the same offer, fails here.
                 _modelIndex.Add(offer.Sequence, item);
                 _model.SetIsLoaded();
             }
@@ -243,11 +248,18 @@ namespace ZenriTro.Application.Services.Offers
             var takerPaysBaseInfo = new CurrencyBaseInfoDto(offer.TakerPays.Issuer, offer.TakerPays.CurrencyValidName);
             var takerGetsBaseInfo = new CurrencyBaseInfoDto(offer.TakerGets.Issuer, offer.TakerGets.CurrencyValidName);
             var aaa = _offerHelperService.ToDto(offer);
+            // An offer already indexed, by the load or a partial fill, is mapped onto its listed
+            // item instead of being listed twice.
+            if (_modelIndex.TryGetValue(aaa.Sequence, out var listed))
+            {
+                _mapper(listed, aaa);
+                return;
+            }
             var item = new T();
             _mapper(item, aaa);
             _model.Items.Add(item);
             // Indexed by the DTO's Sequence while the other paths use offer.Sequence; both must
-            // agree for later updates and removals to find the item. A duplicate key throws here.
+            // agree for later updates and removals to find the item.
             _modelIndex.Add(aaa.Sequence, item);
         }
         private void RemoveOffer(uint sequence)
