@@ -49,11 +49,13 @@ public class WalletsTests
         await wallets.AddAsync(new AddWalletCommand { ClassicAddress = Ledger.Address });
         await wallets.AddAsync(new AddWalletCommand { ClassicAddress = Other });
         await wallets.SetCurrentWalletIdAsync(2);
+        Assert.Equal(Other, (await wallets.GetCurrentWalletAsync()).Address);
 
         await wallets.DeleteAsync(2);
 
         Assert.Equal(1, await wallets.GetCurrentWalletIdAsync());
         Assert.Equal(1, await wallets.CountAsync());
+        Assert.Equal(Ledger.Address, (await wallets.GetCurrentWalletAsync()).Address);
     }
 
     [Fact]

@@ -171,9 +171,12 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
         if (await GetCurrentWalletIdAsync() == requested.Id)
         {
             // Both keys are blanked when the removed wallet is the current one, so
-            // GetCurrentWalletIdAsync falls back to the first stored wallet on its next call.
+            // GetCurrentWalletIdAsync falls back to the first stored wallet on its next call; the
+            // in-memory wallet and its live subscriptions go with them, as on a switch.
             await _storage.SetAsync(LocalStorageKeys.WalletCache, string.Empty);
             await _storage.SetAsync(LocalStorageKeys.WalletId, string.Empty);
+            await Unsubscribe();
+            _currentWalletDto = null;
         }
 
         await _walletRepo.RemoveAsync(requested);
@@ -264,7 +267,7 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
     public async Task<CurrentWalletDto> GetCurrentWalletAsync()
     {
         // The DTO is kept in memory for the life of this service; it is only dropped by
-        // SetCurrentWalletIdAsync.
+        // SetCurrentWalletIdAsync or by deleting the current wallet.
         if (_currentWalletDto is not null)
         {
             return _currentWalletDto;
