@@ -11,14 +11,17 @@ namespace Wallet.Tests.App;
 public class SettingsTests
 {
     [Fact]
-    public async Task PasscodeIsStoredAsMd5CheckedAndFailuresAreCountedUntilASuccess()
+    public async Task PasscodeIsStoredSaltedCheckedAndFailuresAreCountedUntilASuccess()
     {
         await using var app = new AppHost();
         await app.Get<ISystemService>().SetPasswordAsync("1234");
         var auth = app.Get<IAuthService>();
 
         Assert.True(await auth.IsRegistredAsync());
-        Assert.Equal("81dc9bdb52d04dc20036dbd8313ed055", app.Js.Local["Password"]);
+        var stored = app.Js.Local["Password"];
+        Assert.Matches("^[0-9a-f]{32}\\$[0-9a-f]{64}$", stored);
+        await app.Get<ISystemService>().SetPasswordAsync("1234");
+        Assert.NotEqual(stored, app.Js.Local["Password"]);
 
         Assert.False(await auth.AuthenticateAsync("0000"));
         Assert.False(await auth.CheckPasswordAsync("1111"));
@@ -27,6 +30,12 @@ public class SettingsTests
         Assert.True(await auth.AuthenticateAsync("1234"));
         Assert.True(auth.IsAuthenticated());
         Assert.Equal("0", app.Js.Local["PasswordErrorCount"]);
+
+        // A passcode stored as MD5 by an earlier version still signs in, and is stored salted.
+        app.Js.Local["Password"] = Cryptography.MD5("1234");
+        Assert.True(await auth.CheckPasswordAsync("1234"));
+        Assert.Matches("^[0-9a-f]{32}\\$", app.Js.Local["Password"]);
+        Assert.True(await auth.CheckPasswordAsync("1234"));
     }
 
     /// <summary>Records EraseDataAsync, since the real one ends the process.</summary>

@@ -27,11 +27,15 @@ internal class AuthService : IAuthService
 
     public async Task<bool> CheckPasswordAsync(string password)
     {
-        string passwordMD5 = MD5(password);
-        string existPasswordMD5 = await _storage.GetAsync(LocalStorageKeys.Password);
+        string existPasswordHash = await _storage.GetAsync(LocalStorageKeys.Password);
         int errorLoginCount = await _storage.GetIntAsync(LocalStorageKeys.PasswordErrorCount, 0);
 
-        bool result = passwordMD5.Equals(existPasswordMD5);
+        bool result = PasscodeMatches(password, existPasswordHash);
+        // A passcode stored as plain MD5 by an earlier version is stored salted once it matches.
+        if (result && !existPasswordHash.Contains('$'))
+        {
+            await _storage.SetAsync(LocalStorageKeys.Password, PasscodeHash(password));
+        }
 
         await _storage.SetAsync(LocalStorageKeys.PasswordErrorCount, result ? 0 : ++errorLoginCount);
         if (!result && errorLoginCount >= MaxErrorLoginCount)

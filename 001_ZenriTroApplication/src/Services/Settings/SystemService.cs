@@ -92,8 +92,8 @@ internal sealed class SystemService : ISystemService
     public async Task SetPasswordAsync(string password)
     {
         string? existPasswordMD5 = await _storage.GetAsync(LocalStorageKeys.Password);
-        string passwordMD5 = MD5(password);
-        await _storage.SetAsync(LocalStorageKeys.Password, passwordMD5);
+        string passwordHash = PasscodeHash(password);
+        await _storage.SetAsync(LocalStorageKeys.Password, passwordHash);
     }
 
     public async Task<bool> GetBiometricAuthenticationAsync()
