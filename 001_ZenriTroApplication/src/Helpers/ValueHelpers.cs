@@ -124,7 +124,7 @@ public static class ValueHelpers
         var zeroCount = Math.Abs(exponent) - 1;
         // Drops the dot and any trailing zeros so only the significant digits remain, e.g. 1.23
         // becomes "123".
-        var significantDigits = baseValue.ToString("G", CultureInfo.InvariantCulture)
+        var significantDigits = Math.Abs(baseValue).ToString("G", CultureInfo.InvariantCulture)
             .Replace(".", "").TrimEnd('0');
 
         var sign = baseValue < 0 ? "-" : "";
@@ -158,7 +158,7 @@ public static class ValueHelpers
         }
 
         var zeroCount = Math.Abs(exponent) - 1;
-        var significantDigits = baseValue.ToString("G", CultureInfo.InvariantCulture)
+        var significantDigits = Math.Abs(baseValue).ToString("G", CultureInfo.InvariantCulture)
             .Replace(".", "").TrimEnd('0');
 
         var sign = baseValue < 0 ? "-" : "";

@@ -28,8 +28,9 @@ internal sealed class CompleteInitAction_ExternalConnections(
     public async ValueTask ExecuteAsync()
     {
         // Neither task is awaited, so ExecuteAsync returns at once and both connections start side
-        // by side.
-        _ = InitializeXrplClientAsync();
+        // by side; a failed ledger start is logged (wallet-link failures are logged by the service).
+        _ = InitializeXrplClientAsync().ContinueWith(t => _logger.LogError(t.Exception, "Couldn't connect to the ledger"),
+            TaskContinuationOptions.OnlyOnFaulted);
         _ = InitializeWalletConnectAsync();
     }
 
