@@ -19,6 +19,8 @@ test('send XRP: destination tag and memo, confirmed and completed; balances foll
   await fund(address, '200');
   const to = xrpl.Wallet.generate().address;
   await fund(to, '50');
+  // The wallet's key text is stored encrypted, and signing after a sign-in opens it.
+  assert.match(await page.evaluate(() => JSON.parse(localStorage.repo_Wallet)[0].KeyValue), /^enc:/);
   await page.reload();
   await signIn(page);
 

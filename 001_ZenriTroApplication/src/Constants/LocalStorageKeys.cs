@@ -36,6 +36,11 @@ namespace ZenriTro.Application.Constants
 
         public static string PasswordErrorCount = nameof(PasswordErrorCount);
 
+        /// <summary>
+        /// The wallets' key, encrypted under the passcode's key.
+        /// </summary>
+        public static string WalletKey = nameof(WalletKey);
+
         public static string AutoLock = nameof(AutoLock);
 
         public static string DefaultTransactionFeeType = nameof(DefaultTransactionFeeType);

@@ -1,13 +1,16 @@
 using System.Security.Cryptography;
 using System.Text;
 using Org.BouncyCastle.Crypto.Digests;
+using Org.BouncyCastle.Crypto.Engines;
 using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Modes;
 using Org.BouncyCastle.Crypto.Parameters;
 
 namespace ZenriTro.Application.Helpers;
 
 /// <summary>
-/// Hashes through BouncyCastle, since the framework's MD5 is unsupported in the browser.
+/// Hashes and the cipher through BouncyCastle, since the framework's MD5 and AES are unsupported in
+/// the browser.
 /// </summary>
 public static class Cryptography
 {
@@ -31,22 +34,52 @@ public static class Cryptography
     }
 
     /// <summary>
-    /// Salted PBKDF2-SHA256 of the UTF-8 passcode as "salt$hash" in lower-case hex; a new random
-    /// salt is drawn when none is given.
+    /// PBKDF2-SHA256 of the UTF-8 passcode under the hex salt. Only its SHA-256 is stored
+    /// (PasscodeHash); the derived bytes are the key that the wallets' key is stored under.
     /// </summary>
-    public static string PasscodeHash(string value, string? salt = null)
+    public static byte[] PasscodeKey(string value, string salt)
     {
-        salt ??= Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
         var generator = new Pkcs5S2ParametersGenerator(new Sha256Digest());
         generator.Init(Encoding.UTF8.GetBytes(value), Convert.FromHexString(salt), PasscodeIterations);
-        var key = (KeyParameter)generator.GenerateDerivedMacParameters(256);
-        return salt + "$" + Convert.ToHexString(key.GetKey()).ToLowerInvariant();
+        return ((KeyParameter)generator.GenerateDerivedMacParameters(256)).GetKey();
     }
 
     /// <summary>
-    /// Checks a passcode against a stored PasscodeHash, or against the plain MD5 that earlier
-    /// versions stored.
+    /// "salt$hash" in lower-case hex, the hash being the SHA-256 of the passcode's key.
     /// </summary>
-    public static bool PasscodeMatches(string value, string? stored) =>
-        stored?.Split('$') is [var salt, _] ? PasscodeHash(value, salt) == stored : MD5(value) == stored;
+    public static string PasscodeHash(byte[] passcodeKey, string salt) =>
+        salt + "$" + Convert.ToHexString(SHA256.HashData(passcodeKey)).ToLowerInvariant();
+
+    /// <summary>
+    /// A new random 16-byte salt in lower-case hex.
+    /// </summary>
+    public static string NewSalt() => Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
+
+    /// <summary>
+    /// AES-256-GCM of the UTF-8 text under the 32-byte key (BouncyCastle, as the framework has no
+    /// AES in the browser): base64 of a random 12-byte nonce followed by the sealed text.
+    /// </summary>
+    public static string Encrypt(string value, byte[] key)
+    {
+        var nonce = RandomNumberGenerator.GetBytes(12);
+        return Convert.ToBase64String([.. nonce, .. Seal(true, key, nonce, Encoding.UTF8.GetBytes(value))]);
+    }
+
+    /// <summary>
+    /// Opens what Encrypt made; a wrong key or altered text throws InvalidCipherTextException.
+    /// </summary>
+    public static string Decrypt(string value, byte[] key)
+    {
+        var data = Convert.FromBase64String(value);
+        return Encoding.UTF8.GetString(Seal(false, key, data[..12], data[12..]));
+    }
+
+    private static byte[] Seal(bool encrypt, byte[] key, byte[] nonce, byte[] input)
+    {
+        var cipher = new GcmBlockCipher(new AesEngine());
+        cipher.Init(encrypt, new AeadParameters(new KeyParameter(key), 128, nonce));
+        var output = new byte[cipher.GetOutputSize(input.Length)];
+        cipher.DoFinal(output, cipher.ProcessBytes(input, 0, input.Length, output, 0));
+        return output;
+    }
 }

@@ -8,6 +8,8 @@ namespace ZenriTro.Domain.Configurations
     {
         public bool Encript()
         {
+            // Start-up reads the wallets before sign-in, so the record stays plain; its key text is
+            // encrypted by the wallets service under the key opened with the passcode.
             return false;
         }
 

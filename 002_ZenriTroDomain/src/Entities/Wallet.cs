@@ -27,7 +27,7 @@ namespace ZenriTro.Domain.Entities{
         /// </summary>
         public string KeyValue { get; set; }
         /// <summary>
-        /// Wallet key text such as a seed sits here with Encript returning false.
+        /// Readable before sign-in, as Encript returns false; the key text above is stored encrypted.
         /// </summary>
         public string ClassicAddress { get; set; }
 

@@ -15,7 +15,8 @@ namespace ZenriTro.Domain.Repositories{
     public sealed class WalletRepository : GenericRepository<Entities.Wallet, WalletConfiguration>, IWalletRepository{
         
         /// <summary>
-        /// Wallet records are saved unencrypted, as WalletConfiguration.Encript returns false.
+        /// Wallet records are saved unencrypted, as WalletConfiguration.Encript returns false; their
+        /// key text is encrypted by the wallets service under the key opened at sign-in.
         /// </summary>
         public WalletRepository(ILocalStorageService storage) : base(storage){}
     }  

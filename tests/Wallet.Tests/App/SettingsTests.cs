@@ -8,6 +8,7 @@ using ZenriTro.Application.Services.Wallet;
 
 namespace Wallet.Tests.App;
 
+[Collection("Passcode")]
 public class SettingsTests
 {
     [Fact]
@@ -38,14 +39,14 @@ public class SettingsTests
         Assert.True(await auth.CheckPasswordAsync("1234"));
     }
 
-    /// <summary>Records EraseDataAsync, since the real one ends the process.</summary>
+    /// <summary>Records EraseDataAsync, since the real one ends the process; a passcode stored again is let be.</summary>
     public class Eraser : DispatchProxy
     {
         public int Erased;
 
         protected override object? Invoke(MethodInfo? method, object?[]? args) => method!.Name == nameof(ISystemService.EraseDataAsync)
             ? Task.FromResult(++Erased > 0)
-            : throw new NotSupportedException(method.Name);
+            : method.Name == nameof(ISystemService.SetPasswordAsync) ? Task.CompletedTask : throw new NotSupportedException(method.Name);
     }
 
     [Theory]

@@ -1,11 +1,14 @@
 using ZenriTro.Application.Commands.Servers;
 using ZenriTro.Application.Commands.Wallets;
 using ZenriTro.Application.Services.Servers;
+using ZenriTro.Application.Services.Settings;
 using ZenriTro.Application.Services.Wallet;
 using ZenriTro.Domain.Enums;
 
 namespace Wallet.Tests.App;
 
+// The passcode opens the wallets' key, which is static like the sign-in state: no parallel run with SettingsTests.
+[Collection("Passcode")]
 public class WalletsTests
 {
     private const string Other = "rPT1Sjq2YGrBMTttX4GZHjKu9dyfzbpAYe";
@@ -14,6 +17,7 @@ public class WalletsTests
     public async Task WalletsGoIntoFoldersAndTheTreeMarksTheCurrentOne()
     {
         await using var app = new AppHost();
+        await app.Get<ISystemService>().SetPasswordAsync("1234");
         var folders = app.Get<IWalletFolderService>();
         var wallets = app.Get<IWalletsService>();
         var a = await folders.AddAsync("A");
@@ -61,7 +65,10 @@ public class WalletsTests
     [Fact]
     public async Task EachKeyTypeThePagesStoreIsRebuiltWithItsOwnCall()
     {
-        await using var app = new AppHost();
+        var js = new Support.MemoryJSRuntime();
+        await using var app = new AppHost(js);
+        await app.Get<ISystemService>().SetPasswordAsync("1234");
+        Assert.True(await app.Get<IAuthService>().AuthenticateAsync("1234"));
         var wallets = app.Get<IWalletsService>();
         var stored = new (AccountKeyType Type, string Key, string Call)[]
         {
@@ -83,6 +90,15 @@ public class WalletsTests
 
         await wallets.AddAsync(new AddWalletCommand { ClassicAddress = "rReadOnly" });
         await Assert.ThrowsAsync<ArgumentOutOfRangeException>(() => wallets.GetWalletByClassicAddress("rReadOnly"));
+
+        // The key text is stored encrypted; after a passcode change and a new start the new passcode
+        // opens it again.
+        Assert.DoesNotContain("sEdSecret", js.Local["repo_Wallet"]);
+        await app.Get<ISystemService>().SetPasswordAsync("5678");
+        await using var restarted = new AppHost(js);
+        Assert.True(await restarted.Get<IAuthService>().AuthenticateAsync("5678"));
+        await restarted.Get<IWalletsService>().GetWalletByClassicAddress("r1");
+        Assert.Equal(stored[1].Call, restarted.Ledger.Calls[^1]);
     }
 
     [Fact]

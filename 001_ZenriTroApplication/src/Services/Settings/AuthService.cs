@@ -11,6 +11,12 @@ internal class AuthService : IAuthService
     private const int MaxErrorLoginCount = 10;
 
     private static bool _isAuthenticated = false;
+
+    /// <summary>
+    /// The key that wallets' key text is stored under: kept in storage only under the passcode's key,
+    /// opened by a right passcode and dropped on logout.
+    /// </summary>
+    internal static byte[]? WalletKey { get; set; }
     private static DateTime _autoLockDate = DateTime.Now;
 
     public AuthService(ILocalStorageService storage, ISystemService systemService)
@@ -30,11 +36,20 @@ internal class AuthService : IAuthService
         string existPasswordHash = await _storage.GetAsync(LocalStorageKeys.Password);
         int errorLoginCount = await _storage.GetIntAsync(LocalStorageKeys.PasswordErrorCount, 0);
 
-        bool result = PasscodeMatches(password, existPasswordHash);
-        // A passcode stored as plain MD5 by an earlier version is stored salted once it matches.
-        if (result && !existPasswordHash.Contains('$'))
+        // The passcode's key is derived once: its hash checks the passcode, and it opens the wallets'
+        // key. A passcode stored as plain MD5 by an earlier version has no salt.
+        string? salt = existPasswordHash?.Split('$') is [var s, _] ? s : null;
+        byte[]? passcodeKey = salt is null ? null : PasscodeKey(password, salt);
+        bool result = passcodeKey is null ? MD5(password) == existPasswordHash : PasscodeHash(passcodeKey, salt!) == existPasswordHash;
+        string? walletKey = result ? await _storage.GetAsync(LocalStorageKeys.WalletKey) : null;
+        if (result && (passcodeKey is null || walletKey is null))
         {
-            await _storage.SetAsync(LocalStorageKeys.Password, PasscodeHash(password));
+            // Stored by an earlier version as MD5, or with no wallets' key: stored again salted, with one.
+            await _systemService.SetPasswordAsync(password);
+        }
+        else if (result)
+        {
+            WalletKey = Convert.FromBase64String(Decrypt(walletKey!, passcodeKey!));
         }
 
         await _storage.SetAsync(LocalStorageKeys.PasswordErrorCount, result ? 0 : ++errorLoginCount);
@@ -75,6 +90,7 @@ internal class AuthService : IAuthService
     public Task<bool> Logout()
     {
         _isAuthenticated = false;
+        WalletKey = null;
         return Task.FromResult(false);
     }
 }

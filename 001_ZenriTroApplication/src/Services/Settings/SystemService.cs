@@ -1,3 +1,4 @@
+using System.Security.Cryptography;
 using Wallet.Storage.Storage;
 using ZenriTro.Application.Constants;
 using ZenriTro.Application.Dtos.Settings;
@@ -92,8 +93,13 @@ internal sealed class SystemService : ISystemService
     public async Task SetPasswordAsync(string password)
     {
         string? existPasswordMD5 = await _storage.GetAsync(LocalStorageKeys.Password);
-        string passwordHash = PasscodeHash(password);
-        await _storage.SetAsync(LocalStorageKeys.Password, passwordHash);
+        string salt = NewSalt();
+        byte[] passcodeKey = PasscodeKey(password, salt);
+        await _storage.SetAsync(LocalStorageKeys.Password, PasscodeHash(passcodeKey, salt));
+        // The wallets' key, open since sign-in or new with a first passcode, is stored under the new
+        // passcode's key.
+        AuthService.WalletKey ??= RandomNumberGenerator.GetBytes(32);
+        await _storage.SetAsync(LocalStorageKeys.WalletKey, Encrypt(Convert.ToBase64String(AuthService.WalletKey), passcodeKey));
     }
 
     public async Task<bool> GetBiometricAuthenticationAsync()

@@ -4,6 +4,7 @@ using ZenriTro.Application.Constants;
 using ZenriTro.Application.Dtos.Algorithm;
 using ZenriTro.Application.Dtos.Currency;
 using ZenriTro.Application.Dtos.Wallet;
+using static ZenriTro.Application.Helpers.Cryptography;
 using ZenriTro.Application.Repository;
 using ZenriTro.Application.Services.Settings;
 using ZenriTro.Application.Services.Xrpl;
@@ -139,7 +140,7 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
                 _imageService.GeneratePixelatedCircleBase64String(
                     cmd.ClassicAddress),
             Algorithm = cmd.Algorithm,
-            KeyValue = cmd.KeyValue,
+            KeyValue = EncryptKeyValue(cmd.KeyValue),
             KeyType = cmd.KeyType,
             DerivationPath = cmd.DerivationPath,
             DestinationTag = cmd.DestinationTag
@@ -236,15 +237,27 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
         // wallet (None) has no key and throws.
         var xrplWalit = wallet.KeyType switch
         {
-            AccountKeyType.Seed => await _xrplService.WalletFromSeed(wallet.KeyValue, wallet.Algorithm),
-            AccountKeyType.XummNumbers => await _xrplService.WalletFromXumm(wallet.KeyValue, wallet.Algorithm),
+            AccountKeyType.Seed => await _xrplService.WalletFromSeed(DecryptKeyValue(wallet.KeyValue), wallet.Algorithm),
+            AccountKeyType.XummNumbers => await _xrplService.WalletFromXumm(DecryptKeyValue(wallet.KeyValue), wallet.Algorithm),
             AccountKeyType.Mnemonic =>
-                await _xrplService.WalletFromMnemonic(wallet.KeyValue, wallet.DerivationPath, wallet.Algorithm),
+                await _xrplService.WalletFromMnemonic(DecryptKeyValue(wallet.KeyValue), wallet.DerivationPath, wallet.Algorithm),
             _ => throw new ArgumentOutOfRangeException()
         };
 
         return xrplWalit;
     }
+
+    /// <summary>
+    /// Key text is stored encrypted under the wallets' key, which is open while the user is signed
+    /// in; key text stored plain by an earlier version is read as it is.
+    /// </summary>
+    private const string EncryptedKeyPrefix = "enc:";
+
+    private static string? EncryptKeyValue(string? value) =>
+        string.IsNullOrEmpty(value) ? value : EncryptedKeyPrefix + Encrypt(value, AuthService.WalletKey!);
+
+    private static string DecryptKeyValue(string value) =>
+        value.StartsWith(EncryptedKeyPrefix) ? Decrypt(value[EncryptedKeyPrefix.Length..], AuthService.WalletKey!) : value;
 
     public async Task<decimal> GetAccountXrpBalanceAsync(string walletClassicAddress)
     {
