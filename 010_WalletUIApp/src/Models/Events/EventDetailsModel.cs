@@ -73,7 +73,9 @@ public sealed class EventDetailsModel
 
         // For AMM transactions a third amount is taken from the account balance changes. A
         // positive change is treated as received and a negative one as spent. When no change
-        // matches, the formatting receives null.
+        // matches, the formatting receives null. Other transactions have none.
+        Amount3 = null;
+        Amount3CssClass = null;
         switch (transaction.TransactionType)
         {
             // The when clauses require the concrete response type as well as the enum value.

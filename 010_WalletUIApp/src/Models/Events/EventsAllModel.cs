@@ -62,7 +62,9 @@ namespace Wallet.UI.App.Models.Events
             var groupedEvents = data
                 .GroupBy(x => x.Date.Date)
                 .OrderByDescending(x => x.Key)
-                .Select(x => new EventGroupModel(x.Key, x.ToList()))
+                .Select(x => new EventGroupModel(x.Key, x
+                    .OrderByDescending(c => c.Date)
+                    .ToList()))
                 .ToList();
 
             // Add the long-poll events to the groups
@@ -79,20 +81,20 @@ namespace Wallet.UI.App.Models.Events
         }
 
         /// <summary>
-        /// Merges by display name, so two groups with the same name share one dictionary key;
-        /// ToDictionary throws on a duplicate name already in the list.
+        /// Merges by day, so an event joins the group of its own date even when a group's display
+        /// name was fixed on an earlier day (a "Today" group built before midnight).
         /// </summary>
         private void AddGroups(List<EventGroupModel> newGroups)
         {
             if (_groups != null && _groups.Any())
             {
-                var existingGroupsDict = _groups.ToDictionary(g => g.Name);
+                var existingGroupsDict = _groups.ToDictionary(g => g.Date);
 
                 foreach (var newGroup in newGroups)
                 {
                     // A matching day appends its items and re-sorts only when the append broke the
                     // newest-first order.
-                    if (existingGroupsDict.TryGetValue(newGroup.Name, out var existingGroup))
+                    if (existingGroupsDict.TryGetValue(newGroup.Date, out var existingGroup))
                     {
                         existingGroup.Items.AddRange(newGroup.Items);
 

@@ -93,24 +93,27 @@ public class Index : PageBase<OfferAllModel>
 
     private async Task OrderEditClick(OfferItemModel item)
     {
-        // A fee stays null when that side of the offer has no issuer, which is the case for the
-        // native currency; only issued tokens have a transfer rate.
-        uint? volumeFee = null;
-        uint? totalFee = null;
-        string? baseIssuer = item.TakerGets.Issuer;
-        if (baseIssuer != null)
-            volumeFee = await walletsService.GetTransferRateAsync(baseIssuer);
-        string? quoteIssuer = item.TakerPays.Issuer;
-        if (quoteIssuer != null)
-            totalFee = await walletsService.GetTransferRateAsync(quoteIssuer);
+        await ExecuteAsync(async () =>
+        {
+            // A fee stays null when that side of the offer has no issuer, which is the case for the
+            // native currency; only issued tokens have a transfer rate.
+            uint? volumeFee = null;
+            uint? totalFee = null;
+            string? baseIssuer = item.TakerGets.Issuer;
+            if (baseIssuer != null)
+                volumeFee = await walletsService.GetTransferRateAsync(baseIssuer);
+            string? quoteIssuer = item.TakerPays.Issuer;
+            if (quoteIssuer != null)
+                totalFee = await walletsService.GetTransferRateAsync(quoteIssuer);
 
-        // Fees are passed with the selection so the edit form starts with both transfer rates
-        // known.
-        Model.SelectOffer(item, volumeFee, totalFee);
-        
-        // Relies on the component reference captured during render; calling before first render
-        // would find it unset.
-        orderWizardModal.Show();
+            // Fees are passed with the selection so the edit form starts with both transfer rates
+            // known.
+            Model.SelectOffer(item, volumeFee, totalFee);
+            
+            // Relies on the component reference captured during render; calling before first render
+            // would find it unset.
+            orderWizardModal.Show();
+        });
     }
 
     private async Task OrderSaveClick()
@@ -138,12 +141,12 @@ public class Index : PageBase<OfferAllModel>
 
     /// <summary>
     /// Both services are disposed before the base, so their subscriptions stop feeding the page's
-    /// models first.
+    /// models first. A page left or failed before its initialization made them has none to dispose.
     /// </summary>
     public override async ValueTask DisposeAsync()
     {
-        trustlineService.Dispose();
-        offerService.Dispose();
+        trustlineService?.Dispose();
+        offerService?.Dispose();
         await base.DisposeAsync();
     }
 
