@@ -20,6 +20,13 @@ test('portfolio: tokens with balances, searched; a token\'s overview, offers and
   const btc = page.locator(`a[href="portfolio/${coinhold.address}-BTC"]`);
   await usd.filter({ hasText: /100$/ }).waitFor();
   await btc.filter({ hasText: /2$/ }).waitFor();
+  // A line set and then dropped on the ledger while the list is open comes and goes without a reload.
+  const eur = page.locator(`a[href="portfolio/${sunrise.address}-EUR"]`);
+  const eurLine = (value, Flags) => submit(holder, { TransactionType: 'TrustSet', LimitAmount: { currency: 'EUR', issuer: sunrise.address, value }, Flags });
+  assert.equal(await eurLine('10'), 'tesSUCCESS');
+  await eur.waitFor();
+  assert.equal(await eurLine('0', xrpl.TrustSetFlags.tfSetNoRipple), 'tesSUCCESS');
+  await eur.waitFor({ state: 'detached' });
   await page.getByRole('button', { name: 'Search' }).click();
   await page.locator('.page-header-search').fill('btc');
   await usd.waitFor({ state: 'detached' });

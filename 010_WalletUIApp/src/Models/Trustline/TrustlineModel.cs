@@ -4,9 +4,10 @@ using ZenriTro.Application.Dtos.Trustline;
 namespace Wallet.UI.App.Models.Trustline;
 
 /// <summary>
-/// Items stays null until assigned, because nothing creates the list.
+/// Items stays null until assigned, because nothing creates the list; the page assigns the
+/// service's live collection, or a search result.
 /// </summary>
 public sealed class TrustlineModel
 {
-	public List<TrustlineItemDto> Items { get; set; }
+	public IReadOnlyList<TrustlineItemDto> Items { get; set; }
 }

@@ -33,14 +33,15 @@ public class Index : PageBase<PortfolioAllModel>
 
     /// <summary>
     /// Model is assigned only after LoadData finishes, so until then PortfolioItems is null and the
-    /// list shows its loading template.
+    /// list shows its loading template. It holds the service's collection itself, so rows the
+    /// service adds or removes later show on the next render.
     /// </summary>
     protected override async ValueTask OnPageInitializedAsync()
     {
         // Trims the navigation history so this page acts as a root and has no back target.
         appNavigation.ClearWithoutLast();
         await LoadData();
-        Model = new() { PortfolioItems = _data?.ToList() };
+        Model = new() { PortfolioItems = _data };
     }
 
     private async Task LoadData()
@@ -85,13 +86,12 @@ public class Index : PageBase<PortfolioAllModel>
 
     /// <summary>
     /// Filters the full loaded set rather than the current view, so clearing or changing the query
-    /// widens results again. An empty query matches every item because Contains with an empty
-    /// string is always true.
+    /// widens results again. An empty query shows the service's collection itself again.
     /// </summary>
     private async Task OnSearch(string query)
     {
         // Name and Issuer are dereferenced directly, so an item with either null would throw here.
-        Model.PortfolioItems = _data?.Where(x => x.Issuer.Contains(query, StringComparison.InvariantCultureIgnoreCase) ||
+        Model.PortfolioItems = string.IsNullOrEmpty(query) ? _data : _data?.Where(x => x.Issuer.Contains(query, StringComparison.InvariantCultureIgnoreCase) ||
                                           x.Name.Contains(query, StringComparison.InvariantCultureIgnoreCase)).ToList();
     }
 

@@ -45,11 +45,11 @@ public class Index : PageBase<TrustlineModel>
     {
         await LoadData();
 
-        // The list is copied into the model so that search can replace Model.Items without
-        // touching _data.
+        // The model holds the service's collection itself, so lines it adds or removes later show
+        // on the next render; search replaces Model.Items without touching _data.
         Model = new TrustlineModel
         {
-            Items = _data.ToList()
+            Items = _data
         };
         // This is set only after the data has loaded. Until then, RepeatableContent shows its
         // loading template rather than the no-content template.
@@ -87,9 +87,9 @@ public class Index : PageBase<TrustlineModel>
 
     private async Task OnSearch(string query)
     {
-        // The filter always reads the full loaded collection, never the previous result. Each
-        // query starts from every trustline, so an empty query matches all of them.
-        Model.Items = _data.Where(x => 
+        // The filter always reads the full loaded collection, never the previous result. An empty
+        // query shows the collection itself again.
+        Model.Items = string.IsNullOrEmpty(query) ? _data : _data.Where(x => 
             x.Issuer.Contains(query, StringComparison.InvariantCultureIgnoreCase) || 
             x.Name.Contains(query, StringComparison.InvariantCultureIgnoreCase))
             .ToList();
