@@ -4,7 +4,8 @@ import os from 'node:os';
 import path from 'node:path';
 import { test } from 'node:test';
 import { chromium } from 'playwright-core';
-import { GENESIS, createWallet, firstStart, go, importSeed, newPage, setup } from './helpers.mjs';
+import xrpl from 'xrpl';
+import { GENESIS, createWallet, dropdown, firstStart, go, importSeed, newPage, setup } from './helpers.mjs';
 import { pasteCode } from './dapp.mjs';
 
 setup();
@@ -41,7 +42,7 @@ function y4m(luma) {
   return file;
 }
 
-test('scan: a pasted address opens Send with it; a QR code before the camera is read', { timeout: 300000 }, async (t) => {
+test('scan: a pasted address opens Send with it, and a code scanned for Send goes back to it; a QR code before the camera is read', { timeout: 300000 }, async (t) => {
   const page = await newPage(t);
   await firstStart(page);
   await importSeed(page, MAIN.seed, 'Main');
@@ -51,6 +52,22 @@ test('scan: a pasted address opens Send with it; a QR code before the camera is 
   await pasteCode(page, GENESIS.address);
   await page.waitForURL(`**/wallets/send?qr=${GENESIS.address}`);
   await page.getByText(GENESIS.address).first().waitFor();
+
+  // Scanned from Send's destination box (its address already has a qr) or for a relative callback: the code,
+  // an X-address with a tag, replaces the qr as it is, and nothing navigates after.
+  const tagged = xrpl.classicAddressToXAddress(GENESIS.address, 7, false);
+  const handedBack = (u) => u.pathname === '/wallets/send' && u.searchParams.get('qr') === tagged;
+  await dropdown(page, 'To').locator('.btn-dropdown').click();
+  await page.locator('.popup:visible .input-group-text:has(.icon-scan-24)').click();
+  await page.waitForURL('**/scan?callback=**');
+  await pasteCode(page, tagged);
+  await page.waitForURL(handedBack);
+  await page.getByText(tagged).first().waitFor();
+  await go(page, `/scan?callback=${encodeURIComponent(`/wallets/send?qr=${GENESIS.address}`)}`);
+  await pasteCode(page, tagged);
+  await page.waitForURL(handedBack);
+  await page.waitForTimeout(2000);
+  assert.ok(handedBack(new URL(page.url())), page.url());
 
   const camera = await chromium.launch({
     executablePath: process.env.CHROMIUM ?? '/usr/bin/chromium',

@@ -77,8 +77,8 @@ public class Scan : PageBase<object>
     #region Event handlers
 
     /// <summary>
-    /// Handles codes from both the camera and the clipboard. The address lookup at the end runs for
-    /// every code, whichever branch ran first.
+    /// Handles codes from both the camera and the clipboard. The address lookup runs only for a code
+    /// that is neither a connect code nor handed back to a callback page.
     /// </summary>
     private async Task OnQrCodeScan(string code)
     {
@@ -92,9 +92,10 @@ public class Scan : PageBase<object>
         {
             if (_callbackUrl.IndexOf("?") > -1)
             {
-                _callbackUrl = RemoveQueryStringByKey(_callbackUrl, "qr");
+                // A relative callback is made absolute first; removing qr may leave no query.
+                _callbackUrl = RemoveQueryStringByKey(_navigationManager.ToAbsoluteUri(_callbackUrl).ToString(), "qr");
 
-                appNavigation.GoTo(_callbackUrl + "&qr=" + Uri.EscapeDataString(code));
+                appNavigation.GoTo(_callbackUrl + (_callbackUrl.IndexOf("?") > -1 ? "&qr=" : "?qr=") + Uri.EscapeDataString(code));
             }
             else
             {
@@ -102,8 +103,10 @@ public class Scan : PageBase<object>
                 appNavigation.GoTo(_callbackUrl + "?qr=" + Uri.EscapeDataString(code));
             }
         }
-
-        await ScannedWalletAdress(code);
+        else
+        {
+            await ScannedWalletAdress(code);
+        }
     }
     #endregion
 
