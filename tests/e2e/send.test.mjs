@@ -11,7 +11,7 @@ async function destination(page, text) {
   await page.locator('.popup:visible .dropdown-list-item').first().click();
 }
 
-test('send XRP: destination tag and memo, confirmed and completed; balances follow; invalid and unknown destinations refused', async (t) => {
+test('send XRP: destination tag (a negative one dropped) and memo, confirmed and completed; balances follow; invalid and unknown destinations refused', async (t) => {
   const page = await newPage(t);
   await firstStart(page);
   await useLocalServer(page);
@@ -31,7 +31,12 @@ test('send XRP: destination tag and memo, confirmed and completed; balances foll
 
   await destination(page, to);
   await page.locator('input.amount-input').fill('25');
-  await type(field(page, 'Destination tag'), '77');
+  // A negative tag typed over one is no tag (not the one before): the box is emptied.
+  const tag = field(page, 'Destination tag');
+  await type(tag, '77');
+  await type(tag, '-5');
+  await page.waitForFunction((el) => el.value === '', await tag.elementHandle());
+  await type(tag, '77');
   await field(page, 'Memo').click();
   await type(page.locator('.popup:visible textarea'), 'rent');
   await page.locator('.popup:visible .icon-close').click();

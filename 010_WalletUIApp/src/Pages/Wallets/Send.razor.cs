@@ -184,9 +184,9 @@ public partial class Send : PageBase<WalletSendModel>
         destinationHasTrustLine = false;
         destinationStateValid = true;
 
-        // The scanned query address takes precedence over the one resolved from the drop-down, so
-        // a QR destination keeps being checked even after another wallet is picked.
-        var destination = destinationWallet ?? details?.ClassicAddress;
+        // The account actually being paid: a wallet picked after a scan replaces the scanned
+        // query address.
+        var destination = command.DestinationWallet;
         // Only true when transfer info was loaded and the account exists; with no details yet, the
         // ledger lookup is skipped.
         var isValid = details?.IsAccountNotFound == false;
@@ -268,9 +268,8 @@ public partial class Send : PageBase<WalletSendModel>
 
     protected void DestinationTagValueChanged(int? value)
     {
-        // The box yields int, while the ledger tag is unsigned; a negative value makes
-        // Convert.ToUInt32 throw.
-        command.DestinationTag = value is null ? null : Convert.ToUInt32(value.Value);
+        // The box yields int, while the ledger tag is unsigned; a negative value is no tag.
+        command.DestinationTag = value is null or < 0 ? null : Convert.ToUInt32(value.Value);
     }
 
     protected async Task OnSendClick()
