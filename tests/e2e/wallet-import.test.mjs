@@ -16,7 +16,7 @@ function secretNumbers(entropy) {
   });
 }
 
-test('import wallets: family seed (a bad one refused), secret numbers, mnemonic, read-only address', async (t) => {
+test('import wallets: family seed (a bad one refused), secret numbers (after a look at the mnemonic step), mnemonic (default and alternative path), read-only address', async (t) => {
   const page = await newPage(t);
   await firstStart(page);
   await useLocalServer(page);
@@ -32,7 +32,12 @@ test('import wallets: family seed (a bad one refused), secret numbers, mnemonic,
   const rows = secretNumbers(crypto.randomBytes(16));
   await toAddWallet(page);
   await page.getByRole('link', { name: 'Import account' }).click();
+  await page.locator('label[for=mnemonic]').click();
   await page.getByRole('button', { name: 'Next' }).click();
+  await page.getByRole('button', { name: 'Back' }).first().click();
+  await page.locator('label[for=secret-number]').click();
+  await page.getByRole('button', { name: 'Next' }).click();
+  await page.waitForFunction(() => document.querySelectorAll('.code-input').length === 8);
   const boxes = page.locator('.code-input input');
   for (const [i, digit] of [...rows.join('')].entries()) await boxes.nth(i).fill(digit);
   await page.getByRole('button', { name: 'Next' }).click();
@@ -51,6 +56,19 @@ test('import wallets: family seed (a bad one refused), secret numbers, mnemonic,
   assert.equal(await field(page, 'Wallet number').inputValue(), xrpl.Wallet.fromMnemonic(MNEMONIC, { mnemonicEncoding: 'bip39' }).address);
   await createInWizard(page, 'Words');
 
+  await toAddWallet(page);
+  await page.getByRole('link', { name: 'Import account' }).click();
+  await page.locator('label[for=mnemonic]').click();
+  await page.getByRole('button', { name: 'Next' }).click();
+  for (const [i, word] of MNEMONIC.split(' ').entries()) await type(words.nth(i), word);
+  await page.locator('label', { hasText: 'Alternative derivation path' }).locator('input').check();
+  await type(page.getByPlaceholder('Mnemonic passphrase'), "0'/0/1");
+  await page.getByRole('button', { name: 'Next' }).click();
+  await page.waitForURL('**/settings/wallets/wizard?**');
+  const path = "m/44'/144'/0'/0/1";
+  assert.equal(await field(page, 'Wallet number').inputValue(), xrpl.Wallet.fromMnemonic(MNEMONIC, { mnemonicEncoding: 'bip39', derivationPath: path }).address);
+  await createInWizard(page, 'Words on a path');
+
   const watched = xrpl.Wallet.generate().address;
   await fund(watched, '50');
   await toAddWallet(page);
@@ -58,5 +76,5 @@ test('import wallets: family seed (a bad one refused), secret numbers, mnemonic,
   await type(field(page, 'Wallet number'), watched);
   await createInWizard(page, 'Watched');
   await page.getByText('read only').waitFor();
-  await page.locator('h1 sup', { hasText: '(4)' }).waitFor();
+  await page.locator('h1 sup', { hasText: '(5)' }).waitFor();
 });

@@ -154,6 +154,9 @@ namespace Wallet.UI.App.Pages.Settings.Wallets
             else if (_step == ImportTypes.SecretNumber || _step == ImportTypes.FamilySeed || _step == ImportTypes.Mnemonic)
             {
                 _step = ImportTypes.Root;
+                // The picker is drawn afresh with Secret number checked, so the choice is that
+                // again.
+                _type = TypeSecretNumber;
                 // The picker always allows Next, so validity is set back to true when returning to
                 // it.
                 _isValid = true;
@@ -178,6 +181,10 @@ namespace Wallet.UI.App.Pages.Settings.Wallets
             {
                 if (_type == TypeSecretNumber)
                 {
+                    // The rows start empty: a mnemonic step visited before leaves 12 or more slots
+                    // and its words' bits in _fieldFlags.
+                    Array.Resize(ref _values, 8);
+                    _fieldFlags = 0;
                     _step = ImportTypes.SecretNumber;
                 }
                 else if (_type == TypeFamilySeed)
@@ -259,10 +266,10 @@ namespace Wallet.UI.App.Pages.Settings.Wallets
                     // Null entries from resizing join as empty strings, so unfilled words leave
                     // extra spaces. Trim removes only the leading and trailing ones.
                     var secret = string.Join(" ", _values).Trim();
-                    // _derivationPath is passed as it is and may be null when no alternative path
-                    // was entered.
+                    // _derivationPath is passed only while the switch is on; null gives the default
+                    // path.
                     var res = await _xrplService
-                        .WalletFromMnemonic(secret.Trim(), _derivationPath);
+                        .WalletFromMnemonic(secret.Trim(), _useDerivationPath ? _derivationPath : null);
                     var cmd = new AddWalletCommand
                     {
                         ClassicAddress = res.ClassicAddress,
@@ -371,8 +378,8 @@ namespace Wallet.UI.App.Pages.Settings.Wallets
             {
                 builder.AddMarkupContent(44, "<div class=\"text-center pb-16 sticky-top\"><h1 class=\"font-18\">Secret numbers</h1>\r\n        <h2 class=\"font-14\">Please enter your secret numbers</h2></div>\r\n    ");
                 builder.OpenElement(45, "div");
-                // One six-digit code input per slot in _values. On this step the array length is 8
-                // unless a mnemonic resize happened earlier.
+                // One six-digit code input per slot in _values. On this step the array length is 8,
+                // as entering it sets.
                 for (var i = 0; i < _values.Length; i++)
                 {
                     var index = i;
@@ -473,13 +480,14 @@ namespace Wallet.UI.App.Pages.Settings.Wallets
                 builder.OpenComponent<Wallet.UI.Components.TextBox.TextBox>(97);
                 builder.AddComponentParameter(98, "Placeholder", "Mnemonic passphrase");
                 // The passphrase box shows only while the switch is on. Its start addon displays
-                // the m/44’/144’/ prefix.
+                // the m/44’/144’/ prefix, which the typed rest of the path is joined to.
                 builder.AddComponentParameter(99, "Visible", _useDerivationPath);
                 builder.AddComponentParameter(100, "ShowStartAddon", true);
                 builder.AddComponentParameter(101, "StartAddon", (RenderFragment)(addon =>
                 {
                     addon.AddMarkupContent(102, "m/44’/144’/");
                 }));
+                builder.AddComponentParameter(123, "ValueChanged", EventCallback.Factory.Create<string>(this, new Action<string>(value => _derivationPath = "m/44'/144'/" + value)));
                 builder.CloseComponent();
 
                 builder.CloseElement();
