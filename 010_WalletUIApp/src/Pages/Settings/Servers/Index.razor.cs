@@ -29,10 +29,11 @@ public class Index : PageBase<List<ServerDto>>
 
     protected async Task OnBackClick()
     {
-        // The pick is saved only here, on back, not when the radio changes.
+        // The pick is saved only here, on back, not when the radio changes; the page is left once
+        // it is saved and the connection to it is made.
         if (activeServerId.HasValue)
         {
-            _serversService.SetCurrentServerIdAsync(activeServerId.Value, true);
+            await ExecuteAsync(() => _serversService.SetCurrentServerIdAsync(activeServerId.Value, true));
         }
 
         appNavigation.Back();
