@@ -43,9 +43,9 @@ public class StartUp : ComponentBase
                 // A registered user goes to sign-in with the current address as returnUrl; others
                 // go to the rules page.
                 var hasPassword = await authService.IsRegistredAsync();
-                // navigationManager.Uri is inserted without escaping, so query characters inside
-                // it become part of the sign-in query.
-                navigationManager.NavigateTo(hasPassword ? $"sign-in?returnUrl={navigationManager.Uri}" :  $"./rules", false, false);
+                // navigationManager.Uri is escaped, so query characters inside it stay in the
+                // returnUrl value.
+                navigationManager.NavigateTo(hasPassword ? $"sign-in?returnUrl={Uri.EscapeDataString(navigationManager.Uri)}" :  $"./rules", false, false);
             })
             .SetErrorCallback(ex =>
             {

@@ -1,10 +1,11 @@
 using ZenriTro.Application.Classes;
+using ZenriTro.Application.Dtos;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 
 namespace Wallet.UI.App.Layout;
-public class Navigation : ComponentBase
+public class Navigation : ComponentBase, IDisposable
 {
     private const string ScopeAttribute = "b-bg37gt16jy";
     /// <summary>
@@ -63,17 +64,21 @@ public class Navigation : ComponentBase
         builder.CloseRegion();
     }
 
+    private Func<ObservableModel<ObservableValues>, Task>? valuesChanged;
+
     /// <summary>
     /// Redraws whenever the cascaded values change, so the links re-enable as soon as activation is
-    /// reported.
+    /// reported. The callback is detached when the component is disposed.
     /// </summary>
     protected override Task OnInitializedAsync()
     {
-        values.Attach(f =>
+        values.Attach(valuesChanged = f =>
         {
             StateHasChanged();
             return Task.CompletedTask;
         });
         return base.OnInitializedAsync();
     }
+
+    public void Dispose() => values.Deattach(valuesChanged!);
 }

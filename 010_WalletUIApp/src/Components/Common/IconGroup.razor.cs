@@ -14,10 +14,14 @@ public partial class IconGroup : ComponentBase
 
     protected override Task OnParametersSetAsync()
     {
-        // Once set, IsSingleIcon never returns to true, even if SecondIcon is cleared later.
+        // Follows SecondIcon on every parameter set, so clearing it returns to one icon.
         if (!string.IsNullOrWhiteSpace(SecondIcon))
         {
             IsSingleIcon = false;
+        }
+        else
+        {
+            IsSingleIcon = true;
         }
 
         return base.OnParametersSetAsync();

@@ -71,7 +71,7 @@ public sealed class PortfolioDetailsModel
     {
         Id = id;
 
-        if (string.Compare(id, "XRP", StringComparison.InvariantCultureIgnoreCase) > -1)
+        if (string.Compare(id, "XRP", StringComparison.InvariantCultureIgnoreCase) == 0)
         {
             Currency = id;
             return;

@@ -31,7 +31,7 @@ public class Faq : PageBase<List<FaqItemDto>>
     {
         __builder.OpenComponent<Microsoft.AspNetCore.Components.Web.PageTitle>(0);
         __builder.AddAttribute(1, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) => {
-            __builder2.AddContent(2, "Servers");
+            __builder2.AddContent(2, "Question & support");
         }
         ));
         __builder.CloseComponent();

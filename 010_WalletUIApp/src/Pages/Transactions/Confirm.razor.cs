@@ -153,12 +153,12 @@ public class Confirm : PageBase<TransactionConfirmModel>
         {
             if (Model.Proposal is not null)
             {
-                // Approval runs in the background without being awaited, so the success message
-                // shows even if approval later fails, and any failure is never observed here.
-                _ = Task.Run(() => 
+                // Approval is awaited before the success message, so a failure reaches ExecuteAsync
+                // and is reported instead.
+                await Task.Run(async () => 
                 {
+                    await _walletConnectService.ApproveSessionAsync(Model.Proposal.Value, Model.Account);
                     snackbarService.AddMessage(SnackMessageType.Info, "Connected", $"Now you can back to the {Model.Name}");
-                    return _walletConnectService.ApproveSessionAsync(Model.Proposal.Value, Model.Account);
                 });
             }
             else if (Model.DAppRequest is not null)

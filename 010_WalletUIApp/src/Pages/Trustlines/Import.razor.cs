@@ -60,7 +60,11 @@ public class Import : PageBase<List<TrustlineImportItemDto>>
     /// </summary>
     private async Task LoadData()
     {
+        var query = searchQuery;
         List<TrustlineImportItemDto> basicInfos = await _trustlineService.GetAllAsync(searchQuery, skip, take);
+        // A page for a query that a search has replaced meanwhile is dropped.
+        if (query != searchQuery)
+            return;
         skip += basicInfos.Count;
         hasData = basicInfos.Count == take;
         Model.AddRange(basicInfos);

@@ -58,12 +58,13 @@ public class WalletConnect : PageBase<WalletConnectSessionAllModel>
 				{
 					try
 					{
-						// Any exception from dropping is caught here, so the list below is still
-						// reloaded.
+						// Any exception from dropping is caught and reported here, so the list
+						// below is still reloaded.
 						await walletConnectService.DropSessionAsync(topic);
 					}
-					catch (Exception)
+					catch (Exception ex)
 					{
+						snackbarService.AddMessage(ZenriTro.Application.Services.Snackbar.SnackMessageType.Error, "Error", ex.Message);
 					}
 				}
 			);

@@ -131,10 +131,13 @@ public class Wizard : PageBase<object>
 
     private async Task OnCreateClickAsync()
     {
-        // The dropdown reference is captured during rendering. An empty selection only marks the
-        // field invalid; the steps below still run.
+        // The dropdown reference is captured during rendering. An empty selection marks the field
+        // invalid and stops before anything is saved.
         isFolderValid = foldersDropDown.ActiveItem != null;
         isWalletNumberValid = true;
+
+        if (!isFolderValid)
+            return;
 
         // Read-only wallets have no key, so the typed address is looked up first. A blank
         // ClassicAddress in the result marks the field invalid and stops before anything is saved.
