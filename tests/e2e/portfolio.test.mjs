@@ -2,7 +2,7 @@ import assert from 'node:assert/strict';
 import { test } from 'node:test';
 import xrpl from 'xrpl';
 import { ISSUERS, newPage, setup, submit } from './helpers.mjs';
-import { account, issue, openWallet, pay } from './trade.mjs';
+import { account, issue, openWallet, pay, trust } from './trade.mjs';
 
 setup();
 
@@ -22,10 +22,9 @@ test('portfolio: tokens with balances, searched; a token\'s overview, offers and
   await btc.filter({ hasText: /2$/ }).waitFor();
   // A line set and then dropped on the ledger while the list is open comes and goes without a reload.
   const eur = page.locator(`a[href="portfolio/${sunrise.address}-EUR"]`);
-  const eurLine = (value, Flags) => submit(holder, { TransactionType: 'TrustSet', LimitAmount: { currency: 'EUR', issuer: sunrise.address, value }, Flags });
-  assert.equal(await eurLine('10'), 'tesSUCCESS');
+  assert.equal(await trust(holder, sunrise, 'EUR', '10'), 'tesSUCCESS');
   await eur.waitFor();
-  assert.equal(await eurLine('0', xrpl.TrustSetFlags.tfSetNoRipple), 'tesSUCCESS');
+  assert.equal(await trust(holder, sunrise, 'EUR', '0', xrpl.TrustSetFlags.tfSetNoRipple), 'tesSUCCESS');
   await eur.waitFor({ state: 'detached' });
   await page.getByRole('button', { name: 'Search' }).click();
   await page.locator('.page-header-search').fill('btc');

@@ -16,10 +16,14 @@ export async function issue(issuer, currency, holders = [], amount = '0', limit 
   await fund(issuer.address);
   await submit(issuer, { TransactionType: 'AccountSet', SetFlag: xrpl.AccountSetAsfFlags.asfDefaultRipple });
   for (const holder of holders) {
-    await submit(holder, { TransactionType: 'TrustSet', LimitAmount: { currency, issuer: issuer.address, value: limit } });
+    await trust(holder, issuer, currency, limit);
     if (Number(amount) > 0) await pay(issuer, holder.address, currency, issuer.address, amount);
   }
 }
+
+// The holder's line to `issuer` for `currency` set to `limit`, with the TrustSet `Flags` given.
+export const trust = (holder, issuer, currency, limit, Flags) =>
+  submit(holder, { TransactionType: 'TrustSet', LimitAmount: { currency, issuer: issuer.address, value: limit }, Flags });
 
 export const pay = (from, to, currency, issuer, value) =>
   submit(from, { TransactionType: 'Payment', Destination: to, Amount: { currency, issuer, value } });

@@ -1,8 +1,8 @@
 import assert from 'node:assert/strict';
 import { test } from 'node:test';
 import xrpl from 'xrpl';
-import { ISSUERS, field, go, newPage, setup, submit, type } from './helpers.mjs';
-import { account, confirm, issue, line, openWallet, pay } from './trade.mjs';
+import { ISSUERS, field, go, newPage, setup, type } from './helpers.mjs';
+import { account, confirm, issue, line, openWallet, pay, trust } from './trade.mjs';
 
 setup();
 
@@ -29,10 +29,9 @@ test('trust lines: set to an issuer, limit edited, removal with a balance refuse
   // A line set and then dropped on the ledger while the list is open comes and goes without a reload.
   await usd.waitFor();
   const eur = page.locator('.accordion-item', { hasText: 'EUR' });
-  const eurLine = (value, Flags) => submit(holder, { TransactionType: 'TrustSet', LimitAmount: { currency: 'EUR', issuer: sunrise.address, value }, Flags });
-  assert.equal(await eurLine('10'), 'tesSUCCESS');
+  assert.equal(await trust(holder, sunrise, 'EUR', '10'), 'tesSUCCESS');
   await eur.waitFor();
-  assert.equal(await eurLine('0', xrpl.TrustSetFlags.tfSetNoRipple), 'tesSUCCESS');
+  assert.equal(await trust(holder, sunrise, 'EUR', '0', xrpl.TrustSetFlags.tfSetNoRipple), 'tesSUCCESS');
   await eur.waitFor({ state: 'detached' });
   await usd.locator('.accordion-button').click();
   await usd.getByRole('button', { name: 'Edit' }).click();
