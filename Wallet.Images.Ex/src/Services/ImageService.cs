@@ -14,12 +14,12 @@ namespace Wallet.Images.Ex.Services
         private static readonly Rgba32 Clear = new(0, 0, 0, 0);
 
         /// <summary>
-        /// size is the picture's side in pixels and n the side of one pixel block. A null seed gives
-        /// the XRP icon.
+        /// size is the picture's side in pixels and blockSize the side of one pixel block. A null seed
+        /// gives the XRP icon.
         /// </summary>
-        public string GeneratePixelatedCircleBase64String(string? seed, int size = 25, int n = 3)
+        public string GeneratePixelatedCircleBase64String(string? seed, int size = 25, int blockSize = 3)
         {
-            using var image = seed == null ? DrawXrpIcon(size) : DrawPixelatedCircle(seed, size, n);
+            using var image = seed == null ? DrawXrpIcon(size) : DrawPixelatedCircle(seed, size, blockSize);
             using var stream = new MemoryStream();
             image.SaveAsPng(stream);
 
@@ -29,15 +29,15 @@ namespace Wallet.Images.Ex.Services
         /// <summary>
         /// The same picture, for icons that pages show as an image source (they add the prefix).
         /// </summary>
-        public string GeneratePixelatedCircleBase64StringImageSource(string seed, int size, int n) =>
-            GeneratePixelatedCircleBase64String(seed, size, n);
+        public string GeneratePixelatedCircleBase64StringImageSource(string seed, int size, int blockSize) =>
+            GeneratePixelatedCircleBase64String(seed, size, blockSize);
 
-        private static Image<Rgba32> DrawPixelatedCircle(string seed, int size, int n)
+        private static Image<Rgba32> DrawPixelatedCircle(string seed, int size, int blockSize)
         {
             var hash = SHA256.HashData(Encoding.UTF8.GetBytes(seed));
             var fore = new Rgba32((byte)(hash[0] / 2 + 30), (byte)(hash[1] / 2 + 30), (byte)(hash[2] / 2 + 30));
             var back = new Rgba32((byte)(hash[3] / 4 + 180), (byte)(hash[4] / 4 + 180), (byte)(hash[5] / 4 + 180));
-            var cells = (size + n - 1) / n;
+            var cells = (size + blockSize - 1) / blockSize;
             var image = new Image<Rgba32>(size, size);
 
             for (var y = 0; y < size; y++)
@@ -45,8 +45,8 @@ namespace Wallet.Images.Ex.Services
                 for (var x = 0; x < size; x++)
                 {
                     // Blocks are mirrored left to right; each takes one bit of the hash.
-                    var column = Math.Min(x / n, cells - 1 - x / n);
-                    var bit = (8 * 6 + (y / n) * cells + column) % (8 * hash.Length);
+                    var column = Math.Min(x / blockSize, cells - 1 - x / blockSize);
+                    var bit = (8 * 6 + (y / blockSize) * cells + column) % (8 * hash.Length);
                     var on = (hash[bit / 8] >> (bit % 8) & 1) == 1;
 
                     image[x, y] = InCircle(x, y, size) ? (on ? fore : back) : Clear;
