@@ -15,7 +15,7 @@ public abstract class UIComponentBase : ComponentBase {
 
     private string? _cssClass;
     private string? _id;
-    private bool _visble = true;
+    private bool _visible = true;
 
     [Parameter]
     public string? CssClass {
@@ -41,12 +41,12 @@ public abstract class UIComponentBase : ComponentBase {
 
     [Parameter]
     public bool Visible {
-        get => _visble;
+        get => _visible;
 
         set {
-            if (_visble != value) {
+            if (_visible != value) {
                 _shouldRender = true;
-                _visble = value;
+                _visible = value;
             }
         }
     }
