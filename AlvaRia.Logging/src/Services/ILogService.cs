@@ -6,6 +6,6 @@ namespace AlvaRia.Logging.Services;
 public interface ILogService
 {
     List<AppLogMessage> GetAll();
-    IEnumerable<AppLogMessage> GetAllRecursive();
+    IEnumerable<AppLogMessage> GetAllNewestFirst();
     void Clear();
 }

@@ -16,7 +16,7 @@ internal class LogService : ILogService
         return AppLogger.Messages;
     }
 
-    public IEnumerable<AppLogMessage> GetAllRecursive()
+    public IEnumerable<AppLogMessage> GetAllNewestFirst()
     {
         // Newest first by timestamp; equal timestamps keep their insertion order. Sorted under the
         // loggers' lock, so an entry logged meanwhile can't break the enumeration.

@@ -31,7 +31,7 @@ public class Logs : PageBase<object>
     {
         // The list is a snapshot taken once; entries logged after the page opens appear only on a
         // fresh visit.
-        data = logService.GetAllRecursive().ToList();
+        data = logService.GetAllNewestFirst().ToList();
         return base.OnInitializedAsync();
     }
 
