@@ -5,7 +5,7 @@ namespace Wallet.Storage.Repository;
 /// </summary>
 public interface IGenericRepositoryConfiguration<T>
 {
-    bool Encript();
+    bool Encrypt();
     object GetId(T item);
     string GetRepoName();
     /// <summary>

@@ -6,7 +6,7 @@ namespace ZenriTro.Domain.Configurations
 {
    public class ServerConfiguration : IGenericRepositoryConfiguration<Server>
     {
-        public bool Encript()
+        public bool Encrypt()
         {
             return false;
         }

@@ -6,7 +6,7 @@ namespace ZenriTro.Domain.Configurations
 {
    public class WalletConfiguration : IGenericRepositoryConfiguration<Entities.Wallet>
     {
-        public bool Encript()
+        public bool Encrypt()
         {
             // Start-up reads the wallets before sign-in, so the record stays plain; its key text is
             // encrypted by the wallets service under the key opened with the passcode.

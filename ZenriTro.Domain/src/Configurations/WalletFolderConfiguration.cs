@@ -6,7 +6,7 @@ namespace ZenriTro.Domain.Configurations
 {
    public class WalletFolderConfiguration : IGenericRepositoryConfiguration<WalletFolder>
     {
-        public bool Encript()
+        public bool Encrypt()
         {
             return false;
         }

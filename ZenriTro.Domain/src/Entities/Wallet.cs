@@ -27,7 +27,7 @@ namespace ZenriTro.Domain.Entities{
         /// </summary>
         public string KeyValue { get; set; }
         /// <summary>
-        /// Readable before sign-in, as Encript returns false; the key text above is stored encrypted.
+        /// Readable before sign-in, as Encrypt returns false; the key text above is stored encrypted.
         /// </summary>
         public string ClassicAddress { get; set; }
 

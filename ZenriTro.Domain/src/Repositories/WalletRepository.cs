@@ -15,7 +15,7 @@ namespace ZenriTro.Domain.Repositories{
     public sealed class WalletRepository : GenericRepository<Entities.Wallet, WalletConfiguration>, IWalletRepository{
         
         /// <summary>
-        /// Wallet records are saved unencrypted, as WalletConfiguration.Encript returns false; their
+        /// Wallet records are saved unencrypted, as WalletConfiguration.Encrypt returns false; their
         /// key text is encrypted by the wallets service under the key opened at sign-in.
         /// </summary>
         public WalletRepository(ILocalStorageService storage) : base(storage){}
