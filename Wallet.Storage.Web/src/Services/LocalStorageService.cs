@@ -22,7 +22,7 @@ internal class LocalStorageService : ILocalStorageService
     /// Runs the first key load once, on the first write; later writes await the same completed
     /// task.
     /// </summary>
-    Lazy<Task> _task;
+    Lazy<Task> _keysLoadTask;
     bool _keysLoaded = false;
 
     public LocalStorageService(IJSRuntime js)
@@ -30,7 +30,7 @@ internal class LocalStorageService : ILocalStorageService
         _storage = new LocalStorageInterop(js);
         // Lazy keeps the interop call out of the constructor, so construction never touches the JS
         // runtime.
-        _task = new Lazy<Task>(() => Initialize().AsTask());
+        _keysLoadTask = new Lazy<Task>(() => Initialize().AsTask());
     }
 
     private async ValueTask Initialize()
@@ -102,7 +102,7 @@ internal class LocalStorageService : ILocalStorageService
     {
         // Keys must be loaded before the set is checked, or a key already in storage would be
         // missed.
-        await _task.Value;
+        await _keysLoadTask.Value;
 
         if (!_keys.Contains(key))
         {
@@ -114,7 +114,7 @@ internal class LocalStorageService : ILocalStorageService
 
     public async Task SetAsync(string key, object value)
     {
-        await _task.Value;
+        await _keysLoadTask.Value;
 
         if (!_keys.Contains(key))
         {
@@ -126,7 +126,7 @@ internal class LocalStorageService : ILocalStorageService
 
     public async Task AddAsync(string key, string value)
     {
-        await _task.Value;
+        await _keysLoadTask.Value;
 
         if (_keys.Contains(key))
         {
@@ -141,7 +141,7 @@ internal class LocalStorageService : ILocalStorageService
 
     public async Task UpdAsync(string key, string value)
     {
-        await _task.Value;
+        await _keysLoadTask.Value;
         if (!_keys.Contains(key))
         {
             // Only keys already in the set can be updated; unknown keys throw before anything is

@@ -18,14 +18,14 @@ internal class SessionStorageService : ISessionStorageService
     private readonly SessionStorageInterop _storage;
     private HashSet<string> _keys = new();
     private Dictionary<string, object?> _cached = new();
-    Lazy<Task> _task;
+    Lazy<Task> _keysLoadTask;
     bool _keysLoaded = false;
 
     public SessionStorageService(IJSRuntime js)
     {
         _storage = new SessionStorageInterop(js);
         // Created lazily so the first write, not the constructor, triggers the key load.
-        _task = new Lazy<Task>(() => Initialize().AsTask());
+        _keysLoadTask = new Lazy<Task>(() => Initialize().AsTask());
     }
 
     private async ValueTask Initialize()
@@ -95,7 +95,7 @@ internal class SessionStorageService : ISessionStorageService
     public async Task SetAsync(string key, string value)
     {
         // Waits for the key load so the duplicate check sees keys already in storage.
-        await _task.Value;
+        await _keysLoadTask.Value;
 
         if (!_keys.Contains(key))
         {
@@ -107,7 +107,7 @@ internal class SessionStorageService : ISessionStorageService
 
     public async Task AddAsync(string key, string value)
     {
-        await _task.Value;
+        await _keysLoadTask.Value;
 
         if (_keys.Contains(key))
         {
@@ -122,7 +122,7 @@ internal class SessionStorageService : ISessionStorageService
 
     public async Task UpdAsync(string key, string value)
     {
-        await _task.Value;
+        await _keysLoadTask.Value;
         if (!_keys.Contains(key))
         {
             // Throws for keys not in the set, so this call never creates a new entry.
@@ -147,7 +147,7 @@ internal class SessionStorageService : ISessionStorageService
 
     public async Task SetAsync(string key, object value)
     {
-        await _task.Value;
+        await _keysLoadTask.Value;
 
         if (!_keys.Contains(key))
         {
