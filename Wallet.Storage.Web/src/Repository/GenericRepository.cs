@@ -27,7 +27,7 @@ public class GenericRepository<T, TConfig> : IGenericRepository<T, TConfig>
     {
         if (saveChanges)
         {
-            await _storage.SetAsync(_config.GetRepoName(), (object)await ItemsAsync());
+            await _storage.SetAsync(_config.GetRepoName(), await ItemsAsync());
         }
     }
 
