@@ -148,34 +148,22 @@ namespace XRPL_Helper.Subscribe
                                 // destination.
                                 if (response1!.Owner == this._Account || response1.Destination == this._Account)
                                 {
-                                    OnAccountCreateNtfOffer? onAccountCreateNtfOffer = this.OnAccountCreateNtfOffer;
-                                    if (onAccountCreateNtfOffer != null)
-                                        onAccountCreateNtfOffer(response1);
+                                    this.OnAccountCreateNtfOffer?.Invoke(response1);
                                     break;
                                 }
                                 break;
                             case LedgerEntryType.NFTokenPage:
-                                OnNftPageCreated? onNftPageCreated = this.OnNftPageCreated;
-                                if (onNftPageCreated != null)
-                                    onNftPageCreated(createdNode.New as LONFTokenPage);
+                                this.OnNftPageCreated?.Invoke(createdNode.New as LONFTokenPage);
                                 break;
                             case LedgerEntryType.AccountRoot:
-                                OnAccountRootChanged? onAccountRoot1 = this.OnAccountRoot;
-                                if (onAccountRoot1 != null)
-                                    onAccountRoot1(createdNode.New as LOAccountRoot);
+                                this.OnAccountRoot?.Invoke(createdNode.New as LOAccountRoot);
                                 break;
                             case LedgerEntryType.Offer:
-                                OnOfferCreateResponse? onOfferCreate = this.OnOfferCreate;
-                                if (onOfferCreate != null)
-                                    onOfferCreate(createdNode.New as LOOffer);
+                                this.OnOfferCreate?.Invoke(createdNode.New as LOOffer);
                                 break;
                             case LedgerEntryType.RippleState:
-                                OnRippleStateChanged? onRippleState1 = this.OnRippleState;
-                                if (onRippleState1 != null)
-                                    onRippleState1(createdNode.New as LORippleState);
-                                OnAddNewTrustLineResponse? onAddNewTrustLine = this.OnAddNewTrustLine;
-                                if (onAddNewTrustLine != null)
-                                    onAddNewTrustLine(createdNode.New as LORippleState);
+                                this.OnRippleState?.Invoke(createdNode.New as LORippleState);
+                                this.OnAddNewTrustLine?.Invoke(createdNode.New as LORippleState);
                                 break;
                         }
 
@@ -192,21 +180,15 @@ namespace XRPL_Helper.Subscribe
                                 LONFTokenOffer? response1 = deletedNode.Final as LONFTokenOffer;
                                 if (response1!.Owner == this._Account || response1.Destination == this._Account)
                                 {
-                                    OnAccountDeleteNtfOffer? onAccountDeleteNtfOffer = this.OnAccountDeleteNtfOffer;
-                                    if (onAccountDeleteNtfOffer != null)
-                                        onAccountDeleteNtfOffer(response1);
+                                    this.OnAccountDeleteNtfOffer?.Invoke(response1);
                                     break;
                                 }
                                 break;
                             case LedgerEntryType.NFTokenPage:
-                                OnNftPageDeleted? onNftPageDeleted = this.OnNftPageDeleted;
-                                if (onNftPageDeleted != null)
-                                    onNftPageDeleted(deletedNode.Final as LONFTokenPage);
+                                this.OnNftPageDeleted?.Invoke(deletedNode.Final as LONFTokenPage);
                                 break;
                             case LedgerEntryType.AccountRoot:
-                                OnAccountRootChanged? onAccountRoot1 = this.OnAccountRoot;
-                                if (onAccountRoot1 != null)
-                                    onAccountRoot1(deletedNode.Final as LOAccountRoot);
+                                this.OnAccountRoot?.Invoke(deletedNode.Final as LOAccountRoot);
                                 break;
                             case LedgerEntryType.Offer:
                                 // A deleted offer with no previous state was created and removed
@@ -214,25 +196,17 @@ namespace XRPL_Helper.Subscribe
                                 // a deleted offer that had a previous state is reported as filled.
                                 if (deletedNode.Previous == null)
                                 {
-                                    OnOfferCancelInCreateResponse? cancelInCreateResponse = this.OnOfferCancelInCreate;
-                                    if (cancelInCreateResponse != null)
-                                        cancelInCreateResponse(deletedNode.Final as LOOffer);
+                                    this.OnOfferCancelInCreate?.Invoke(deletedNode.Final as LOOffer);
                                 }
                                 else
                                 {
-                                    OnOfferFilledResponse? onOfferFilled = this.OnOfferFilled;
-                                    if (onOfferFilled != null)
-                                        onOfferFilled(deletedNode.Final as LOOffer);
+                                    this.OnOfferFilled?.Invoke(deletedNode.Final as LOOffer);
                                 }
 
                                 break;
                             case LedgerEntryType.RippleState:
-                                OnRippleStateChanged? onRippleState1 = this.OnRippleState;
-                                if (onRippleState1 != null)
-                                    onRippleState1(deletedNode.Final as LORippleState);
-                                OnRemoveTrustLineResponse? onRemoveTrustLine = this.OnRemoveTrustLine;
-                                if (onRemoveTrustLine != null)
-                                    onRemoveTrustLine(deletedNode.Final as LORippleState);
+                                this.OnRippleState?.Invoke(deletedNode.Final as LORippleState);
+                                this.OnRemoveTrustLine?.Invoke(deletedNode.Final as LORippleState);
                                 break;
                         }
 
@@ -248,34 +222,16 @@ namespace XRPL_Helper.Subscribe
                         switch (modifiedNode.LedgerEntryType)
                         {
                             case LedgerEntryType.AccountRoot:
-                                OnAccountRootChanged? onAccountRoot1 = this.OnAccountRoot;
-                                if (onAccountRoot1 != null)
-                                {
-                                    onAccountRoot1(modifiedNode.Final as LOAccountRoot);
-                                    break;
-                                }
-
+                                this.OnAccountRoot?.Invoke(modifiedNode.Final as LOAccountRoot);
                                 break;
                             case LedgerEntryType.Offer:
                                 // Any modified offer containing the account is reported as
                                 // partially filled, since a fully consumed offer would have
                                 // arrived as a deleted node instead.
-                                OnOfferPartialFilledResponse? offerPartialFilledResponse = this.OnOfferPartialFilled;
-                                if (offerPartialFilledResponse != null)
-                                {
-                                    offerPartialFilledResponse(modifiedNode.Final as LOOffer);
-                                    break;
-                                }
-
+                                this.OnOfferPartialFilled?.Invoke(modifiedNode.Final as LOOffer);
                                 break;
                             case LedgerEntryType.RippleState:
-                                OnRippleStateChanged? onRippleState1 = this.OnRippleState;
-                                if (onRippleState1 != null)
-                                {
-                                    onRippleState1(modifiedNode.Final as LORippleState);
-                                    break;
-                                }
-
+                                this.OnRippleState?.Invoke(modifiedNode.Final as LORippleState);
                                 break;
                         }
 
@@ -292,9 +248,7 @@ namespace XRPL_Helper.Subscribe
             // account is reported as removed whatever the transaction type.
             if (ticketSequence.HasValue && Response.Transaction.Account == this._Account)
             {
-                OnTicketRemove? onTicketRemove = this.OnTicketRemove;
-                if (onTicketRemove != null)
-                    onTicketRemove(ticketSequence.Value);
+                this.OnTicketRemove?.Invoke(ticketSequence.Value);
             }
 
             // AMM, order book and other unlisted transaction types raise no message here; their
@@ -313,27 +267,19 @@ namespace XRPL_Helper.Subscribe
                     // type-specific event is raised for them.
                     if (Response.Meta!.TransactionResult != "tesSUCCESS")
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                            onMessage(Response.Meta.TransactionResult);
+                        this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         break;
                     }
 
                     string tx = string.Format("Success to create {0} Tickets",
                             (object)ticketCreateResponse.TicketCount!);
-                    OnMessageReceived? onMessage1 = this.OnMessage;
-                    if (onMessage1 != null)
-                        onMessage1(tx);
-                    OnTicketCreate? onTicketCreate = this.OnTicketCreate;
-                    if (onTicketCreate != null)
-                        onTicketCreate(ticketCreateResponse);
+                    this.OnMessage?.Invoke(tx);
+                    this.OnTicketCreate?.Invoke(ticketCreateResponse);
                     break;
                 case NFTokenAcceptOfferResponse acceptOfferResponse:
                     if (Response.Meta!.TransactionResult != "tesSUCCESS")
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                            onMessage(Response.Meta.TransactionResult);
+                        this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         break;
                     }
 
@@ -353,9 +299,7 @@ namespace XRPL_Helper.Subscribe
 
                     if (acceptOfferResponse.NFTokenBrokerFee != null)
                         str1 = str1 + Environment.NewLine + "Broker Fee: " + acceptOfferResponse.NFTokenBrokerFee;
-                    OnMessageReceived? onMessage2 = this.OnMessage;
-                    if (onMessage2 != null)
-                        onMessage2(str1);
+                    this.OnMessage?.Invoke(str1);
                     NFTokenAcceptOfferValue nftokenOfferChanged = new NFTokenAcceptOfferValue();
                     // The first deleted NFTokenOffer node is taken as the accepted offer; its
                     // ledger index is copied onto Index because the final state does not carry it.
@@ -399,47 +343,30 @@ namespace XRPL_Helper.Subscribe
                     }
 
                     nftokenOfferChanged.Response = acceptOfferResponse;
-                    OnNFTokenAcceptOffer? nftokenAcceptOffer = this.OnNFTokenAcceptOffer;
-                    if (nftokenAcceptOffer != null)
-                        nftokenAcceptOffer(nftokenOfferChanged);
+                    this.OnNFTokenAcceptOffer?.Invoke(nftokenOfferChanged);
                     break;
                 case NFTokenBurnResponse nftokenBurnResponse:
                     if (Response.Transaction.Account != this._Account && nftokenBurnResponse.Owner != this._Account)
                         break;
                     if (Response.Meta!.TransactionResult != "tesSUCCESS")
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                            onMessage(Response.Meta.TransactionResult);
+                        this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         break;
                     }
 
-                    OnMessageReceived? onMessage3 = this.OnMessage;
-                    if (onMessage3 != null)
-                    {
-                        // The token id is shortened to its first and last eight characters, so it
-                        // must be at least eight characters long or Substring throws.
-                        string str2 = "Burn NFT: " + nftokenBurnResponse.NFTokenID.Substring(0, 8) + "..." +
-                                nftokenBurnResponse.NFTokenID.Substring(nftokenBurnResponse.NFTokenID.Length - 8);
-                        onMessage3(str2);
-                    }
+                    // The token id is shortened to its first and last eight characters, so it
+                    // must be at least eight characters long or Substring throws.
+                    this.OnMessage?.Invoke("Burn NFT: " + nftokenBurnResponse.NFTokenID.Substring(0, 8) + "..." +
+                            nftokenBurnResponse.NFTokenID.Substring(nftokenBurnResponse.NFTokenID.Length - 8));
 
-                    OnNFTokenBurn? nftokenBurn = this.OnNFTokenBurn;
-                    if (nftokenBurn != null)
-                    {
-                        nftokenBurn(nftokenBurnResponse);
-                        break;
-                    }
-
+                    this.OnNFTokenBurn?.Invoke(nftokenBurnResponse);
                     break;
                 case NFTokenCancelOfferResponse cancelOfferResponse:
                     // This branch tests with StartsWith while the others compare for equality; for
                     // the exact code "tesSUCCESS" both give the same result.
                     if (!Response.Meta!.TransactionResult.StartsWith("tesSUCCESS"))
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                            onMessage(Response.Meta.TransactionResult);
+                        this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         break;
                     }
 
@@ -447,28 +374,12 @@ namespace XRPL_Helper.Subscribe
                     // the transaction sequence.
                     foreach (string nftokenOffer in cancelOfferResponse.NFTokenOffers!)
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                        {
-                            string str = "Cancel NFT offer: " + nftokenOffer;
-                            onMessage(str);
-                        }
+                        this.OnMessage?.Invoke("Cancel NFT offer: " + nftokenOffer);
                     }
 
-                    OnMessageReceived? onMessage4 = this.OnMessage;
-                    if (onMessage4 != null)
-                    {
-                        string str = "Cancel NFT offer: " + string.Format("{0}", cancelOfferResponse.Sequence);
-                        onMessage4(str);
-                    }
+                    this.OnMessage?.Invoke("Cancel NFT offer: " + string.Format("{0}", cancelOfferResponse.Sequence));
 
-                    OnNFTokenCancelOffer? nftokenCancelOffer = this.OnNFTokenCancelOffer;
-                    if (nftokenCancelOffer != null)
-                    {
-                        nftokenCancelOffer(cancelOfferResponse);
-                        break;
-                    }
-
+                    this.OnNFTokenCancelOffer?.Invoke(cancelOfferResponse);
                     break;
                 case NFTokenCreateOfferResponse createOfferResponse:
                     // The offer is reported when this account created it, owns the token or is the
@@ -479,9 +390,7 @@ namespace XRPL_Helper.Subscribe
                         break;
                     if (Response.Meta!.TransactionResult != "tesSUCCESS")
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                            onMessage(Response.Meta.TransactionResult);
+                        this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         break;
                     }
 
@@ -515,12 +424,8 @@ namespace XRPL_Helper.Subscribe
                     nftokenObject.Owner = createOfferResponse.Account;
                     nftokenObject.NFTokenID = createOfferResponse.NFTokenID;
                     nftokenObject.Index = nodeInfo2!.LedgerIndex;
-                    OnMessageReceived? onMessage5 = this.OnMessage;
-                    if (onMessage5 != null)
-                        onMessage5(message);
-                    OnNFTokenCreateOffer? createOffer = this.OnNFTokenCreateOffer;
-                    if (createOffer != null)
-                        createOffer(nftokenObject);
+                    this.OnMessage?.Invoke(message);
+                    this.OnNFTokenCreateOffer?.Invoke(nftokenObject);
                     break;
                 case NFTokenMintResponse nftokenMintResponse:
                     // Mints sent by this account or on behalf of this account as issuer are
@@ -537,9 +442,7 @@ namespace XRPL_Helper.Subscribe
                         break;
                     if (Response.Meta!.TransactionResult != "tesSUCCESS")
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                            onMessage(Response.Meta.TransactionResult);
+                        this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         break;
                     }
 
@@ -554,12 +457,8 @@ namespace XRPL_Helper.Subscribe
                         string message6 = string.Format("Received Currency: {0}", (object)nullable) +
                                 Environment.NewLine + "From " + paymentResponse.Account +
                                 memoSuffix();
-                        OnMessageReceived? onMessage6 = this.OnMessage;
-                        if (onMessage6 != null)
-                            onMessage6(message6);
-                        OnPaymentResponse? onPaymentReceived = this.OnPaymentReceived;
-                        if (onPaymentReceived != null)
-                            onPaymentReceived(nullable);
+                        this.OnMessage?.Invoke(message6);
+                        this.OnPaymentReceived?.Invoke(nullable);
                     }
                     else
                     {
@@ -570,12 +469,8 @@ namespace XRPL_Helper.Subscribe
                         string message7 = string.Format("Sent Currency: {0}", (object)nullable) +
                                 Environment.NewLine + "To " + paymentResponse.Destination +
                                 memoSuffix();
-                        OnMessageReceived? onMessage7 = this.OnMessage;
-                        if (onMessage7 != null)
-                            onMessage7(message7);
-                        OnPaymentResponse? onPaymentSent = this.OnPaymentSent;
-                        if (onPaymentSent != null)
-                            onPaymentSent(nullable);
+                        this.OnMessage?.Invoke(message7);
+                        this.OnPaymentSent?.Invoke(nullable);
                     }
 
                     break;
@@ -586,29 +481,19 @@ namespace XRPL_Helper.Subscribe
                     {
                         if (Response.Meta!.TransactionResult != "tesSUCCESS")
                         {
-                            OnMessageReceived? onMessage = this.OnMessage;
-                            if (onMessage != null)
-                                onMessage(Response.Meta.TransactionResult);
+                            this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         }
                         else if (trustSetResponse.LimitAmount.ValueAsNumber == 0.0M)
                         {
                             string deletedMessage = "Trustline Deleted: " + string.Format("{0}", (object)trustSetResponse.LimitAmount);
-                            OnMessageReceived? onMessage8 = this.OnMessage;
-                            if (onMessage8 != null)
-                                onMessage8(deletedMessage);
-                            OnTrustSetResponse? onTrustDelete = this.OnTrustDelete;
-                            if (onTrustDelete != null)
-                                onTrustDelete(trustSetResponse);
+                            this.OnMessage?.Invoke(deletedMessage);
+                            this.OnTrustDelete?.Invoke(trustSetResponse);
                         }
                         else
                         {
                             string setMessage = "Trustline SET " + string.Format("{0}", (object)trustSetResponse.LimitAmount);
-                            OnMessageReceived? onMessage9 = this.OnMessage;
-                            if (onMessage9 != null)
-                                onMessage9(setMessage);
-                            OnTrustSetResponse? onTrustSet = this.OnTrustSet;
-                            if (onTrustSet != null)
-                                onTrustSet(trustSetResponse);
+                            this.OnMessage?.Invoke(setMessage);
+                            this.OnTrustSet?.Invoke(trustSetResponse);
                         }
                     }
 
@@ -661,17 +546,13 @@ namespace XRPL_Helper.Subscribe
             IReadOnlyList<ExchangeObject>? history = nodeResult.History;
             if (history != null && history.Count > 0)
             {
-                OnHistoryChanged? onHistory = this.OnHistory;
-                if (onHistory != null)
-                    onHistory(nodeResult.History);
+                this.OnHistory?.Invoke(nodeResult.History);
             }
 
             IReadOnlyList<BalanceChangeData>? balanceChange = nodeResult.BalanceChange;
             if (balanceChange != null && balanceChange.Count > 0)
             {
-                OnBalanceChanged? onBalance = this.OnBalance;
-                if (onBalance != null)
-                    onBalance(nodeResult.BalanceChange);
+                this.OnBalance?.Invoke(nodeResult.BalanceChange);
             }
 
             // The returned task is already complete and the one caller ignores it, so this method
