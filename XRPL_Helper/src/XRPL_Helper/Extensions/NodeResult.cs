@@ -289,7 +289,7 @@ namespace XRPL_Helper.Extensions
                                                   currency = delta.CurrencyCode,
                                                   counterparty = delta.Issuer,
                                                   executed_time = response.Transaction.Date,
-                                                  final_balance = (decimal)c.Final!.Balance.ValueAsNumber,
+                                                  final_balance = c.Final!.Balance.ValueAsNumber,
                                                   tx_hash = response.Transaction.Hash,
 
                                                   amount_change_string = delta.Value,
@@ -316,7 +316,7 @@ namespace XRPL_Helper.Extensions
                         currency = delta.CurrencyCode,
                         counterparty = delta.Issuer,
                         executed_time = response.Transaction.Date,
-                        final_balance = (decimal)c.Final!.Balance.ValueAsNumber,
+                        final_balance = c.Final!.Balance.ValueAsNumber,
                         tx_hash = response.Transaction.Hash,
                         amount_change_string = delta.Value,
                         final_balance_string = c.Final!.Balance.Value
@@ -340,7 +340,7 @@ namespace XRPL_Helper.Extensions
                         currency = delta.CurrencyCode,
                         counterparty = delta.Issuer,
                         executed_time = response.Transaction.Date,
-                        final_balance = (decimal)c.New!.Balance.ValueAsNumber,
+                        final_balance = c.New!.Balance.ValueAsNumber,
                         tx_hash = response.Transaction.Hash,
                         amount_change_string = delta.Value,
                         final_balance_string = c.New!.Balance.Value
@@ -361,7 +361,7 @@ namespace XRPL_Helper.Extensions
                         currency = delta.CurrencyCode,
                         counterparty = delta.Issuer,
                         executed_time = response.Transaction.Date,
-                        final_balance = (decimal)c.New!.Balance.ValueAsNumber,
+                        final_balance = c.New!.Balance.ValueAsNumber,
                         tx_hash = response.Transaction.Hash,
                         amount_change_string = delta.Value,
                         final_balance_string = c.New!.Balance.Value
@@ -384,7 +384,7 @@ namespace XRPL_Helper.Extensions
                         currency = delta.CurrencyCode,
                         counterparty = delta.Issuer,
                         executed_time = response.Transaction.Date,
-                        final_balance = (decimal)c.Final!.Balance.ValueAsNumber,
+                        final_balance = c.Final!.Balance.ValueAsNumber,
                         tx_hash = response.Transaction.Hash,
                         amount_change_string = delta.Value,
                         final_balance_string = c.Final!.Balance.Value
@@ -405,7 +405,7 @@ namespace XRPL_Helper.Extensions
                         currency = delta.CurrencyCode,
                         counterparty = delta.Issuer,
                         executed_time = response.Transaction.Date,
-                        final_balance = (decimal)c.Final!.Balance.ValueAsNumber,
+                        final_balance = c.Final!.Balance.ValueAsNumber,
                         tx_hash = response.Transaction.Hash,
                         amount_change_string = delta.Value,
                         final_balance_string = c.Final!.Balance.Value
@@ -626,7 +626,7 @@ namespace XRPL_Helper.Extensions
                                                   currency = delta.CurrencyCode,
                                                   counterparty = delta.Issuer,
                                                   executed_time = response.Transaction.Date,
-                                                  final_balance = (decimal)c.Final!.Balance.ValueAsNumber,
+                                                  final_balance = c.Final!.Balance.ValueAsNumber,
                                                   tx_hash = response.Transaction.Hash,
                                               };
                                           })
@@ -648,7 +648,7 @@ namespace XRPL_Helper.Extensions
                         currency = delta.CurrencyCode,
                         counterparty = delta.Issuer,
                         executed_time = response.Transaction.Date,
-                        final_balance = (decimal)c.Final!.Balance.ValueAsNumber,
+                        final_balance = c.Final!.Balance.ValueAsNumber,
                         tx_hash = response.Transaction.Hash,
                     };
 

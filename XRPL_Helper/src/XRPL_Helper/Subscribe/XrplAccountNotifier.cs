@@ -272,7 +272,7 @@ namespace XRPL_Helper.Subscribe
                     }
 
                     string tx = string.Format("Success to create {0} Tickets",
-                            (object)ticketCreateResponse.TicketCount!);
+                            ticketCreateResponse.TicketCount);
                     this.OnMessage?.Invoke(tx);
                     this.OnTicketCreate?.Invoke(ticketCreateResponse);
                     break;
@@ -454,7 +454,7 @@ namespace XRPL_Helper.Subscribe
                     // received.
                     if (paymentResponse.Destination == this._Account)
                     {
-                        string message6 = string.Format("Received Currency: {0}", (object)nullable) +
+                        string message6 = string.Format("Received Currency: {0}", nullable) +
                                 Environment.NewLine + "From " + paymentResponse.Account +
                                 memoSuffix();
                         this.OnMessage?.Invoke(message6);
@@ -466,7 +466,7 @@ namespace XRPL_Helper.Subscribe
                         // differs, nothing is reported.
                         if (!(paymentResponse.Account == this._Account))
                             break;
-                        string message7 = string.Format("Sent Currency: {0}", (object)nullable) +
+                        string message7 = string.Format("Sent Currency: {0}", nullable) +
                                 Environment.NewLine + "To " + paymentResponse.Destination +
                                 memoSuffix();
                         this.OnMessage?.Invoke(message7);
@@ -485,13 +485,13 @@ namespace XRPL_Helper.Subscribe
                         }
                         else if (trustSetResponse.LimitAmount.ValueAsNumber == 0.0M)
                         {
-                            string deletedMessage = "Trustline Deleted: " + string.Format("{0}", (object)trustSetResponse.LimitAmount);
+                            string deletedMessage = "Trustline Deleted: " + string.Format("{0}", trustSetResponse.LimitAmount);
                             this.OnMessage?.Invoke(deletedMessage);
                             this.OnTrustDelete?.Invoke(trustSetResponse);
                         }
                         else
                         {
-                            string setMessage = "Trustline SET " + string.Format("{0}", (object)trustSetResponse.LimitAmount);
+                            string setMessage = "Trustline SET " + string.Format("{0}", trustSetResponse.LimitAmount);
                             this.OnMessage?.Invoke(setMessage);
                             this.OnTrustSet?.Invoke(trustSetResponse);
                         }
@@ -504,8 +504,8 @@ namespace XRPL_Helper.Subscribe
             // or blank.
             string memoSuffix()
             {
-                return ((ITransactionCommon)Response.Transaction).MemoValue.IsNotNullOrWhiteSpace()
-                    ? "\n" + ((ITransactionCommon)Response.Transaction).MemoValue
+                return Response.Transaction.MemoValue.IsNotNullOrWhiteSpace()
+                    ? "\n" + Response.Transaction.MemoValue
                     : string.Empty;
             }
             return Task.CompletedTask;
@@ -522,14 +522,14 @@ namespace XRPL_Helper.Subscribe
             if (!Response.Validated)
                 return;
             List<AffectedNode>? affectedNodes = Response.Meta?.AffectedNodes;
-            LONFTokenPage? final1 = (affectedNodes != null ? affectedNodes.FirstOrDefault(c => c.CreatedNode != null && c.CreatedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.CreatedNode : (NodeInfo?)null)?.New as LONFTokenPage;
+            LONFTokenPage? final1 = (affectedNodes != null ? affectedNodes.FirstOrDefault(c => c.CreatedNode != null && c.CreatedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.CreatedNode : null)?.New as LONFTokenPage;
             if (final1 != null)
             {
                 OnNFTokenMint?.Invoke(final1);
             }
             else
             {
-                LONFTokenPage? final2 = (affectedNodes != null ? affectedNodes.FirstOrDefault(c => c.ModifiedNode != null && c.ModifiedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.ModifiedNode : (NodeInfo?)null)?.Final as LONFTokenPage;
+                LONFTokenPage? final2 = (affectedNodes != null ? affectedNodes.FirstOrDefault(c => c.ModifiedNode != null && c.ModifiedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.ModifiedNode : null)?.Final as LONFTokenPage;
                 if (final2 == null)
                     return;
                 OnNFTokenMint?.Invoke(final2);
