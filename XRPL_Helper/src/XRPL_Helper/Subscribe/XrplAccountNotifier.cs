@@ -136,106 +136,95 @@ namespace XRPL_Helper.Subscribe
                 // The same substring test is applied to each node, so only nodes whose serialized
                 // text contains the account raise events; other nodes in the same transaction are
                 // skipped.
-                switch (createdNode != null && createdNode.Serialize().Contains(this._Account))
+                if (createdNode != null && createdNode.Serialize().Contains(this._Account))
                 {
-                    case true:
-                        switch (createdNode.LedgerEntryType)
-                        {
-                            case LedgerEntryType.NFTokenOffer:
-                                LONFTokenOffer? response1 = createdNode.New as LONFTokenOffer;
-                                // The node text may contain the account for other reasons, so the
-                                // offer event is raised only when the account is the owner or the
-                                // destination.
-                                if (response1!.Owner == this._Account || response1.Destination == this._Account)
-                                {
-                                    this.OnAccountCreateNtfOffer?.Invoke(response1);
-                                    break;
-                                }
-                                break;
-                            case LedgerEntryType.NFTokenPage:
-                                this.OnNftPageCreated?.Invoke(createdNode.New as LONFTokenPage);
-                                break;
-                            case LedgerEntryType.AccountRoot:
-                                this.OnAccountRoot?.Invoke(createdNode.New as LOAccountRoot);
-                                break;
-                            case LedgerEntryType.Offer:
-                                this.OnOfferCreate?.Invoke(createdNode.New as LOOffer);
-                                break;
-                            case LedgerEntryType.RippleState:
-                                this.OnRippleState?.Invoke(createdNode.New as LORippleState);
-                                this.OnAddNewTrustLine?.Invoke(createdNode.New as LORippleState);
-                                break;
-                        }
-
-                        break;
+                    switch (createdNode.LedgerEntryType)
+                    {
+                        case LedgerEntryType.NFTokenOffer:
+                            LONFTokenOffer? response1 = createdNode.New as LONFTokenOffer;
+                            // The node text may contain the account for other reasons, so the
+                            // offer event is raised only when the account is the owner or the
+                            // destination.
+                            if (response1!.Owner == this._Account || response1.Destination == this._Account)
+                            {
+                                this.OnAccountCreateNtfOffer?.Invoke(response1);
+                            }
+                            break;
+                        case LedgerEntryType.NFTokenPage:
+                            this.OnNftPageCreated?.Invoke(createdNode.New as LONFTokenPage);
+                            break;
+                        case LedgerEntryType.AccountRoot:
+                            this.OnAccountRoot?.Invoke(createdNode.New as LOAccountRoot);
+                            break;
+                        case LedgerEntryType.Offer:
+                            this.OnOfferCreate?.Invoke(createdNode.New as LOOffer);
+                            break;
+                        case LedgerEntryType.RippleState:
+                            this.OnRippleState?.Invoke(createdNode.New as LORippleState);
+                            this.OnAddNewTrustLine?.Invoke(createdNode.New as LORippleState);
+                            break;
+                    }
                 }
 
                 NodeInfo? deletedNode = affectedNode.DeletedNode;
-                switch (deletedNode != null && deletedNode.Serialize().Contains(this._Account))
+                if (deletedNode != null && deletedNode.Serialize().Contains(this._Account))
                 {
-                    case true:
-                        switch (deletedNode.LedgerEntryType)
-                        {
-                            case LedgerEntryType.NFTokenOffer:
-                                LONFTokenOffer? response1 = deletedNode.Final as LONFTokenOffer;
-                                if (response1!.Owner == this._Account || response1.Destination == this._Account)
-                                {
-                                    this.OnAccountDeleteNtfOffer?.Invoke(response1);
-                                    break;
-                                }
-                                break;
-                            case LedgerEntryType.NFTokenPage:
-                                this.OnNftPageDeleted?.Invoke(deletedNode.Final as LONFTokenPage);
-                                break;
-                            case LedgerEntryType.AccountRoot:
-                                this.OnAccountRoot?.Invoke(deletedNode.Final as LOAccountRoot);
-                                break;
-                            case LedgerEntryType.Offer:
-                                // A deleted offer with no previous state was created and removed
-                                // in the same transaction, which is reported as cancel-in-create;
-                                // a deleted offer that had a previous state is reported as filled.
-                                if (deletedNode.Previous == null)
-                                {
-                                    this.OnOfferCancelInCreate?.Invoke(deletedNode.Final as LOOffer);
-                                }
-                                else
-                                {
-                                    this.OnOfferFilled?.Invoke(deletedNode.Final as LOOffer);
-                                }
+                    switch (deletedNode.LedgerEntryType)
+                    {
+                        case LedgerEntryType.NFTokenOffer:
+                            LONFTokenOffer? response1 = deletedNode.Final as LONFTokenOffer;
+                            if (response1!.Owner == this._Account || response1.Destination == this._Account)
+                            {
+                                this.OnAccountDeleteNtfOffer?.Invoke(response1);
+                            }
+                            break;
+                        case LedgerEntryType.NFTokenPage:
+                            this.OnNftPageDeleted?.Invoke(deletedNode.Final as LONFTokenPage);
+                            break;
+                        case LedgerEntryType.AccountRoot:
+                            this.OnAccountRoot?.Invoke(deletedNode.Final as LOAccountRoot);
+                            break;
+                        case LedgerEntryType.Offer:
+                            // A deleted offer with no previous state was created and removed
+                            // in the same transaction, which is reported as cancel-in-create;
+                            // a deleted offer that had a previous state is reported as filled.
+                            if (deletedNode.Previous == null)
+                            {
+                                this.OnOfferCancelInCreate?.Invoke(deletedNode.Final as LOOffer);
+                            }
+                            else
+                            {
+                                this.OnOfferFilled?.Invoke(deletedNode.Final as LOOffer);
+                            }
 
-                                break;
-                            case LedgerEntryType.RippleState:
-                                this.OnRippleState?.Invoke(deletedNode.Final as LORippleState);
-                                this.OnRemoveTrustLine?.Invoke(deletedNode.Final as LORippleState);
-                                break;
-                        }
-
-                        break;
+                            break;
+                        case LedgerEntryType.RippleState:
+                            this.OnRippleState?.Invoke(deletedNode.Final as LORippleState);
+                            this.OnRemoveTrustLine?.Invoke(deletedNode.Final as LORippleState);
+                            break;
+                    }
                 }
 
                 NodeInfo? modifiedNode = affectedNode.ModifiedNode;
                 // Modified account roots, offers and trust lines only get the final state here, so
                 // listeners compare against their own copy to see what changed.
-                switch (modifiedNode != null && modifiedNode.Serialize().Contains(this._Account))
+                if (modifiedNode != null && modifiedNode.Serialize().Contains(this._Account))
                 {
-                    case true:
-                        switch (modifiedNode.LedgerEntryType)
-                        {
-                            case LedgerEntryType.AccountRoot:
-                                this.OnAccountRoot?.Invoke(modifiedNode.Final as LOAccountRoot);
-                                break;
-                            case LedgerEntryType.Offer:
-                                // Any modified offer containing the account is reported as
-                                // partially filled, since a fully consumed offer would have
-                                // arrived as a deleted node instead.
-                                this.OnOfferPartialFilled?.Invoke(modifiedNode.Final as LOOffer);
-                                break;
-                            case LedgerEntryType.RippleState:
-                                this.OnRippleState?.Invoke(modifiedNode.Final as LORippleState);
-                                break;
-                        }
-
-                        break;
+                    switch (modifiedNode.LedgerEntryType)
+                    {
+                        case LedgerEntryType.AccountRoot:
+                            this.OnAccountRoot?.Invoke(modifiedNode.Final as LOAccountRoot);
+                            break;
+                        case LedgerEntryType.Offer:
+                            // Any modified offer containing the account is reported as
+                            // partially filled, since a fully consumed offer would have
+                            // arrived as a deleted node instead.
+                            this.OnOfferPartialFilled?.Invoke(modifiedNode.Final as LOOffer);
+                            break;
+                        case LedgerEntryType.RippleState:
+                            this.OnRippleState?.Invoke(modifiedNode.Final as LORippleState);
+                            break;
+                    }
                 }
             }
 
