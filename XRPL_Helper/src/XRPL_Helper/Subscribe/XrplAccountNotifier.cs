@@ -141,13 +141,13 @@ namespace XRPL_Helper.Subscribe
                     switch (createdNode.LedgerEntryType)
                     {
                         case LedgerEntryType.NFTokenOffer:
-                            LONFTokenOffer? response1 = createdNode.New as LONFTokenOffer;
+                            LONFTokenOffer? nftOffer = createdNode.New as LONFTokenOffer;
                             // The node text may contain the account for other reasons, so the
                             // offer event is raised only when the account is the owner or the
                             // destination.
-                            if (response1!.Owner == this._Account || response1.Destination == this._Account)
+                            if (nftOffer!.Owner == this._Account || nftOffer.Destination == this._Account)
                             {
-                                this.OnAccountCreateNtfOffer?.Invoke(response1);
+                                this.OnAccountCreateNtfOffer?.Invoke(nftOffer);
                             }
                             break;
                         case LedgerEntryType.NFTokenPage:
@@ -172,10 +172,10 @@ namespace XRPL_Helper.Subscribe
                     switch (deletedNode.LedgerEntryType)
                     {
                         case LedgerEntryType.NFTokenOffer:
-                            LONFTokenOffer? response1 = deletedNode.Final as LONFTokenOffer;
-                            if (response1!.Owner == this._Account || response1.Destination == this._Account)
+                            LONFTokenOffer? nftOffer = deletedNode.Final as LONFTokenOffer;
+                            if (nftOffer!.Owner == this._Account || nftOffer.Destination == this._Account)
                             {
-                                this.OnAccountDeleteNtfOffer?.Invoke(response1);
+                                this.OnAccountDeleteNtfOffer?.Invoke(nftOffer);
                             }
                             break;
                         case LedgerEntryType.NFTokenPage:
@@ -260,9 +260,9 @@ namespace XRPL_Helper.Subscribe
                         break;
                     }
 
-                    string tx = string.Format("Success to create {0} Tickets",
+                    string ticketsMessage = string.Format("Success to create {0} Tickets",
                             ticketCreateResponse.TicketCount);
-                    this.OnMessage?.Invoke(tx);
+                    this.OnMessage?.Invoke(ticketsMessage);
                     this.OnTicketCreate?.Invoke(ticketCreateResponse);
                     break;
                 case NFTokenAcceptOfferResponse acceptOfferResponse:
@@ -272,39 +272,39 @@ namespace XRPL_Helper.Subscribe
                         break;
                     }
 
-                    string str1 = "Accepted NFT offer:";
+                    string acceptMessage = "Accepted NFT offer:";
                     if (acceptOfferResponse.NFTokenSellOffer != null)
                     {
                         // The offer id is shortened to its first and last eight characters, so it
                         // must be at least eight characters long or Substring throws.
-                        str1 = str1 + " " + acceptOfferResponse.NFTokenSellOffer.Substring(0, 8) + "..." +
+                        acceptMessage = acceptMessage + " " + acceptOfferResponse.NFTokenSellOffer.Substring(0, 8) + "..." +
                                 acceptOfferResponse.NFTokenSellOffer.Substring(acceptOfferResponse.NFTokenSellOffer.Length - 8);
                     }
                     else if (acceptOfferResponse.NFTokenBuyOffer != null)
                     {
-                        str1 = str1 + " " + acceptOfferResponse.NFTokenBuyOffer.Substring(0, 8) + "..." +
+                        acceptMessage = acceptMessage + " " + acceptOfferResponse.NFTokenBuyOffer.Substring(0, 8) + "..." +
                                acceptOfferResponse.NFTokenBuyOffer.Substring(acceptOfferResponse.NFTokenBuyOffer.Length - 8);
                     }
 
                     if (acceptOfferResponse.NFTokenBrokerFee != null)
-                        str1 = str1 + Environment.NewLine + "Broker Fee: " + acceptOfferResponse.NFTokenBrokerFee;
-                    this.OnMessage?.Invoke(str1);
+                        acceptMessage = acceptMessage + Environment.NewLine + "Broker Fee: " + acceptOfferResponse.NFTokenBrokerFee;
+                    this.OnMessage?.Invoke(acceptMessage);
                     NFTokenAcceptOfferValue nftokenOfferChanged = new NFTokenAcceptOfferValue();
                     // The first deleted NFTokenOffer node is taken as the accepted offer; its
                     // ledger index is copied onto Index because the final state does not carry it.
-                    NodeInfo? nodeInfo1 = Response.Meta!.AffectedNodes
+                    NodeInfo? acceptedOfferNode = Response.Meta!.AffectedNodes
                         .FirstOrDefault(c => c.DeletedNode != null && c.DeletedNode.LedgerEntryType == LedgerEntryType.NFTokenOffer)
                         ?.DeletedNode;
-                    LONFTokenOffer? offer = nodeInfo1?.Final as LONFTokenOffer;
+                    LONFTokenOffer? offer = acceptedOfferNode?.Final as LONFTokenOffer;
                     if (offer != null)
-                        offer.Index = nodeInfo1?.LedgerIndex;
+                        offer.Index = acceptedOfferNode?.LedgerIndex;
                     nftokenOfferChanged.Offer = offer;
-                    IEnumerable<AffectedNode> all1 = Response.Meta.AffectedNodes.Where(c => c.CreatedNode != null && c.CreatedNode.LedgerEntryType == LedgerEntryType.NFTokenPage);
-                    IEnumerable<AffectedNode> all2 = Response.Meta.AffectedNodes.Where(c => c.ModifiedNode != null && c.ModifiedNode.LedgerEntryType == LedgerEntryType.NFTokenPage);
+                    IEnumerable<AffectedNode> createdPages = Response.Meta.AffectedNodes.Where(c => c.CreatedNode != null && c.CreatedNode.LedgerEntryType == LedgerEntryType.NFTokenPage);
+                    IEnumerable<AffectedNode> modifiedPages = Response.Meta.AffectedNodes.Where(c => c.ModifiedNode != null && c.ModifiedNode.LedgerEntryType == LedgerEntryType.NFTokenPage);
                     // A transfer may put the token on a newly created page or on an existing one,
                     // so created pages are searched first and modified pages only when no match
                     // was found.
-                    foreach (AffectedNode affectedNode in all1)
+                    foreach (AffectedNode affectedNode in createdPages)
                     {
                         LONFTokenPage? final = affectedNode.CreatedNode!.New as LONFTokenPage;
                         // When no offer was found, offer?.NFTokenID is null and only a token with
@@ -319,7 +319,7 @@ namespace XRPL_Helper.Subscribe
 
                     if (nftokenOfferChanged.Nft == null)
                     {
-                        foreach (AffectedNode affectedNode in all2)
+                        foreach (AffectedNode affectedNode in modifiedPages)
                         {
                             LONFTokenPage? final = affectedNode.ModifiedNode!.Final as LONFTokenPage;
                             NFToken? nftoken = final?.NFTokens.FirstOrDefault(f => f.NFTokenID == offer?.NFTokenID);
@@ -394,14 +394,14 @@ namespace XRPL_Helper.Subscribe
                     // The new offer normally shows up as a created node; a modified NFTokenOffer
                     // node is the fallback, and if neither exists the LedgerIndex read below
                     // throws.
-                    NodeInfo? nodeInfo2 = createdNodes.Select(c => c.CreatedNode).FirstOrDefault(c => c.LedgerEntryType == LedgerEntryType.NFTokenOffer);
-                    if (nodeInfo2 == null)
+                    NodeInfo? offerNode = createdNodes.Select(c => c.CreatedNode).FirstOrDefault(c => c.LedgerEntryType == LedgerEntryType.NFTokenOffer);
+                    if (offerNode == null)
                     {
                         IEnumerable<AffectedNode> modifiedNodes = Response.Meta.AffectedNodes.Where(c => c.ModifiedNode != null);
-                        nodeInfo2 = modifiedNodes.Select(c => c.ModifiedNode).FirstOrDefault(c => c.LedgerEntryType == LedgerEntryType.NFTokenOffer);
+                        offerNode = modifiedNodes.Select(c => c.ModifiedNode).FirstOrDefault(c => c.LedgerEntryType == LedgerEntryType.NFTokenOffer);
                     }
 
-                    bool flag = createOfferResponse.Flags.HasValue &&
+                    bool isSellOffer = createOfferResponse.Flags.HasValue &&
                                 createOfferResponse.Flags.Value.HasFlag(NFTokenCreateOfferFlags.tfSellNFToken);
                     LONFTokenOffer nftokenObject = new LONFTokenOffer();
                     nftokenObject.Amount = createOfferResponse.Amount;
@@ -409,10 +409,10 @@ namespace XRPL_Helper.Subscribe
                     nftokenObject.Expiration = createOfferResponse.Expiration;
                     // Only the sell flag is carried over, as 1 for sell and 0 for buy; any other
                     // flag bits on the transaction are dropped.
-                    nftokenObject.Flags = (uint)(flag ? 1 : 0);
+                    nftokenObject.Flags = (uint)(isSellOffer ? 1 : 0);
                     nftokenObject.Owner = createOfferResponse.Account;
                     nftokenObject.NFTokenID = createOfferResponse.NFTokenID;
-                    nftokenObject.Index = nodeInfo2!.LedgerIndex;
+                    nftokenObject.Index = offerNode!.LedgerIndex;
                     this.OnMessage?.Invoke(message);
                     this.OnNFTokenCreateOffer?.Invoke(nftokenObject);
                     break;
@@ -438,16 +438,16 @@ namespace XRPL_Helper.Subscribe
                     // A delivered amount reported as partial takes precedence over the actual
                     // delivered amount, so listeners get what arrived rather than what was asked
                     // for.
-                    Currency? nullable = Response.Meta!.PartialDeliveredAmount ?? Response.Meta.ActuallyDeliveredAmount;
+                    Currency? deliveredAmount = Response.Meta!.PartialDeliveredAmount ?? Response.Meta.ActuallyDeliveredAmount;
                     // A payment to self matches the destination test first and is reported only as
                     // received.
                     if (paymentResponse.Destination == this._Account)
                     {
-                        string message6 = string.Format("Received Currency: {0}", nullable) +
+                        string receivedMessage = string.Format("Received Currency: {0}", deliveredAmount) +
                                 Environment.NewLine + "From " + paymentResponse.Account +
                                 memoSuffix();
-                        this.OnMessage?.Invoke(message6);
-                        this.OnPaymentReceived?.Invoke(nullable);
+                        this.OnMessage?.Invoke(receivedMessage);
+                        this.OnPaymentReceived?.Invoke(deliveredAmount);
                     }
                     else
                     {
@@ -455,11 +455,11 @@ namespace XRPL_Helper.Subscribe
                         // differs, nothing is reported.
                         if (!(paymentResponse.Account == this._Account))
                             break;
-                        string message7 = string.Format("Sent Currency: {0}", nullable) +
+                        string sentMessage = string.Format("Sent Currency: {0}", deliveredAmount) +
                                 Environment.NewLine + "To " + paymentResponse.Destination +
                                 memoSuffix();
-                        this.OnMessage?.Invoke(message7);
-                        this.OnPaymentSent?.Invoke(nullable);
+                        this.OnMessage?.Invoke(sentMessage);
+                        this.OnPaymentSent?.Invoke(deliveredAmount);
                     }
 
                     break;
@@ -511,17 +511,17 @@ namespace XRPL_Helper.Subscribe
             if (!Response.Validated)
                 return;
             List<AffectedNode>? affectedNodes = Response.Meta?.AffectedNodes;
-            LONFTokenPage? final1 = (affectedNodes != null ? affectedNodes.FirstOrDefault(c => c.CreatedNode != null && c.CreatedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.CreatedNode : null)?.New as LONFTokenPage;
-            if (final1 != null)
+            LONFTokenPage? createdPage = (affectedNodes != null ? affectedNodes.FirstOrDefault(c => c.CreatedNode != null && c.CreatedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.CreatedNode : null)?.New as LONFTokenPage;
+            if (createdPage != null)
             {
-                OnNFTokenMint?.Invoke(final1);
+                OnNFTokenMint?.Invoke(createdPage);
             }
             else
             {
-                LONFTokenPage? final2 = (affectedNodes != null ? affectedNodes.FirstOrDefault(c => c.ModifiedNode != null && c.ModifiedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.ModifiedNode : null)?.Final as LONFTokenPage;
-                if (final2 == null)
+                LONFTokenPage? modifiedPage = (affectedNodes != null ? affectedNodes.FirstOrDefault(c => c.ModifiedNode != null && c.ModifiedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.ModifiedNode : null)?.Final as LONFTokenPage;
+                if (modifiedPage == null)
                     return;
-                OnNFTokenMint?.Invoke(final2);
+                OnNFTokenMint?.Invoke(modifiedPage);
             }
         }
 
