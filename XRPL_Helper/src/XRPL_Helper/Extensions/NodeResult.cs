@@ -325,7 +325,7 @@ namespace XRPL_Helper.Extensions
                     .Where(c => c != null).ToList();
                 // Created trust lines contribute their full opening balance as the change, and the
                 // final balance is read from New because no Final exists.
-                var ba3 = _Account == null
+                var createdBalanceChanges = _Account == null
                     ? createdRippleStates.Select(c =>
                 {
 
@@ -369,7 +369,7 @@ namespace XRPL_Helper.Extensions
                 })
                     .Where(c => c != null).ToList();
                 // Deleted trust lines report their last balance from Final.
-                var ba2 = _Account == null
+                var deletedBalanceChanges = _Account == null
                     ? deletedRippleStates.Select(c =>
                 {
 
@@ -414,8 +414,8 @@ namespace XRPL_Helper.Extensions
                     .Where(c => c != null).ToList();
 
                 // Order of the result is modified, then created, then deleted trust lines.
-                balanceChanges.AddRange(ba3!);
-                balanceChanges.AddRange(ba2!);
+                balanceChanges.AddRange(createdBalanceChanges!);
+                balanceChanges.AddRange(deletedBalanceChanges!);
                 BalanceChange = balanceChanges;
             }
         }
