@@ -511,14 +511,14 @@ namespace XRPL_Helper.Subscribe
             if (!Response.Validated)
                 return;
             List<AffectedNode>? affectedNodes = Response.Meta?.AffectedNodes;
-            LONFTokenPage? createdPage = (affectedNodes != null ? affectedNodes.FirstOrDefault(c => c.CreatedNode != null && c.CreatedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.CreatedNode : null)?.New as LONFTokenPage;
+            LONFTokenPage? createdPage = affectedNodes?.FirstOrDefault(c => c.CreatedNode != null && c.CreatedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.CreatedNode?.New as LONFTokenPage;
             if (createdPage != null)
             {
                 OnNFTokenMint?.Invoke(createdPage);
             }
             else
             {
-                LONFTokenPage? modifiedPage = (affectedNodes != null ? affectedNodes.FirstOrDefault(c => c.ModifiedNode != null && c.ModifiedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.ModifiedNode : null)?.Final as LONFTokenPage;
+                LONFTokenPage? modifiedPage = affectedNodes?.FirstOrDefault(c => c.ModifiedNode != null && c.ModifiedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.ModifiedNode?.Final as LONFTokenPage;
                 if (modifiedPage == null)
                     return;
                 OnNFTokenMint?.Invoke(modifiedPage);
