@@ -1,3 +1,4 @@
+using Wallet.Ex.XRPL.Models.Common;
 using Wallet.Ex.XRPL.Models.Ledger;
 using Wallet.Ex.XRPL.Models.Transactions;
 
@@ -15,7 +16,7 @@ namespace XRPL_Helper.Extensions
 			{
 				return (decimal)offer.Quality;
 			}
-			return ((decimal)offer.Quality / 1000000);
+			return ((decimal)offer.Quality / Currency.DropsPerXrp);
 		}
 		/// <summary>
 		/// XRP-sided offers give XRP per token. For example, 10 XRP for 100 BTC gives 0.1.

@@ -12,7 +12,7 @@ namespace Wallet.Ex.XRPL.Models.Common;
 [JsonConverter(typeof(CurrencyConverter))]
 public class Currency
 {
-    private const decimal DropsPerXrp = 1_000_000m;
+    public const decimal DropsPerXrp = 1_000_000m;
 
     public string CurrencyCode { get; set; } = "XRP";
 
