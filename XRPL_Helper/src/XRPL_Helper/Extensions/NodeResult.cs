@@ -289,7 +289,7 @@ namespace XRPL_Helper.Extensions
                                                   currency = delta.CurrencyCode,
                                                   counterparty = delta.Issuer,
                                                   executed_time = response.Transaction.Date,
-                                                  final_balance = (decimal)c.Final!.Balance.ValueAsNumber,
+                                                  final_balance = c.Final!.Balance.ValueAsNumber,
                                                   tx_hash = response.Transaction.Hash,
 
                                                   amount_change_string = delta.Value,
@@ -316,7 +316,7 @@ namespace XRPL_Helper.Extensions
                         currency = delta.CurrencyCode,
                         counterparty = delta.Issuer,
                         executed_time = response.Transaction.Date,
-                        final_balance = (decimal)c.Final!.Balance.ValueAsNumber,
+                        final_balance = c.Final!.Balance.ValueAsNumber,
                         tx_hash = response.Transaction.Hash,
                         amount_change_string = delta.Value,
                         final_balance_string = c.Final!.Balance.Value
@@ -325,7 +325,7 @@ namespace XRPL_Helper.Extensions
                     .Where(c => c != null).ToList();
                 // Created trust lines contribute their full opening balance as the change, and the
                 // final balance is read from New because no Final exists.
-                var ba3 = _Account == null
+                var createdBalanceChanges = _Account == null
                     ? createdRippleStates.Select(c =>
                 {
 
@@ -340,7 +340,7 @@ namespace XRPL_Helper.Extensions
                         currency = delta.CurrencyCode,
                         counterparty = delta.Issuer,
                         executed_time = response.Transaction.Date,
-                        final_balance = (decimal)c.New!.Balance.ValueAsNumber,
+                        final_balance = c.New!.Balance.ValueAsNumber,
                         tx_hash = response.Transaction.Hash,
                         amount_change_string = delta.Value,
                         final_balance_string = c.New!.Balance.Value
@@ -361,7 +361,7 @@ namespace XRPL_Helper.Extensions
                         currency = delta.CurrencyCode,
                         counterparty = delta.Issuer,
                         executed_time = response.Transaction.Date,
-                        final_balance = (decimal)c.New!.Balance.ValueAsNumber,
+                        final_balance = c.New!.Balance.ValueAsNumber,
                         tx_hash = response.Transaction.Hash,
                         amount_change_string = delta.Value,
                         final_balance_string = c.New!.Balance.Value
@@ -369,7 +369,7 @@ namespace XRPL_Helper.Extensions
                 })
                     .Where(c => c != null).ToList();
                 // Deleted trust lines report their last balance from Final.
-                var ba2 = _Account == null
+                var deletedBalanceChanges = _Account == null
                     ? deletedRippleStates.Select(c =>
                 {
 
@@ -384,7 +384,7 @@ namespace XRPL_Helper.Extensions
                         currency = delta.CurrencyCode,
                         counterparty = delta.Issuer,
                         executed_time = response.Transaction.Date,
-                        final_balance = (decimal)c.Final!.Balance.ValueAsNumber,
+                        final_balance = c.Final!.Balance.ValueAsNumber,
                         tx_hash = response.Transaction.Hash,
                         amount_change_string = delta.Value,
                         final_balance_string = c.Final!.Balance.Value
@@ -405,7 +405,7 @@ namespace XRPL_Helper.Extensions
                         currency = delta.CurrencyCode,
                         counterparty = delta.Issuer,
                         executed_time = response.Transaction.Date,
-                        final_balance = (decimal)c.Final!.Balance.ValueAsNumber,
+                        final_balance = c.Final!.Balance.ValueAsNumber,
                         tx_hash = response.Transaction.Hash,
                         amount_change_string = delta.Value,
                         final_balance_string = c.Final!.Balance.Value
@@ -414,8 +414,8 @@ namespace XRPL_Helper.Extensions
                     .Where(c => c != null).ToList();
 
                 // Order of the result is modified, then created, then deleted trust lines.
-                balanceChanges.AddRange(ba3!);
-                balanceChanges.AddRange(ba2!);
+                balanceChanges.AddRange(createdBalanceChanges!);
+                balanceChanges.AddRange(deletedBalanceChanges!);
                 BalanceChange = balanceChanges;
             }
         }
@@ -626,7 +626,7 @@ namespace XRPL_Helper.Extensions
                                                   currency = delta.CurrencyCode,
                                                   counterparty = delta.Issuer,
                                                   executed_time = response.Transaction.Date,
-                                                  final_balance = (decimal)c.Final!.Balance.ValueAsNumber,
+                                                  final_balance = c.Final!.Balance.ValueAsNumber,
                                                   tx_hash = response.Transaction.Hash,
                                               };
                                           })
@@ -648,7 +648,7 @@ namespace XRPL_Helper.Extensions
                         currency = delta.CurrencyCode,
                         counterparty = delta.Issuer,
                         executed_time = response.Transaction.Date,
-                        final_balance = (decimal)c.Final!.Balance.ValueAsNumber,
+                        final_balance = c.Final!.Balance.ValueAsNumber,
                         tx_hash = response.Transaction.Hash,
                     };
 

@@ -136,150 +136,95 @@ namespace XRPL_Helper.Subscribe
                 // The same substring test is applied to each node, so only nodes whose serialized
                 // text contains the account raise events; other nodes in the same transaction are
                 // skipped.
-                switch (createdNode != null && createdNode.Serialize().Contains(this._Account))
+                if (createdNode != null && createdNode.Serialize().Contains(this._Account))
                 {
-                    case true:
-                        switch (createdNode.LedgerEntryType)
-                        {
-                            case LedgerEntryType.NFTokenOffer:
-                                LONFTokenOffer? response1 = createdNode.New as LONFTokenOffer;
-                                // The node text may contain the account for other reasons, so the
-                                // offer event is raised only when the account is the owner or the
-                                // destination.
-                                if (response1!.Owner == this._Account || response1.Destination == this._Account)
-                                {
-                                    OnAccountCreateNtfOffer? onAccountCreateNtfOffer = this.OnAccountCreateNtfOffer;
-                                    if (onAccountCreateNtfOffer != null)
-                                        onAccountCreateNtfOffer(response1);
-                                    break;
-                                }
-                                break;
-                            case LedgerEntryType.NFTokenPage:
-                                OnNftPageCreated? onNftPageCreated = this.OnNftPageCreated;
-                                if (onNftPageCreated != null)
-                                    onNftPageCreated(createdNode.New as LONFTokenPage);
-                                break;
-                            case LedgerEntryType.AccountRoot:
-                                OnAccountRootChanged? onAccountRoot1 = this.OnAccountRoot;
-                                if (onAccountRoot1 != null)
-                                    onAccountRoot1(createdNode.New as LOAccountRoot);
-                                break;
-                            case LedgerEntryType.Offer:
-                                OnOfferCreateResponse? onOfferCreate = this.OnOfferCreate;
-                                if (onOfferCreate != null)
-                                    onOfferCreate(createdNode.New as LOOffer);
-                                break;
-                            case LedgerEntryType.RippleState:
-                                OnRippleStateChanged? onRippleState1 = this.OnRippleState;
-                                if (onRippleState1 != null)
-                                    onRippleState1(createdNode.New as LORippleState);
-                                OnAddNewTrustLineResponse? onAddNewTrustLine = this.OnAddNewTrustLine;
-                                if (onAddNewTrustLine != null)
-                                    onAddNewTrustLine(createdNode.New as LORippleState);
-                                break;
-                        }
-
-                        break;
+                    switch (createdNode.LedgerEntryType)
+                    {
+                        case LedgerEntryType.NFTokenOffer:
+                            LONFTokenOffer? nftOffer = createdNode.New as LONFTokenOffer;
+                            // The node text may contain the account for other reasons, so the
+                            // offer event is raised only when the account is the owner or the
+                            // destination.
+                            if (nftOffer!.Owner == this._Account || nftOffer.Destination == this._Account)
+                            {
+                                this.OnAccountCreateNtfOffer?.Invoke(nftOffer);
+                            }
+                            break;
+                        case LedgerEntryType.NFTokenPage:
+                            this.OnNftPageCreated?.Invoke(createdNode.New as LONFTokenPage);
+                            break;
+                        case LedgerEntryType.AccountRoot:
+                            this.OnAccountRoot?.Invoke(createdNode.New as LOAccountRoot);
+                            break;
+                        case LedgerEntryType.Offer:
+                            this.OnOfferCreate?.Invoke(createdNode.New as LOOffer);
+                            break;
+                        case LedgerEntryType.RippleState:
+                            this.OnRippleState?.Invoke(createdNode.New as LORippleState);
+                            this.OnAddNewTrustLine?.Invoke(createdNode.New as LORippleState);
+                            break;
+                    }
                 }
 
                 NodeInfo? deletedNode = affectedNode.DeletedNode;
-                switch (deletedNode != null && deletedNode.Serialize().Contains(this._Account))
+                if (deletedNode != null && deletedNode.Serialize().Contains(this._Account))
                 {
-                    case true:
-                        switch (deletedNode.LedgerEntryType)
-                        {
-                            case LedgerEntryType.NFTokenOffer:
-                                LONFTokenOffer? response1 = deletedNode.Final as LONFTokenOffer;
-                                if (response1!.Owner == this._Account || response1.Destination == this._Account)
-                                {
-                                    OnAccountDeleteNtfOffer? onAccountDeleteNtfOffer = this.OnAccountDeleteNtfOffer;
-                                    if (onAccountDeleteNtfOffer != null)
-                                        onAccountDeleteNtfOffer(response1);
-                                    break;
-                                }
-                                break;
-                            case LedgerEntryType.NFTokenPage:
-                                OnNftPageDeleted? onNftPageDeleted = this.OnNftPageDeleted;
-                                if (onNftPageDeleted != null)
-                                    onNftPageDeleted(deletedNode.Final as LONFTokenPage);
-                                break;
-                            case LedgerEntryType.AccountRoot:
-                                OnAccountRootChanged? onAccountRoot1 = this.OnAccountRoot;
-                                if (onAccountRoot1 != null)
-                                    onAccountRoot1(deletedNode.Final as LOAccountRoot);
-                                break;
-                            case LedgerEntryType.Offer:
-                                // A deleted offer with no previous state was created and removed
-                                // in the same transaction, which is reported as cancel-in-create;
-                                // a deleted offer that had a previous state is reported as filled.
-                                if (deletedNode.Previous == null)
-                                {
-                                    OnOfferCancelInCreateResponse? cancelInCreateResponse = this.OnOfferCancelInCreate;
-                                    if (cancelInCreateResponse != null)
-                                        cancelInCreateResponse(deletedNode.Final as LOOffer);
-                                }
-                                else
-                                {
-                                    OnOfferFilledResponse? onOfferFilled = this.OnOfferFilled;
-                                    if (onOfferFilled != null)
-                                        onOfferFilled(deletedNode.Final as LOOffer);
-                                }
+                    switch (deletedNode.LedgerEntryType)
+                    {
+                        case LedgerEntryType.NFTokenOffer:
+                            LONFTokenOffer? nftOffer = deletedNode.Final as LONFTokenOffer;
+                            if (nftOffer!.Owner == this._Account || nftOffer.Destination == this._Account)
+                            {
+                                this.OnAccountDeleteNtfOffer?.Invoke(nftOffer);
+                            }
+                            break;
+                        case LedgerEntryType.NFTokenPage:
+                            this.OnNftPageDeleted?.Invoke(deletedNode.Final as LONFTokenPage);
+                            break;
+                        case LedgerEntryType.AccountRoot:
+                            this.OnAccountRoot?.Invoke(deletedNode.Final as LOAccountRoot);
+                            break;
+                        case LedgerEntryType.Offer:
+                            // A deleted offer with no previous state was created and removed
+                            // in the same transaction, which is reported as cancel-in-create;
+                            // a deleted offer that had a previous state is reported as filled.
+                            if (deletedNode.Previous == null)
+                            {
+                                this.OnOfferCancelInCreate?.Invoke(deletedNode.Final as LOOffer);
+                            }
+                            else
+                            {
+                                this.OnOfferFilled?.Invoke(deletedNode.Final as LOOffer);
+                            }
 
-                                break;
-                            case LedgerEntryType.RippleState:
-                                OnRippleStateChanged? onRippleState1 = this.OnRippleState;
-                                if (onRippleState1 != null)
-                                    onRippleState1(deletedNode.Final as LORippleState);
-                                OnRemoveTrustLineResponse? onRemoveTrustLine = this.OnRemoveTrustLine;
-                                if (onRemoveTrustLine != null)
-                                    onRemoveTrustLine(deletedNode.Final as LORippleState);
-                                break;
-                        }
-
-                        break;
+                            break;
+                        case LedgerEntryType.RippleState:
+                            this.OnRippleState?.Invoke(deletedNode.Final as LORippleState);
+                            this.OnRemoveTrustLine?.Invoke(deletedNode.Final as LORippleState);
+                            break;
+                    }
                 }
 
                 NodeInfo? modifiedNode = affectedNode.ModifiedNode;
                 // Modified account roots, offers and trust lines only get the final state here, so
                 // listeners compare against their own copy to see what changed.
-                switch (modifiedNode != null && modifiedNode.Serialize().Contains(this._Account))
+                if (modifiedNode != null && modifiedNode.Serialize().Contains(this._Account))
                 {
-                    case true:
-                        switch (modifiedNode.LedgerEntryType)
-                        {
-                            case LedgerEntryType.AccountRoot:
-                                OnAccountRootChanged? onAccountRoot1 = this.OnAccountRoot;
-                                if (onAccountRoot1 != null)
-                                {
-                                    onAccountRoot1(modifiedNode.Final as LOAccountRoot);
-                                    break;
-                                }
-
-                                break;
-                            case LedgerEntryType.Offer:
-                                // Any modified offer containing the account is reported as
-                                // partially filled, since a fully consumed offer would have
-                                // arrived as a deleted node instead.
-                                OnOfferPartialFilledResponse? offerPartialFilledResponse = this.OnOfferPartialFilled;
-                                if (offerPartialFilledResponse != null)
-                                {
-                                    offerPartialFilledResponse(modifiedNode.Final as LOOffer);
-                                    break;
-                                }
-
-                                break;
-                            case LedgerEntryType.RippleState:
-                                OnRippleStateChanged? onRippleState1 = this.OnRippleState;
-                                if (onRippleState1 != null)
-                                {
-                                    onRippleState1(modifiedNode.Final as LORippleState);
-                                    break;
-                                }
-
-                                break;
-                        }
-
-                        break;
+                    switch (modifiedNode.LedgerEntryType)
+                    {
+                        case LedgerEntryType.AccountRoot:
+                            this.OnAccountRoot?.Invoke(modifiedNode.Final as LOAccountRoot);
+                            break;
+                        case LedgerEntryType.Offer:
+                            // Any modified offer containing the account is reported as
+                            // partially filled, since a fully consumed offer would have
+                            // arrived as a deleted node instead.
+                            this.OnOfferPartialFilled?.Invoke(modifiedNode.Final as LOOffer);
+                            break;
+                        case LedgerEntryType.RippleState:
+                            this.OnRippleState?.Invoke(modifiedNode.Final as LORippleState);
+                            break;
+                    }
                 }
             }
 
@@ -292,9 +237,7 @@ namespace XRPL_Helper.Subscribe
             // account is reported as removed whatever the transaction type.
             if (ticketSequence.HasValue && Response.Transaction.Account == this._Account)
             {
-                OnTicketRemove? onTicketRemove = this.OnTicketRemove;
-                if (onTicketRemove != null)
-                    onTicketRemove(ticketSequence.Value);
+                this.OnTicketRemove?.Invoke(ticketSequence.Value);
             }
 
             // AMM, order book and other unlisted transaction types raise no message here; their
@@ -313,65 +256,55 @@ namespace XRPL_Helper.Subscribe
                     // type-specific event is raised for them.
                     if (Response.Meta!.TransactionResult != "tesSUCCESS")
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                            onMessage(Response.Meta.TransactionResult);
+                        this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         break;
                     }
 
-                    string tx = string.Format("Success to create {0} Tickets",
-                            (object)ticketCreateResponse.TicketCount!);
-                    OnMessageReceived? onMessage1 = this.OnMessage;
-                    if (onMessage1 != null)
-                        onMessage1(tx);
-                    OnTicketCreate? onTicketCreate = this.OnTicketCreate;
-                    if (onTicketCreate != null)
-                        onTicketCreate(ticketCreateResponse);
+                    string ticketsMessage = string.Format("Success to create {0} Tickets",
+                            ticketCreateResponse.TicketCount);
+                    this.OnMessage?.Invoke(ticketsMessage);
+                    this.OnTicketCreate?.Invoke(ticketCreateResponse);
                     break;
                 case NFTokenAcceptOfferResponse acceptOfferResponse:
                     if (Response.Meta!.TransactionResult != "tesSUCCESS")
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                            onMessage(Response.Meta.TransactionResult);
+                        this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         break;
                     }
 
-                    string str1 = "Accepted NFT offer:";
+                    string acceptMessage = "Accepted NFT offer:";
                     if (acceptOfferResponse.NFTokenSellOffer != null)
                     {
                         // The offer id is shortened to its first and last eight characters, so it
                         // must be at least eight characters long or Substring throws.
-                        str1 = str1 + " " + acceptOfferResponse.NFTokenSellOffer.Substring(0, 8) + "..." +
+                        acceptMessage = acceptMessage + " " + acceptOfferResponse.NFTokenSellOffer.Substring(0, 8) + "..." +
                                 acceptOfferResponse.NFTokenSellOffer.Substring(acceptOfferResponse.NFTokenSellOffer.Length - 8);
                     }
                     else if (acceptOfferResponse.NFTokenBuyOffer != null)
                     {
-                        str1 = str1 + " " + acceptOfferResponse.NFTokenBuyOffer.Substring(0, 8) + "..." +
+                        acceptMessage = acceptMessage + " " + acceptOfferResponse.NFTokenBuyOffer.Substring(0, 8) + "..." +
                                acceptOfferResponse.NFTokenBuyOffer.Substring(acceptOfferResponse.NFTokenBuyOffer.Length - 8);
                     }
 
                     if (acceptOfferResponse.NFTokenBrokerFee != null)
-                        str1 = str1 + Environment.NewLine + "Broker Fee: " + acceptOfferResponse.NFTokenBrokerFee;
-                    OnMessageReceived? onMessage2 = this.OnMessage;
-                    if (onMessage2 != null)
-                        onMessage2(str1);
+                        acceptMessage = acceptMessage + Environment.NewLine + "Broker Fee: " + acceptOfferResponse.NFTokenBrokerFee;
+                    this.OnMessage?.Invoke(acceptMessage);
                     NFTokenAcceptOfferValue nftokenOfferChanged = new NFTokenAcceptOfferValue();
                     // The first deleted NFTokenOffer node is taken as the accepted offer; its
                     // ledger index is copied onto Index because the final state does not carry it.
-                    NodeInfo? nodeInfo1 = Response.Meta!.AffectedNodes
+                    NodeInfo? acceptedOfferNode = Response.Meta!.AffectedNodes
                         .FirstOrDefault(c => c.DeletedNode != null && c.DeletedNode.LedgerEntryType == LedgerEntryType.NFTokenOffer)
                         ?.DeletedNode;
-                    LONFTokenOffer? offer = nodeInfo1?.Final as LONFTokenOffer;
+                    LONFTokenOffer? offer = acceptedOfferNode?.Final as LONFTokenOffer;
                     if (offer != null)
-                        offer.Index = nodeInfo1?.LedgerIndex;
+                        offer.Index = acceptedOfferNode?.LedgerIndex;
                     nftokenOfferChanged.Offer = offer;
-                    IEnumerable<AffectedNode> all1 = Response.Meta.AffectedNodes.Where(c => c.CreatedNode != null && c.CreatedNode.LedgerEntryType == LedgerEntryType.NFTokenPage);
-                    IEnumerable<AffectedNode> all2 = Response.Meta.AffectedNodes.Where(c => c.ModifiedNode != null && c.ModifiedNode.LedgerEntryType == LedgerEntryType.NFTokenPage);
+                    IEnumerable<AffectedNode> createdPages = Response.Meta.AffectedNodes.Where(c => c.CreatedNode != null && c.CreatedNode.LedgerEntryType == LedgerEntryType.NFTokenPage);
+                    IEnumerable<AffectedNode> modifiedPages = Response.Meta.AffectedNodes.Where(c => c.ModifiedNode != null && c.ModifiedNode.LedgerEntryType == LedgerEntryType.NFTokenPage);
                     // A transfer may put the token on a newly created page or on an existing one,
                     // so created pages are searched first and modified pages only when no match
                     // was found.
-                    foreach (AffectedNode affectedNode in all1)
+                    foreach (AffectedNode affectedNode in createdPages)
                     {
                         LONFTokenPage? final = affectedNode.CreatedNode!.New as LONFTokenPage;
                         // When no offer was found, offer?.NFTokenID is null and only a token with
@@ -386,7 +319,7 @@ namespace XRPL_Helper.Subscribe
 
                     if (nftokenOfferChanged.Nft == null)
                     {
-                        foreach (AffectedNode affectedNode in all2)
+                        foreach (AffectedNode affectedNode in modifiedPages)
                         {
                             LONFTokenPage? final = affectedNode.ModifiedNode!.Final as LONFTokenPage;
                             NFToken? nftoken = final?.NFTokens.FirstOrDefault(f => f.NFTokenID == offer?.NFTokenID);
@@ -399,47 +332,30 @@ namespace XRPL_Helper.Subscribe
                     }
 
                     nftokenOfferChanged.Response = acceptOfferResponse;
-                    OnNFTokenAcceptOffer? nftokenAcceptOffer = this.OnNFTokenAcceptOffer;
-                    if (nftokenAcceptOffer != null)
-                        nftokenAcceptOffer(nftokenOfferChanged);
+                    this.OnNFTokenAcceptOffer?.Invoke(nftokenOfferChanged);
                     break;
                 case NFTokenBurnResponse nftokenBurnResponse:
                     if (Response.Transaction.Account != this._Account && nftokenBurnResponse.Owner != this._Account)
                         break;
                     if (Response.Meta!.TransactionResult != "tesSUCCESS")
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                            onMessage(Response.Meta.TransactionResult);
+                        this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         break;
                     }
 
-                    OnMessageReceived? onMessage3 = this.OnMessage;
-                    if (onMessage3 != null)
-                    {
-                        // The token id is shortened to its first and last eight characters, so it
-                        // must be at least eight characters long or Substring throws.
-                        string str2 = "Burn NFT: " + nftokenBurnResponse.NFTokenID.Substring(0, 8) + "..." +
-                                nftokenBurnResponse.NFTokenID.Substring(nftokenBurnResponse.NFTokenID.Length - 8);
-                        onMessage3(str2);
-                    }
+                    // The token id is shortened to its first and last eight characters, so it
+                    // must be at least eight characters long or Substring throws.
+                    this.OnMessage?.Invoke("Burn NFT: " + nftokenBurnResponse.NFTokenID.Substring(0, 8) + "..." +
+                            nftokenBurnResponse.NFTokenID.Substring(nftokenBurnResponse.NFTokenID.Length - 8));
 
-                    OnNFTokenBurn? nftokenBurn = this.OnNFTokenBurn;
-                    if (nftokenBurn != null)
-                    {
-                        nftokenBurn(nftokenBurnResponse);
-                        break;
-                    }
-
+                    this.OnNFTokenBurn?.Invoke(nftokenBurnResponse);
                     break;
                 case NFTokenCancelOfferResponse cancelOfferResponse:
                     // This branch tests with StartsWith while the others compare for equality; for
                     // the exact code "tesSUCCESS" both give the same result.
                     if (!Response.Meta!.TransactionResult.StartsWith("tesSUCCESS"))
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                            onMessage(Response.Meta.TransactionResult);
+                        this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         break;
                     }
 
@@ -447,28 +363,12 @@ namespace XRPL_Helper.Subscribe
                     // the transaction sequence.
                     foreach (string nftokenOffer in cancelOfferResponse.NFTokenOffers!)
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                        {
-                            string str = "Cancel NFT offer: " + nftokenOffer;
-                            onMessage(str);
-                        }
+                        this.OnMessage?.Invoke("Cancel NFT offer: " + nftokenOffer);
                     }
 
-                    OnMessageReceived? onMessage4 = this.OnMessage;
-                    if (onMessage4 != null)
-                    {
-                        string str = "Cancel NFT offer: " + string.Format("{0}", cancelOfferResponse.Sequence);
-                        onMessage4(str);
-                    }
+                    this.OnMessage?.Invoke("Cancel NFT offer: " + string.Format("{0}", cancelOfferResponse.Sequence));
 
-                    OnNFTokenCancelOffer? nftokenCancelOffer = this.OnNFTokenCancelOffer;
-                    if (nftokenCancelOffer != null)
-                    {
-                        nftokenCancelOffer(cancelOfferResponse);
-                        break;
-                    }
-
+                    this.OnNFTokenCancelOffer?.Invoke(cancelOfferResponse);
                     break;
                 case NFTokenCreateOfferResponse createOfferResponse:
                     // The offer is reported when this account created it, owns the token or is the
@@ -479,9 +379,7 @@ namespace XRPL_Helper.Subscribe
                         break;
                     if (Response.Meta!.TransactionResult != "tesSUCCESS")
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                            onMessage(Response.Meta.TransactionResult);
+                        this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         break;
                     }
 
@@ -496,14 +394,14 @@ namespace XRPL_Helper.Subscribe
                     // The new offer normally shows up as a created node; a modified NFTokenOffer
                     // node is the fallback, and if neither exists the LedgerIndex read below
                     // throws.
-                    NodeInfo? nodeInfo2 = createdNodes.Select(c => c.CreatedNode).FirstOrDefault(c => c.LedgerEntryType == LedgerEntryType.NFTokenOffer);
-                    if (nodeInfo2 == null)
+                    NodeInfo? offerNode = createdNodes.Select(c => c.CreatedNode).FirstOrDefault(c => c.LedgerEntryType == LedgerEntryType.NFTokenOffer);
+                    if (offerNode == null)
                     {
                         IEnumerable<AffectedNode> modifiedNodes = Response.Meta.AffectedNodes.Where(c => c.ModifiedNode != null);
-                        nodeInfo2 = modifiedNodes.Select(c => c.ModifiedNode).FirstOrDefault(c => c.LedgerEntryType == LedgerEntryType.NFTokenOffer);
+                        offerNode = modifiedNodes.Select(c => c.ModifiedNode).FirstOrDefault(c => c.LedgerEntryType == LedgerEntryType.NFTokenOffer);
                     }
 
-                    bool flag = createOfferResponse.Flags.HasValue &&
+                    bool isSellOffer = createOfferResponse.Flags.HasValue &&
                                 createOfferResponse.Flags.Value.HasFlag(NFTokenCreateOfferFlags.tfSellNFToken);
                     LONFTokenOffer nftokenObject = new LONFTokenOffer();
                     nftokenObject.Amount = createOfferResponse.Amount;
@@ -511,16 +409,12 @@ namespace XRPL_Helper.Subscribe
                     nftokenObject.Expiration = createOfferResponse.Expiration;
                     // Only the sell flag is carried over, as 1 for sell and 0 for buy; any other
                     // flag bits on the transaction are dropped.
-                    nftokenObject.Flags = (uint)(flag ? 1 : 0);
+                    nftokenObject.Flags = (uint)(isSellOffer ? 1 : 0);
                     nftokenObject.Owner = createOfferResponse.Account;
                     nftokenObject.NFTokenID = createOfferResponse.NFTokenID;
-                    nftokenObject.Index = nodeInfo2!.LedgerIndex;
-                    OnMessageReceived? onMessage5 = this.OnMessage;
-                    if (onMessage5 != null)
-                        onMessage5(message);
-                    OnNFTokenCreateOffer? createOffer = this.OnNFTokenCreateOffer;
-                    if (createOffer != null)
-                        createOffer(nftokenObject);
+                    nftokenObject.Index = offerNode!.LedgerIndex;
+                    this.OnMessage?.Invoke(message);
+                    this.OnNFTokenCreateOffer?.Invoke(nftokenObject);
                     break;
                 case NFTokenMintResponse nftokenMintResponse:
                     // Mints sent by this account or on behalf of this account as issuer are
@@ -537,29 +431,23 @@ namespace XRPL_Helper.Subscribe
                         break;
                     if (Response.Meta!.TransactionResult != "tesSUCCESS")
                     {
-                        OnMessageReceived? onMessage = this.OnMessage;
-                        if (onMessage != null)
-                            onMessage(Response.Meta.TransactionResult);
+                        this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         break;
                     }
 
                     // A delivered amount reported as partial takes precedence over the actual
                     // delivered amount, so listeners get what arrived rather than what was asked
                     // for.
-                    Currency? nullable = Response.Meta!.PartialDeliveredAmount ?? Response.Meta.ActuallyDeliveredAmount;
+                    Currency? deliveredAmount = Response.Meta!.PartialDeliveredAmount ?? Response.Meta.ActuallyDeliveredAmount;
                     // A payment to self matches the destination test first and is reported only as
                     // received.
                     if (paymentResponse.Destination == this._Account)
                     {
-                        string message6 = string.Format("Received Currency: {0}", (object)nullable) +
+                        string receivedMessage = string.Format("Received Currency: {0}", deliveredAmount) +
                                 Environment.NewLine + "From " + paymentResponse.Account +
                                 memoSuffix();
-                        OnMessageReceived? onMessage6 = this.OnMessage;
-                        if (onMessage6 != null)
-                            onMessage6(message6);
-                        OnPaymentResponse? onPaymentReceived = this.OnPaymentReceived;
-                        if (onPaymentReceived != null)
-                            onPaymentReceived(nullable);
+                        this.OnMessage?.Invoke(receivedMessage);
+                        this.OnPaymentReceived?.Invoke(deliveredAmount);
                     }
                     else
                     {
@@ -567,15 +455,11 @@ namespace XRPL_Helper.Subscribe
                         // differs, nothing is reported.
                         if (!(paymentResponse.Account == this._Account))
                             break;
-                        string message7 = string.Format("Sent Currency: {0}", (object)nullable) +
+                        string sentMessage = string.Format("Sent Currency: {0}", deliveredAmount) +
                                 Environment.NewLine + "To " + paymentResponse.Destination +
                                 memoSuffix();
-                        OnMessageReceived? onMessage7 = this.OnMessage;
-                        if (onMessage7 != null)
-                            onMessage7(message7);
-                        OnPaymentResponse? onPaymentSent = this.OnPaymentSent;
-                        if (onPaymentSent != null)
-                            onPaymentSent(nullable);
+                        this.OnMessage?.Invoke(sentMessage);
+                        this.OnPaymentSent?.Invoke(deliveredAmount);
                     }
 
                     break;
@@ -586,29 +470,19 @@ namespace XRPL_Helper.Subscribe
                     {
                         if (Response.Meta!.TransactionResult != "tesSUCCESS")
                         {
-                            OnMessageReceived? onMessage = this.OnMessage;
-                            if (onMessage != null)
-                                onMessage(Response.Meta.TransactionResult);
+                            this.OnMessage?.Invoke(Response.Meta.TransactionResult);
                         }
                         else if (trustSetResponse.LimitAmount.ValueAsNumber == 0.0M)
                         {
-                            string deletedMessage = "Trustline Deleted: " + string.Format("{0}", (object)trustSetResponse.LimitAmount);
-                            OnMessageReceived? onMessage8 = this.OnMessage;
-                            if (onMessage8 != null)
-                                onMessage8(deletedMessage);
-                            OnTrustSetResponse? onTrustDelete = this.OnTrustDelete;
-                            if (onTrustDelete != null)
-                                onTrustDelete(trustSetResponse);
+                            string deletedMessage = "Trustline Deleted: " + string.Format("{0}", trustSetResponse.LimitAmount);
+                            this.OnMessage?.Invoke(deletedMessage);
+                            this.OnTrustDelete?.Invoke(trustSetResponse);
                         }
                         else
                         {
-                            string setMessage = "Trustline SET " + string.Format("{0}", (object)trustSetResponse.LimitAmount);
-                            OnMessageReceived? onMessage9 = this.OnMessage;
-                            if (onMessage9 != null)
-                                onMessage9(setMessage);
-                            OnTrustSetResponse? onTrustSet = this.OnTrustSet;
-                            if (onTrustSet != null)
-                                onTrustSet(trustSetResponse);
+                            string setMessage = "Trustline SET " + string.Format("{0}", trustSetResponse.LimitAmount);
+                            this.OnMessage?.Invoke(setMessage);
+                            this.OnTrustSet?.Invoke(trustSetResponse);
                         }
                     }
 
@@ -619,8 +493,8 @@ namespace XRPL_Helper.Subscribe
             // or blank.
             string memoSuffix()
             {
-                return ((ITransactionCommon)Response.Transaction).MemoValue.IsNotNullOrWhiteSpace()
-                    ? "\n" + ((ITransactionCommon)Response.Transaction).MemoValue
+                return Response.Transaction.MemoValue.IsNotNullOrWhiteSpace()
+                    ? "\n" + Response.Transaction.MemoValue
                     : string.Empty;
             }
             return Task.CompletedTask;
@@ -637,17 +511,17 @@ namespace XRPL_Helper.Subscribe
             if (!Response.Validated)
                 return;
             List<AffectedNode>? affectedNodes = Response.Meta?.AffectedNodes;
-            LONFTokenPage? final1 = (affectedNodes != null ? affectedNodes.FirstOrDefault(c => c.CreatedNode != null && c.CreatedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.CreatedNode : (NodeInfo?)null)?.New as LONFTokenPage;
-            if (final1 != null)
+            LONFTokenPage? createdPage = affectedNodes?.FirstOrDefault(c => c.CreatedNode != null && c.CreatedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.CreatedNode?.New as LONFTokenPage;
+            if (createdPage != null)
             {
-                OnNFTokenMint?.Invoke(final1);
+                OnNFTokenMint?.Invoke(createdPage);
             }
             else
             {
-                LONFTokenPage? final2 = (affectedNodes != null ? affectedNodes.FirstOrDefault(c => c.ModifiedNode != null && c.ModifiedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.ModifiedNode : (NodeInfo?)null)?.Final as LONFTokenPage;
-                if (final2 == null)
+                LONFTokenPage? modifiedPage = affectedNodes?.FirstOrDefault(c => c.ModifiedNode != null && c.ModifiedNode.LedgerEntryType == LedgerEntryType.NFTokenPage)?.ModifiedNode?.Final as LONFTokenPage;
+                if (modifiedPage == null)
                     return;
-                OnNFTokenMint?.Invoke(final2);
+                OnNFTokenMint?.Invoke(modifiedPage);
             }
         }
 
@@ -661,17 +535,13 @@ namespace XRPL_Helper.Subscribe
             IReadOnlyList<ExchangeObject>? history = nodeResult.History;
             if (history != null && history.Count > 0)
             {
-                OnHistoryChanged? onHistory = this.OnHistory;
-                if (onHistory != null)
-                    onHistory(nodeResult.History);
+                this.OnHistory?.Invoke(nodeResult.History);
             }
 
             IReadOnlyList<BalanceChangeData>? balanceChange = nodeResult.BalanceChange;
             if (balanceChange != null && balanceChange.Count > 0)
             {
-                OnBalanceChanged? onBalance = this.OnBalance;
-                if (onBalance != null)
-                    onBalance(nodeResult.BalanceChange);
+                this.OnBalance?.Invoke(nodeResult.BalanceChange);
             }
 
             // The returned task is already complete and the one caller ignores it, so this method
