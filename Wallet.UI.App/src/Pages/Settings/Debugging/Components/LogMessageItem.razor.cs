@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using AlvaRia.Logging;
 
-namespace Wallet.UI.App.Pages.Settings.Debuging.Components;
+namespace Wallet.UI.App.Pages.Settings.Debugging.Components;
 
 /// <summary>
 /// Standalone renderer for a single log entry; it expects Message to be set by the parent before

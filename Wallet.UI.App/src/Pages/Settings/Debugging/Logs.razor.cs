@@ -9,7 +9,7 @@ using AlvaRia.Logging.Services;
 using Wallet.UI.App.Layout;
 using Wallet.UI.Core.Services;
 
-namespace Wallet.UI.App.Pages.Settings.Debuging;
+namespace Wallet.UI.App.Pages.Settings.Debugging;
 
 /// <summary>
 /// Debug page listing log entries, with Clear and Copy all buttons placed in the layout's fixed
