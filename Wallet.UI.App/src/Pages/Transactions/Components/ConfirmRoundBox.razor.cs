@@ -6,7 +6,7 @@ namespace Wallet.UI.App.Pages.Transactions.Components;
 /// Card that places an optional icon beside a heading and a line of detail text, inside a
 /// CaptionRoundBox that carries the caption.
 /// </summary>
-public class ConfirmRounBox : ComponentBase
+public class ConfirmRoundBox : ComponentBase
 {
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
