@@ -105,7 +105,7 @@ public class Scan : PageBase<object>
         }
         else
         {
-            await ScannedWalletAdress(code);
+            await ScannedWalletAddress(code);
         }
     }
     #endregion
@@ -167,7 +167,7 @@ public class Scan : PageBase<object>
         }
     }
 
-    private async Task<bool> ScannedWalletAdress(string value)
+    private async Task<bool> ScannedWalletAddress(string value)
     {
         WalletTransferInfoDto transferInfo = await _walletService.GetTransferInfoAsync(value);
 

@@ -34,7 +34,7 @@ public sealed class OfferWizardFormModel
         // amounts follow live balances.
         Trustlines.Attach(_ =>
         {
-            TrustlinesChanded();
+            TrustlinesChanged();
             return Task.CompletedTask;
         });
     }
@@ -353,7 +353,7 @@ public sealed class OfferWizardFormModel
         }
     }
 
-    private void TrustlinesChanded()
+    private void TrustlinesChanged()
     {
         RefreshTakerGetsAmount();
         RefreshTakerPaysAmount();

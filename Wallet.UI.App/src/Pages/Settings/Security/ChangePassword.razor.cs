@@ -49,7 +49,7 @@ public partial class ChangePassword : PageBase<object>
 		this.StateHasChanged();
 	}
 
-	protected async Task OnNewPassowrdWasSetCallbackAsync(PasscodeFrameValueSetEventArgs args)
+	protected async Task OnNewPasswordWasSetCallbackAsync(PasscodeFrameValueSetEventArgs args)
 	{
 		this._newPassword = args.Value;
 		await args.Sender.ClearAsync();

@@ -46,7 +46,7 @@ public class Wizard : PageBase<object>
     /// The query name keeps this exact spelling, so links that set it must spell it the same way.
     /// </summary>
     [SupplyParameterFromQuery(Name = "showAlghoritm")]
-    private bool _showAlghoritm { get; set; }
+    private bool _showAlgorithm { get; set; }
 
     /// <summary>
     /// Takes priority over the default folder, so a chosen or newly created folder can be
@@ -92,7 +92,7 @@ public class Wizard : PageBase<object>
     private bool isFolderValid = true;
     private bool isWalletNumberValid = true;
 
-    private async Task OnAlghoritmChanged(DropDownChangeEventArgs<AlgorithmDto> args)
+    private async Task OnAlgorithmChanged(DropDownChangeEventArgs<AlgorithmDto> args)
     {
         // The key is the algorithm Id, because KeyField below maps each item to algorithm.Id.
         command.Algorithm = (string)args.Key;
@@ -238,9 +238,9 @@ public class Wizard : PageBase<object>
             builder.AddComponentParameter(39, "Items", (IReadOnlyList<AlgorithmDto>)_algorithms);
             builder.AddComponentParameter(40, "ActiveItemKeyValue", command.Algorithm);
             builder.AddComponentParameter(41, "OnSelectionChanged",
-                EventCallback.Factory.Create<DropDownChangeEventArgs<AlgorithmDto>>(this, OnAlghoritmChanged));
+                EventCallback.Factory.Create<DropDownChangeEventArgs<AlgorithmDto>>(this, OnAlgorithmChanged));
             // Shown only when the showAlghoritm query flag is true.
-            builder.AddComponentParameter(42, "Visible", _showAlghoritm);
+            builder.AddComponentParameter(42, "Visible", _showAlgorithm);
             builder.AddAttribute(43, "ActiveTemplate", new RenderFragment<DropDownItem<AlgorithmDto>>(item => content =>
             {
                 content.AddContent(44, item?.Item?.Name);
