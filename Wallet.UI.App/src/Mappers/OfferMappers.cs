@@ -13,8 +13,8 @@ internal static class OfferMappers
     {
         // Both prices divide one balance by the other, so a zero balance on either side divides by
         // zero.
-        var priceForPrim = ValueHelpers.ToDecimalFormat(offer.TakerGets.Balance / offer.TakerPays.Balance);
-        var priceForSec = ValueHelpers.ToDecimalFormat(offer.TakerPays.Balance / offer.TakerGets.Balance);
+        var getsPerPay = ValueHelpers.ToDecimalFormat(offer.TakerGets.Balance / offer.TakerPays.Balance);
+        var paysPerGet = ValueHelpers.ToDecimalFormat(offer.TakerPays.Balance / offer.TakerGets.Balance);
         var isSell = offer.IsSellOffer;
         // A sell offer leads with what the taker gets; a buy offer leads with what the taker pays,
         // and the pair label flips to match.
@@ -32,8 +32,8 @@ internal static class OfferMappers
         result.IsSellOffer = isSell;
         // For example, paying 10 and getting 5 gives "1 pay = 0.5 get" and "1 get = 2 pay",
         // assuming ToDecimalFormat keeps those digits.
-        result.PriceForOnePayCurrency = $"1 {offer.TakerPays.Name} = {priceForPrim} {offer.TakerGets.Name}";
-        result.PriceForOneGetCurrency = $"1 {offer.TakerGets.Name} = {priceForSec} {offer.TakerPays.Name}";
+        result.PriceForOnePayCurrency = $"1 {offer.TakerPays.Name} = {getsPerPay} {offer.TakerGets.Name}";
+        result.PriceForOneGetCurrency = $"1 {offer.TakerGets.Name} = {paysPerGet} {offer.TakerPays.Name}";
         result.Expiration = offer.Expiration;
         result.PrimaryTokenInfo = primaryTokenInfo;
         result.SecondaryTokenInfo = secondaryTokenInfo;

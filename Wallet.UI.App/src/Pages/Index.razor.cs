@@ -73,7 +73,7 @@ public partial class Index : PageBase<CurrentWalletDto>, IAsyncDisposable
             walletQrCode = qrCodeService.GenerateQrBase64(Model.Address, QrStyle.Round);
         });
 
-    private RenderFragment<string> RF2 => (text) => builder =>
+    private RenderFragment<string> MarkupFragment => (text) => builder =>
     {
         builder.AddMarkupContent(0, text ?? "");
     };

@@ -81,21 +81,21 @@ public sealed class EventDetailsModel
             // The when clauses require the concrete response type as well as the enum value.
             // AMMWithdraw matches on the enum alone.
             case global::Wallet.Ex.XRPL.Models.Enums.TransactionType.AMMCreate when transaction is global::Wallet.Ex.XRPL.Models.Transactions.AMMCreateResponse:
-                var pass = info.AccountBalanceChanges.FirstOrDefault(c => !c.Value.StartsWith('-'))?.GetCurrency();
-                Amount3 = pass.ToDecimalFormat();
+                var createChange = info.AccountBalanceChanges.FirstOrDefault(c => !c.Value.StartsWith('-'))?.GetCurrency();
+                Amount3 = createChange.ToDecimalFormat();
                 break;
             case global::Wallet.Ex.XRPL.Models.Enums.TransactionType.AMMDelete when transaction is global::Wallet.Ex.XRPL.Models.Transactions.AMMDeleteResponse:
-                var output4 = info.AccountBalanceChanges.FirstOrDefault(c => c.Value.StartsWith('-'))?.GetCurrency();
-                Amount3 = output4.ToDecimalFormat();
+                var deleteChange = info.AccountBalanceChanges.FirstOrDefault(c => c.Value.StartsWith('-'))?.GetCurrency();
+                Amount3 = deleteChange.ToDecimalFormat();
                 Amount3CssClass = "text-negative";
                 break;
             case global::Wallet.Ex.XRPL.Models.Enums.TransactionType.AMMDeposit when transaction is global::Wallet.Ex.XRPL.Models.Transactions.AMMDepositResponse:
-                var output = info.AccountBalanceChanges.FirstOrDefault(c => !c.Value.StartsWith('-'))?.GetCurrency();
-                Amount3 = output.ToDecimalFormat();
+                var depositChange = info.AccountBalanceChanges.FirstOrDefault(c => !c.Value.StartsWith('-'))?.GetCurrency();
+                Amount3 = depositChange.ToDecimalFormat();
                 break;
             case global::Wallet.Ex.XRPL.Models.Enums.TransactionType.AMMWithdraw:
-                var output2 = info.AccountBalanceChanges.FirstOrDefault(c => c.Value.StartsWith('-'))?.GetCurrency();
-                Amount3 = output2.ToDecimalFormat();
+                var withdrawChange = info.AccountBalanceChanges.FirstOrDefault(c => c.Value.StartsWith('-'))?.GetCurrency();
+                Amount3 = withdrawChange.ToDecimalFormat();
                 Amount3CssClass = "text-negative";
                 break;
         }
@@ -103,19 +103,19 @@ public sealed class EventDetailsModel
         // Payment titles are chosen by direction. A payment from the wallet to itself is a swap.
         // When the wallet is neither sender nor destination, the payment is shown as an offer that
         // this wallet's offer was consumed by.
-        if (transaction is global::Wallet.Ex.XRPL.Models.Transactions.PaymentResponse t1)
+        if (transaction is global::Wallet.Ex.XRPL.Models.Transactions.PaymentResponse payment)
         {
-            if (t1.Account == wallet && t1.Destination == wallet)
+            if (payment.Account == wallet && payment.Destination == wallet)
             {
                 Title = "Swap";
                 TitleIconCssClass = "icon-swap";
             }
-            else if (t1.Destination == wallet)
+            else if (payment.Destination == wallet)
             {
                 Title = "Payment received";
                 TitleIconCssClass = "icon-income";
             }
-            else if (t1.Account == wallet)
+            else if (payment.Account == wallet)
             {
                 Title = "Outgoing payment";
                 TitleIconCssClass = "icon-outcome";
@@ -126,11 +126,11 @@ public sealed class EventDetailsModel
                 TitleIconCssClass = "icon-outcome";
             }
         }
-        else if (transaction is global::Wallet.Ex.XRPL.Models.Transactions.OfferCreateResponse t2)
+        else if (transaction is global::Wallet.Ex.XRPL.Models.Transactions.OfferCreateResponse offerCreate)
         {
             // An OfferCreate sent by another account is shown as one that affected this wallet's
             // offer.
-            if (t2.Account == wallet)
+            if (offerCreate.Account == wallet)
             {
                 Title = "Offer created";
                 TitleIconCssClass = "icon-outcome";

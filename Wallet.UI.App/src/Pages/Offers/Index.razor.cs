@@ -121,8 +121,8 @@ public class Index : PageBase<OfferAllModel>
         await ExecuteAsync(async () =>
         {
             // Built from the form state the wizard edited, not from the originally selected offer.
-            TransactionOfferSetCommand feeAdd = Model.Form.BuildEditOfferCommand();
-            var transactionDetails = await transactionService.OfferSetAsync(feeAdd);
+            TransactionOfferSetCommand command = Model.Form.BuildEditOfferCommand();
+            var transactionDetails = await transactionService.OfferSetAsync(command);
             await sessionStorageService.SetAsync(SessionStorageKeys.TransactionDetails, transactionDetails);
             appNavigation.GoTo("./transaction/confirm", transactionDetails);
         });

@@ -94,11 +94,11 @@ public class Confirm : PageBase<TransactionConfirmModel>
 
             Model.Update(tran);
 
-            var myActiveAccount = myWallets.FirstOrDefault(x => x.Address == tran.Destination);
+            var myDestinationWallet = myWallets.FirstOrDefault(x => x.Address == tran.Destination);
 
-            if (myActiveAccount is not null)
+            if (myDestinationWallet is not null)
             {
-                Model.UpdateDestination(myActiveAccount.Address, myActiveAccount.Name, myActiveAccount.Color);
+                Model.UpdateDestination(myDestinationWallet.Address, myDestinationWallet.Name, myDestinationWallet.Color);
             }
             else if (!string.IsNullOrWhiteSpace(tran.Destination))
             {

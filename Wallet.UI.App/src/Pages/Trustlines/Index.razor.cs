@@ -62,11 +62,11 @@ public class Index : PageBase<TrustlineModel>
         // Subscribing to the collection means items added to it later also get attached and
         // trigger a re-render.
         _data.CollectionChanged += DataOnCollectionChanged;
-        foreach (var portfolioItemDto in _data)
+        foreach (var trustline in _data)
         {
             // Each item gets a callback that re-renders this page when the item reports a change.
             // Without it, in-place updates such as a new balance would not appear.
-            portfolioItemDto.Attach(f => { StateHasChanged(); return Task.CompletedTask; });
+            trustline.Attach(f => { StateHasChanged(); return Task.CompletedTask; });
         }
     }
 
