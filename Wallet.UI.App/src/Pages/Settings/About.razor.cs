@@ -27,11 +27,11 @@ public class About : PageBase<object>
     {
         __builder.OpenComponent<Wallet.UI.Components.PageHeader.PageHeader>(0);
         // Title and Header are passed the same text; keep them in step when renaming the page.
-        __builder.AddComponentParameter(1, "Title", (object)"About");
-        __builder.AddComponentParameter(2, "Header", (object)"About");
+        __builder.AddComponentParameter(1, "Title", "About");
+        __builder.AddComponentParameter(2, "Header", "About");
         // TypeCheck pins the literal to bool so a type mismatch with the header's parameter fails
         // at compile time.
-        __builder.AddComponentParameter(3, "ShowBackButton", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+        __builder.AddComponentParameter(3, "ShowBackButton", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
         __builder.CloseComponent();
         __builder.AddMarkupContent(4, "\r\n\r\n");
         // AddMarkupContent inserts the string as raw HTML without encoding, so any text added here

@@ -21,11 +21,11 @@ public class Disclaimer : PageBase<object>
         __builder.OpenComponent<Wallet.UI.Components.PageHeader.PageHeader>(0);
         // Title and Header are passed separately even though they match, so either one can change
         // without touching the other.
-        __builder.AddComponentParameter(1, "Title", (object) "Disclaimer");
-        __builder.AddComponentParameter(2, "Header", (object) "Disclaimer");
+        __builder.AddComponentParameter(1, "Title", "Disclaimer");
+        __builder.AddComponentParameter(2, "Header", "Disclaimer");
         // TypeCheck only pins the literal to bool at compile time; at runtime the value passed is
         // plain true.
-        __builder.AddComponentParameter(3, "ShowBackButton", (object) Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+        __builder.AddComponentParameter(3, "ShowBackButton", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
         __builder.CloseComponent();
         // Markup strings are emitted verbatim and never HTML-encoded, so any text added here must
         // already be valid, escaped HTML.

@@ -37,9 +37,9 @@ public class Faq : PageBase<List<FaqItemDto>>
         __builder.CloseComponent();
         __builder.AddMarkupContent(3, "\r\n\r\n");
         __builder.OpenComponent<Wallet.UI.Components.PageHeader.PageHeader>(4);
-        __builder.AddComponentParameter(5, "Title", (object)"Question & support");
-        __builder.AddComponentParameter(6, "Header", (object)"Question & support");
-        __builder.AddComponentParameter(7, "ShowBackButton", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+        __builder.AddComponentParameter(5, "Title", "Question & support");
+        __builder.AddComponentParameter(6, "Header", "Question & support");
+        __builder.AddComponentParameter(7, "ShowBackButton", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
         __builder.CloseComponent();
         __builder.AddMarkupContent(8, "\r\n\r\n\r\n");
         __builder.OpenElement(9, "div");

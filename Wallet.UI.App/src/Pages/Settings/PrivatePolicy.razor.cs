@@ -20,9 +20,9 @@ public class PrivatePolicy : PageBase<object>
     {
         __builder.OpenComponent<Wallet.UI.Components.PageHeader.PageHeader>(0);
         // The header title differs from the h1 below, so changing one does not change the other.
-        __builder.AddComponentParameter(1, "Title", (object) "Privacy policy");
-        __builder.AddComponentParameter(2, "Header", (object) "Privacy policy");
-        __builder.AddComponentParameter(3, "ShowBackButton", (object) Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+        __builder.AddComponentParameter(1, "Title", "Privacy policy");
+        __builder.AddComponentParameter(2, "Header", "Privacy policy");
+        __builder.AddComponentParameter(3, "ShowBackButton", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
         __builder.CloseComponent();
         // The leading line breaks match the spacing the disclaimer page leaves between its header
         // and body.

@@ -404,7 +404,7 @@ public class Confirm : PageBase<TransactionConfirmModel>
             __builder.OpenComponent<DropDown<TransactionFeeDto>>(76);
             __builder.AddAttribute(77, "KeyField", new Func<TransactionFeeDto, object>(itm => itm.Type));
             __builder.AddAttribute(78, "Items", Data.TransactionFees);
-            __builder.AddAttribute(79, "ActiveItemKeyValue", (object)Model.TransactionFeeType);
+            __builder.AddAttribute(79, "ActiveItemKeyValue", Model.TransactionFeeType);
             __builder.AddAttribute(80, "OnSelectionChanged", EventCallback.Factory.Create<DropDownChangeEventArgs<TransactionFeeDto>>(this, OnSelectionChanged));
             __builder.AddAttribute(81, "ButtonClass", "confirm-page--fee-button");
             __builder.AddAttribute(82, "PopupHeaderText", "Choose fee");

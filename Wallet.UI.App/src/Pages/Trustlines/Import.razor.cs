@@ -143,7 +143,7 @@ public class Import : PageBase<List<TrustlineImportItemDto>>
     {
         list.OpenComponent<RepeatableContent<TrustlineImportItemDto>>(0);
         // Model itself is passed in, so rows added by later loads appear on the next render.
-        list.AddComponentParameter(1, "Source", (IReadOnlyList<TrustlineImportItemDto>)Model);
+        list.AddComponentParameter(1, "Source", Model);
         list.AddComponentParameter(2, "IsLoaded", isLoaded);
         list.AddComponentParameter(3, "Class", "flex-column-12");
         list.AddAttribute(4, "ItemTemplate", (RenderFragment<TrustlineImportItemDto>)(itm => item => RenderItem(item, itm)));

@@ -68,9 +68,9 @@ public class Logs : PageBase<object>
 	protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
 	{
 		__builder.OpenComponent<Wallet.UI.Components.PageHeader.PageHeader>(0);
-		__builder.AddComponentParameter(1, "Header", (object) "Logs");
-		__builder.AddComponentParameter(2, "Title", (object) "Logs");
-		__builder.AddComponentParameter(3, "ShowBackButton", (object) Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+		__builder.AddComponentParameter(1, "Header", "Logs");
+		__builder.AddComponentParameter(2, "Title", "Logs");
+		__builder.AddComponentParameter(3, "ShowBackButton", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
 		__builder.CloseComponent();
 		__builder.AddMarkupContent(4, "\r\n\r\n");
 		__builder.OpenElement(5, "div");
@@ -78,7 +78,7 @@ public class Logs : PageBase<object>
 		__builder.AddAttribute(7, "style", "overflow-x: auto;");
 		// The per-item template uses its own builder and sequence numbers starting at 11, which do
 		// not collide with the outer builder's.
-		Microsoft.AspNetCore.Components.RenderFragment<AlvaRia.Logging.AppLogMessage> itemContent = (Microsoft.AspNetCore.Components.RenderFragment<AlvaRia.Logging.AppLogMessage>) ((msg) => new Microsoft.AspNetCore.Components.RenderFragment((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) => 
+		Microsoft.AspNetCore.Components.RenderFragment<AlvaRia.Logging.AppLogMessage> itemContent = ((msg) => new Microsoft.AspNetCore.Components.RenderFragment((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) => 
         {
             __builder2.OpenElement(11, "div");
             __builder2.AddAttribute(12, "class", "mb-24 flex-colomn-4");
@@ -119,19 +119,19 @@ public class Logs : PageBase<object>
 		// SectionContent with the name "footer" moves the buttons into the fixed footer of
 		// LayoutWithFixedFooter.
 		__builder.OpenComponent<Microsoft.AspNetCore.Components.Sections.SectionContent>(31);
-		__builder.AddComponentParameter(32, "SectionName", (object) "footer");
+		__builder.AddComponentParameter(32, "SectionName", "footer");
 		__builder.AddAttribute(33, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment) ((__builder2) => {
 			__builder2.OpenElement(34, "div");
 			__builder2.AddAttribute(35, "class", "container-fluid flex-16");
 			__builder2.OpenElement(36, "button");
 			__builder2.AddAttribute(37, "class", "btn btn-danger w-100 btn-ex");
-			__builder2.AddAttribute(38, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, new System.Func<System.Threading.Tasks.Task>(ClearAsync)));
+			__builder2.AddAttribute(38, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Func<System.Threading.Tasks.Task>(ClearAsync)));
 			__builder2.AddContent(39, "Clear");
 			__builder2.CloseElement();
 			__builder2.AddMarkupContent(40, "\r\n        ");
 			__builder2.OpenElement(41, "button");
 			__builder2.AddAttribute(42, "class", "btn btn-success w-100 btn-ex");
-			__builder2.AddAttribute(43, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, new System.Func<System.Threading.Tasks.Task>(CopyAllAsync)));
+			__builder2.AddAttribute(43, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Func<System.Threading.Tasks.Task>(CopyAllAsync)));
 			__builder2.AddContent(44, "Copy all");
 			__builder2.CloseElement();
 			__builder2.CloseElement();

@@ -192,7 +192,7 @@ public class Wizard : PageBase<object>
             builder.AddComponentParameter(9, "PopupHeaderText", "Select folder");
             builder.AddComponentParameter(10, "KeyField", new Func<WalletFolderDto, object>(folder => folder.Id));
             builder.AddComponentParameter(11, "ValueField", new Func<WalletFolderDto, object>(folder => folder.Name));
-            builder.AddComponentParameter(12, "Items", (IReadOnlyList<WalletFolderDto>)_folders);
+            builder.AddComponentParameter(12, "Items", _folders);
             // Selects the folder whose Id equals command.FolderId. The value -1 leaves nothing
             // selected.
             builder.AddComponentParameter(13, "ActiveItemKeyValue", command.FolderId);
@@ -235,7 +235,7 @@ public class Wizard : PageBase<object>
             builder.AddComponentParameter(36, "PopupHeaderText", "Select algorithm");
             builder.AddComponentParameter(37, "KeyField", new Func<AlgorithmDto, object>(algorithm => algorithm.Id));
             builder.AddComponentParameter(38, "ValueField", new Func<AlgorithmDto, object>(algorithm => algorithm.Name));
-            builder.AddComponentParameter(39, "Items", (IReadOnlyList<AlgorithmDto>)_algorithms);
+            builder.AddComponentParameter(39, "Items", _algorithms);
             builder.AddComponentParameter(40, "ActiveItemKeyValue", command.Algorithm);
             builder.AddComponentParameter(41, "OnSelectionChanged",
                 EventCallback.Factory.Create<DropDownChangeEventArgs<AlgorithmDto>>(this, OnAlgorithmChanged));
