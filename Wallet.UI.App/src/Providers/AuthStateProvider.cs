@@ -29,15 +29,13 @@ public class AuthStateProvider : AuthenticationStateProvider
     {
         // An identity needs an authentication type to count as authenticated, so the scheme name
         // is passed even with no claims.
-        Task<AuthenticationState> authState = Task.FromResult(new AuthenticationState(new ClaimsPrincipal(new ClaimsIdentity(new List<Claim>(), _scheme))));
-        NotifyAuthenticationStateChanged(authState);
+        NotifyAuthenticationStateChanged(Task.FromResult(new AuthenticationState(new ClaimsPrincipal(new ClaimsIdentity(new List<Claim>(), _scheme)))));
     }
 
     public void NotifyUserLogout()
     {
         _authService.Logout();
-        Task<AuthenticationState> authState = Task.FromResult(_anonymous);
-        NotifyAuthenticationStateChanged(authState);
+        NotifyAuthenticationStateChanged(Task.FromResult(_anonymous));
     }
 
     /// <summary>

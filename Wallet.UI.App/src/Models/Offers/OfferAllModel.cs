@@ -53,12 +53,10 @@ public sealed class OfferAllModel : BaseModel
             throw new InvalidOperationException();
         }
 
-        var command = new TransactionOfferCancelCommand
+        return new TransactionOfferCancelCommand
         {
             OfferSequence = _selectedOffer.Sequence
         };
-
-        return command;
     }
 
     public void SelectOffer(OfferItemModel? item, uint? volumeFee, uint? totalFee)

@@ -210,11 +210,9 @@ public sealed class OfferWizardFormModel
             // For a sell, the price is the pays amount per gets amount, and for a buy it is the
             // inverse. For example, a sell of 10 gets for 25 pays gives 2.5. A zero balance on the
             // divisor side throws DivideByZeroException.
-            var price = IsSellOffer
+            Price = IsSellOffer
                 ? item.TakerPays.Balance / item.TakerGets.Balance 
                 : item.TakerGets.Balance / item.TakerPays.Balance;
-
-            Price = price;
             Recalculate();
         }
         else
@@ -245,7 +243,7 @@ public sealed class OfferWizardFormModel
             throw new InvalidOperationException("");
         }
         
-        var cmd = new TransactionOfferSetCommand
+        return new TransactionOfferSetCommand
         {
             TokenGet = new XrpCurrencyDto
             {
@@ -263,8 +261,6 @@ public sealed class OfferWizardFormModel
             Expiration = null,
             OfferSequence = _sequence
         };
-
-        return cmd;
     }
 
     public void Clear()

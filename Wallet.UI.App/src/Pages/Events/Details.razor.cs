@@ -31,10 +31,9 @@ public partial class Details : PageBase<EventDetailsModel>
     
     protected override async ValueTask OnPageInitializedAsync()
     {
-        var id = Id;
         // Route values Id and Wallet are passed through as given; Id is also the text shared from
         // the footer.
-        var transaction = await _eventsService.GetTransactionInfo(id, Wallet);
+        var transaction = await _eventsService.GetTransactionInfo(Id, Wallet);
         Model.Update(transaction, Wallet);
         // The markup reads Model.Account unguarded, so the flag is set only after Model.Update has
         // filled the model.

@@ -21,10 +21,9 @@ public class Faq : PageBase<List<FaqItemDto>>
     /// </summary>
     protected override async ValueTask OnPageInitializedAsync()
     {
-        var faq = _helpService.GetFaq();
         // Model must be non-null before rendering, since the loop below enumerates it directly; an
         // empty list renders an empty accordion.
-        Model = faq;
+        Model = _helpService.GetFaq();
     }
 
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)

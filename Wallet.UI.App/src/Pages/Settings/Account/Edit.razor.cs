@@ -82,9 +82,7 @@ public class Edit : PageBase<SettingsAccountEditModel>
 		if (!IsFolderValid)
 			return -1;
 
-		var editCommand = Model.EditCommand;
-
-		var wallet = await _walletsService.UpdateAsync(editCommand);
+		var wallet = await _walletsService.UpdateAsync(Model.EditCommand);
 
 		return wallet.Id;
 	}

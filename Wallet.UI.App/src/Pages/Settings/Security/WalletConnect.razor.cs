@@ -97,8 +97,7 @@ public class WalletConnect : PageBase<WalletConnectSessionAllModel>
 
 	private void UpdateData()
 	{
-		var sessions = walletConnectService.GetAllActiveSessions();
-		Model.SetSessions(sessions);
+		Model.SetSessions(walletConnectService.GetAllActiveSessions());
 	}
 
 
