@@ -67,7 +67,7 @@ public class Scan : PageBase<object>
 
     #endregion
 
-    #region Static branch
+    #region CTOR
     public Scan() : base()
     {
         pageFlags = PageFlags.NoNavigation;
