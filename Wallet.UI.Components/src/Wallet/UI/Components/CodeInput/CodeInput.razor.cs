@@ -8,13 +8,13 @@ namespace Wallet.UI.Components.CodeInput;
 
 public partial class CodeInput : ComponentBase {
 	ElementReference[] _elements;
-	private char[] _values2;
+	private char[] _values;
 	private int _focusedIndex;
 
 	[Parameter] public string Value {
-		get { return new string(_values2); }
+		get { return new string(_values); }
 		set {
-			UpdateCharters(value);
+			UpdateCharacters(value);
 		}
 	}
 
@@ -28,7 +28,7 @@ public partial class CodeInput : ComponentBase {
 	protected override async Task OnInitializedAsync() {
 		// Both arrays are sized from Length once. A later Length change does not resize them.
 		_elements = new ElementReference[Length];
-		_values2 = new char[Length];
+		_values = new char[Length];
 	}
 
 	protected override async Task OnAfterRenderAsync(bool firstRender) {
@@ -49,12 +49,12 @@ public partial class CodeInput : ComponentBase {
 			return;
 		}
 		// Backspace on an empty box clears the previous box and moves focus there.
-		if (_values2[index] == default && index > 0) {
-			_values2[index - 1] = default;
+		if (_values[index] == default && index > 0) {
+			_values[index - 1] = default;
 			await _elements[index - 1].FocusAsync();
 		}
 		else {
-			_values2[index] = default;
+			_values[index] = default;
 			inputTriggered = false;
 		}
 	}
@@ -65,18 +65,18 @@ public partial class CodeInput : ComponentBase {
 		// A letter or symbol is not stored, so the box counts as empty.
 		if (!IsDigit(args.Value?.ToString(), out char c))
 			c = default;
-		_values2[index] = c;
+		_values[index] = c;
 		if (c != default && index < Length - 1) {
 			await _elements[index + 1].FocusAsync();
 		}
 		else {
 			// Trimming removes spaces and '\0', so the code counts as complete only when every box
 			// holds a character. For example, 5 of 6 filled gives length 5 and no callback.
-			var result = new string(_values2).Trim(new char[] { ' ', default });
+			var result = new string(_values).Trim(new char[] { ' ', default });
 			if (result.Length == Length) {
 				if (Validation != null)
 					validationClass = Validation(result) ? string.Empty : "invalid";
-				if (ValueComplete.HasDelegate && result.Length == _values2.Length) {
+				if (ValueComplete.HasDelegate && result.Length == _values.Length) {
 					await ValueComplete.InvokeAsync(result);
 				}
 			}
@@ -92,7 +92,7 @@ public partial class CodeInput : ComponentBase {
 		// Walks back to the box right after the last filled one and moves focus there, so boxes
 		// fill in order.
 		for (; i > 0; i--) {
-			if (_values2[i - 1] != ' ' && _values2[i - 1] != default) {
+			if (_values[i - 1] != ' ' && _values[i - 1] != default) {
 				break;
 			}
 		}
@@ -115,7 +115,7 @@ public partial class CodeInput : ComponentBase {
 		return true;
 	}
 
-	private async Task UpdateCharters(string value) {
+	private async Task UpdateCharacters(string value) {
 		var temp = value.Trim().ToCharArray().Take(6);
 	}
 }
