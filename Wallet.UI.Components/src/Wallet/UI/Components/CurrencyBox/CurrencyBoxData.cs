@@ -7,5 +7,5 @@ public sealed class CurrencyBoxData
 {
     public double? Amount { get; set; }
     public string? Currency { get; set; }
-    public string AmmountSubText { get; }
+    public string AmountSubText { get; }
 }

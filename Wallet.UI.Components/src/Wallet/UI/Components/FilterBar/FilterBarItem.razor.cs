@@ -37,7 +37,7 @@ namespace Wallet.UI.Components.FilterBar
         public RenderFragment ChildContent { get; set; }
 
         [CascadingParameter]
-        private FilterBar FilterBarContaner { get; set; }
+        private FilterBar FilterBarContainer { get; set; }
 
         protected override async Task OnInitializedAsync()
         {
@@ -46,7 +46,7 @@ namespace Wallet.UI.Components.FilterBar
 
             // Registration happens once, at initialization. It needs an enclosing FilterBar, and
             // Key must already be set.
-            FilterBarContaner.RegisterItem(this);
+            FilterBarContainer.RegisterItem(this);
         }
 
         protected async Task CheckClick(ChangeEventArgs args)
@@ -55,7 +55,7 @@ namespace Wallet.UI.Components.FilterBar
             // this input.
             IsChecked = (bool)args.Value;
 
-            await FilterBarContaner.RaiseCheckEvent(this);
+            await FilterBarContainer.RaiseCheckEvent(this);
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)

@@ -71,7 +71,7 @@ namespace Wallet.UI.Components.NumberBox
         /// Setter for the input event. Rejected keystrokes return without touching _value, so the
         /// previous text is what the component keeps.
         /// </summary>
-        private string BindedValue
+        private string BoundValue
         {
             get => _value?.ToString()?.Replace(',', '.');
             set
@@ -281,10 +281,10 @@ namespace Wallet.UI.Components.NumberBox
             builder.AddAttribute(19, "placeholder", Placeholder);
             builder.AddAttribute(20, "disabled", Disabled);
             builder.AddAttribute(21, "readonly", ReadOnly);
-            builder.AddAttribute(22, "value", BindConverter.FormatValue(BindedValue));
+            builder.AddAttribute(22, "value", BindConverter.FormatValue(BoundValue));
             // Bound on oninput rather than onchange, so every keystroke passes through the
-            // BindedValue setter.
-            builder.AddAttribute(23, "oninput", EventCallback.Factory.CreateBinder(this, (string newValue) => BindedValue = newValue, BindedValue));
+            // BoundValue setter.
+            builder.AddAttribute(23, "oninput", EventCallback.Factory.CreateBinder(this, (string newValue) => BoundValue = newValue, BoundValue));
             builder.SetUpdatesAttributeName("value");
             builder.CloseElement();
 

@@ -7,7 +7,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 namespace Wallet.UI.Components.SeparatedText;
 
 /// <summary>
-/// Shows a text value in two inline parts: everything except the last LastCharterCount characters,
+/// Shows a text value in two inline parts: everything except the last LastCharacterCount characters,
 /// then those last characters.
 /// </summary>
 public class SeparatedText : ComponentBase
@@ -25,7 +25,7 @@ public class SeparatedText : ComponentBase
     public string Value { get; set; }
 
     [Parameter]
-    public int LastCharterCount { get; set; } = 5;
+    public int LastCharacterCount { get; set; } = 5;
 
     protected override async Task OnParametersSetAsync()
     {
@@ -39,7 +39,7 @@ public class SeparatedText : ComponentBase
 
         // A value no longer than the tail count is shown whole in the left part. The count is
         // expected to be positive.
-        if (Value.Length <= LastCharterCount)
+        if (Value.Length <= LastCharacterCount)
         {
             left = new MarkupString(WebUtility.HtmlEncode(Value));
             showRightPart = false;
@@ -49,13 +49,13 @@ public class SeparatedText : ComponentBase
             // A space next to the split point would sit at the edge of an inline element, where
             // HTML can collapse it. Emitting a non-breaking space keeps the gap visible. Example:
             // "abc defgh" with 5 gives left "abc " plus &nbsp; and right "defgh".
-            var startSpaceHtml = Value[^(LastCharterCount + 1)] == ' ' ? "&nbsp;" : string.Empty;
-            var endSpaceHtml = Value[^LastCharterCount] == ' ' ? "&nbsp;" : string.Empty;
+            var startSpaceHtml = Value[^(LastCharacterCount + 1)] == ' ' ? "&nbsp;" : string.Empty;
+            var endSpaceHtml = Value[^LastCharacterCount] == ' ' ? "&nbsp;" : string.Empty;
 
             // Both parts are HTML-encoded before being wrapped as markup, so the only raw markup
             // is the added &nbsp;.
-            left = new MarkupString(WebUtility.HtmlEncode(Value[..^LastCharterCount]) + startSpaceHtml);
-            right = new MarkupString(endSpaceHtml + WebUtility.HtmlEncode(Value[^LastCharterCount..]));
+            left = new MarkupString(WebUtility.HtmlEncode(Value[..^LastCharacterCount]) + startSpaceHtml);
+            right = new MarkupString(endSpaceHtml + WebUtility.HtmlEncode(Value[^LastCharacterCount..]));
             showRightPart = true;
         }
 

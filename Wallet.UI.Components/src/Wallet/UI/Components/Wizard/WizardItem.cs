@@ -11,7 +11,7 @@ namespace Wallet.UI.Components.Wizard;
 public class WizardItem : ComponentBase
 {
     [CascadingParameter]
-    private Wizard _wizardContaner { get; set; }
+    private Wizard _wizardContainer { get; set; }
 
     [Parameter]
     public string Id { get; set; }
@@ -33,7 +33,7 @@ public class WizardItem : ComponentBase
     /// </summary>
     protected override async Task OnInitializedAsync()
     {
-        _wizardContaner.RegisterStep(this);
+        _wizardContainer.RegisterStep(this);
     }
 }
 
