@@ -162,7 +162,7 @@ public partial class DropDown<TItem> : ComponentBase {
 		}
 	}
 
-	protected string getPlaceHolderText() {
+	protected string GetPlaceHolderText() {
 		if (string.IsNullOrEmpty(this.PlaceHolderText)) {
 			return DefaultPlaceHolderText;
 		}
@@ -232,12 +232,12 @@ public partial class DropDown<TItem> : ComponentBase {
 		var upperIndex = (AllowInputText && !string.IsNullOrWhiteSpace(this.SearchText) ? 1 : 0);
 		if (source != null && source.Count > 0)
 		{
-			var dts = source.Select((x, i) => ToDropDownItem(x, i + upperIndex)).ToList();
+			var items = source.Select((x, i) => ToDropDownItem(x, i + upperIndex)).ToList();
 			// Filtering applies only with AllowSearching and a non-blank query. Otherwise every
 			// item is listed.
 			data = !AllowSearching || string.IsNullOrWhiteSpace(SearchText)
-				? dts
-				: dts.Where(
+				? items
+				: items.Where(
 				x => Filter(x, SearchText)).ToList();
 		}
 		else
@@ -302,8 +302,7 @@ public partial class DropDown<TItem> : ComponentBase {
 		if (OnValueChanged.HasDelegate)
 		{
 			// For the typed-text entry, Item is default(TItem).
-			var ee = new DropDownValueChangedArgs<TItem>(itm.Item);
-			await OnValueChanged.InvokeAsync(ee);
+			await OnValueChanged.InvokeAsync(new DropDownValueChangedArgs<TItem>(itm.Item));
 		}
 	}
 
