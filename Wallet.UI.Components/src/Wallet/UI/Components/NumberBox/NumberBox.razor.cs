@@ -73,7 +73,7 @@ namespace Wallet.UI.Components.NumberBox
         /// </summary>
         private string BoundValue
         {
-            get => _value?.ToString()?.Replace(',', '.');
+            get => _value?.Replace(',', '.');
             set
             {
                 // Clearing the box resets Value to default, e.g. 0 for int or null for int?.
@@ -275,8 +275,8 @@ namespace Wallet.UI.Components.NumberBox
             builder.AddAttribute(13, "id", Id);
             builder.AddAttribute(14, "type", "text");
             builder.AddAttribute(15, "inputmode", "decimal");
-            builder.AddAttribute(16, "min", (object)Min);
-            builder.AddAttribute(17, "max", (object)Max);
+            builder.AddAttribute(16, "min", Min);
+            builder.AddAttribute(17, "max", Max);
             builder.AddAttribute(18, "class", "form-control font-14 " + InputClass + " " + (IsValid ? string.Empty : "invalid"));
             builder.AddAttribute(19, "placeholder", Placeholder);
             builder.AddAttribute(20, "disabled", Disabled);

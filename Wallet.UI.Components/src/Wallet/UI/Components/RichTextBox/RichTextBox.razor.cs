@@ -94,8 +94,8 @@ public class RichTextBox : ComponentBase
             // footer is shown, otherwise 86px.
             var height = ShowCopyButton ? "calc(-185px + 90vh)" : "calc(-86px + 90vh)";
             __builder.OpenElement(0, "div");
-            __builder.AddAttribute(1, "class", (object)this.Class);
-            __builder.AddAttribute(2, "style", (object)this.Style);
+            __builder.AddAttribute(1, "class", this.Class);
+            __builder.AddAttribute(2, "style", this.Style);
             if (!string.IsNullOrWhiteSpace(this.Label))
             {
                 __builder.OpenElement(3, "label");
@@ -112,7 +112,7 @@ public class RichTextBox : ComponentBase
                 __builder.AddAttribute(10, "class", "form-control font-14");
                 __builder.AddAttribute(11, "readonly", "readonly");
                 // The inline textarea is never edited directly; a click on it opens the popup.
-                __builder.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>((object)this, ShowPopup));
+                __builder.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ShowPopup));
                 __builder.AddContent(13, this.Value);
                 __builder.CloseElement();
             }
@@ -144,7 +144,7 @@ public class RichTextBox : ComponentBase
                 if (ShowCopyButton)
                 {
                     __builder2.OpenComponent<Wallet.UI.Components.Button.Button>(28);
-                    __builder2.AddComponentParameter(29, "OnClick", (object)EventCallback.Factory.Create((object)this, CopyAsync));
+                    __builder2.AddComponentParameter(29, "OnClick", EventCallback.Factory.Create(this, CopyAsync));
                     __builder2.AddAttribute(30, "ChildContent", (RenderFragment)(__builder3 =>
                     {
                         __builder3.AddContent(31, "Copy");
