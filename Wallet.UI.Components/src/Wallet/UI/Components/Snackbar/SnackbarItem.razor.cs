@@ -18,7 +18,6 @@ public partial class SnackbarItem
 
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
-        var _ = firstRender;
     }
 
     /// <summary>
