@@ -71,9 +71,9 @@ namespace Wallet.UI.Components.NumberBox
         /// Setter for the input event. Rejected keystrokes return without touching _value, so the
         /// previous text is what the component keeps.
         /// </summary>
-        private string BindedValue
+        private string BoundValue
         {
-            get => _value?.ToString()?.Replace(',', '.');
+            get => _value?.Replace(',', '.');
             set
             {
                 // Clearing the box resets Value to default, e.g. 0 for int or null for int?.
@@ -275,16 +275,16 @@ namespace Wallet.UI.Components.NumberBox
             builder.AddAttribute(13, "id", Id);
             builder.AddAttribute(14, "type", "text");
             builder.AddAttribute(15, "inputmode", "decimal");
-            builder.AddAttribute(16, "min", (object)Min);
-            builder.AddAttribute(17, "max", (object)Max);
+            builder.AddAttribute(16, "min", Min);
+            builder.AddAttribute(17, "max", Max);
             builder.AddAttribute(18, "class", "form-control font-14 " + InputClass + " " + (IsValid ? string.Empty : "invalid"));
             builder.AddAttribute(19, "placeholder", Placeholder);
             builder.AddAttribute(20, "disabled", Disabled);
             builder.AddAttribute(21, "readonly", ReadOnly);
-            builder.AddAttribute(22, "value", BindConverter.FormatValue(BindedValue));
+            builder.AddAttribute(22, "value", BindConverter.FormatValue(BoundValue));
             // Bound on oninput rather than onchange, so every keystroke passes through the
-            // BindedValue setter.
-            builder.AddAttribute(23, "oninput", EventCallback.Factory.CreateBinder(this, (string newValue) => BindedValue = newValue, BindedValue));
+            // BoundValue setter.
+            builder.AddAttribute(23, "oninput", EventCallback.Factory.CreateBinder(this, (string newValue) => BoundValue = newValue, BoundValue));
             builder.SetUpdatesAttributeName("value");
             builder.CloseElement();
 
