@@ -1,7 +1,7 @@
 using ZenriTro.Application.Services;
 using ZenriTro.Application.Services.AppNavigation;
 using ZenriTro.Application.Services.DeepLinks;
-using ZenriTro.Application.Services.DeepLinks.Strateges;
+using ZenriTro.Application.Services.DeepLinks.Strategies;
 using ZenriTro.Application.Services.Events;
 using ZenriTro.Application.Services.Help;
 using ZenriTro.Application.Services.Offers;
@@ -44,17 +44,17 @@ public static class AppServiceExtensions
 
         // Registration order sets the order of the strategies DeepLinkService iterates. Sign-in
         // must stay before Transaction.
-        services.AddDeepLinkStrateges();
+        services.AddDeepLinkStrategies();
         services.AddSnackbarServices();
 
         return services;
     }
 
-    private static IServiceCollection AddDeepLinkStrateges(this IServiceCollection services)
+    private static IServiceCollection AddDeepLinkStrategies(this IServiceCollection services)
     {
         services.AddTransient<DeepLinkService>();
-        services.AddTransient<IDeepLinkStratege, DeepLinkStrategeWalletConnectSignIn>();
-        services.AddTransient<IDeepLinkStratege, DeepLinkStrategeWalletConnectTransaction>();
+        services.AddTransient<IDeepLinkStrategy, DeepLinkStrategyWalletConnectSignIn>();
+        services.AddTransient<IDeepLinkStrategy, DeepLinkStrategyWalletConnectTransaction>();
         return services;
     }
     

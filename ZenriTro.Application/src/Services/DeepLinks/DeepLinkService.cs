@@ -11,16 +11,16 @@ public sealed class DeepLinkService
     /// later calls Invoke; the field lives for the whole process.
     /// </summary>
     private static string _deepLink = string.Empty;
-    private readonly IEnumerable<IDeepLinkStratege> _stratages;
+    private readonly IEnumerable<IDeepLinkStrategy> _strategies;
     private readonly IAppNavigationService _appNavigation;
     private readonly SnackbarService _snackbarService;
 
     public DeepLinkService(
-        IEnumerable<IDeepLinkStratege> stratages,
+        IEnumerable<IDeepLinkStrategy> strategies,
         IAppNavigationService appNavigation,
         SnackbarService snackbarService)
     {
-        _stratages = stratages;
+        _strategies = strategies;
         _appNavigation = appNavigation;
         _snackbarService = snackbarService;
     }
@@ -53,10 +53,10 @@ public sealed class DeepLinkService
 
         // The first matching strategy wins, so registration order decides which one handles a link
         // that satisfies both.
-        foreach (var strageta in _stratages)
+        foreach (var strategy in _strategies)
         {
-            if (strageta.IsMatch(uri, query))
-                return strageta.Invoke(uri, query);
+            if (strategy.IsMatch(uri, query))
+                return strategy.Invoke(uri, query);
         }
 
         _snackbarService.AddMessage(SnackMessageType.Error, "Error", "Something went wrong");

@@ -6,7 +6,7 @@ namespace ZenriTro.Application.Services.DeepLinks
     /// One deep link handler; Invoke should be called only after IsMatch returns true for the same
     /// uri and query.
     /// </summary>
-    public interface IDeepLinkStratege
+    public interface IDeepLinkStrategy
     {
         bool IsMatch(Uri uri, NameValueCollection query);
 

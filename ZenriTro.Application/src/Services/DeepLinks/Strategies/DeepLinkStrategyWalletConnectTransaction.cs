@@ -5,16 +5,16 @@ using ZenriTro.Application.Services.Snackbar;
 using ZenriTro.Application.Services.WalletConnect;
 using Microsoft.Extensions.DependencyInjection;
 
-namespace ZenriTro.Application.Services.DeepLinks.Strateges;
+namespace ZenriTro.Application.Services.DeepLinks.Strategies;
 
 /// <summary>
 /// Handles a signing-request link that carries requestId and sessionTopic.
 /// </summary>
-internal sealed class DeepLinkStrategeWalletConnectTransaction : IDeepLinkStratege
+internal sealed class DeepLinkStrategyWalletConnectTransaction : IDeepLinkStrategy
 {
     private readonly IServiceProvider serviceProvider;
 
-    public DeepLinkStrategeWalletConnectTransaction(IServiceProvider serviceProvider)
+    public DeepLinkStrategyWalletConnectTransaction(IServiceProvider serviceProvider)
     {
         this.serviceProvider = serviceProvider;
     }

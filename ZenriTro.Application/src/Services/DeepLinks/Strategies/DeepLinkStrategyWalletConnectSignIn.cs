@@ -2,17 +2,17 @@ using System.Collections.Specialized;
 using ZenriTro.Application.Services.WalletConnect;
 using Microsoft.Extensions.DependencyInjection;
 
-namespace ZenriTro.Application.Services.DeepLinks.Strateges;
+namespace ZenriTro.Application.Services.DeepLinks.Strategies;
 
 /// <summary>
 /// Handles a pairing link: scheme "wc" with relay-protocol "irn" and a non-empty symKey.
 /// </summary>
-internal sealed class DeepLinkStrategeWalletConnectSignIn : IDeepLinkStratege
+internal sealed class DeepLinkStrategyWalletConnectSignIn : IDeepLinkStrategy
 {
     private readonly IWalletConnectService _walletConnectService;
     private readonly IServiceProvider serviceProvider;
 
-    public DeepLinkStrategeWalletConnectSignIn(IServiceProvider serviceProvider, IWalletConnectService walletConnectService)
+    public DeepLinkStrategyWalletConnectSignIn(IServiceProvider serviceProvider, IWalletConnectService walletConnectService)
     {
         this.serviceProvider = serviceProvider;
         _walletConnectService = walletConnectService;
