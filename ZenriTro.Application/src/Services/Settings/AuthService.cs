@@ -72,8 +72,8 @@ internal class AuthService : IAuthService
     
     public async Task<bool> IsRegistredAsync()
     {
-        string existPasswordMD5 = await _storage.GetAsync(LocalStorageKeys.Password);
-        return !string.IsNullOrWhiteSpace(existPasswordMD5);
+        string passwordHash = await _storage.GetAsync(LocalStorageKeys.Password);
+        return !string.IsNullOrWhiteSpace(passwordHash);
     }
 
     public async ValueTask SetAutoLockDateAsync()
