@@ -125,7 +125,7 @@ public sealed class WalletConnectService : IWalletConnectService
             SubscribeSession();
 
             _client.Engine.SignClient.SessionRequestEvents<XrplSignTransactionRequest, XrplSignTransactionResult>()
-                .OnRequest += OnOnRequest;
+                .OnRequest += OnSignRequest;
             _client.Engine.SignClient.PairingDeleted += SignClientOnPairingDeleted;
             _client.Engine.SignClient.SessionRejected += SignClientOnSessionRejected;
             _client.Engine.SignClient.SessionApproved += SignClientOnSessionApproved;
@@ -452,8 +452,6 @@ public sealed class WalletConnectService : IWalletConnectService
             var requiredNamespaces = proposal.RequiredNamespaces;
             var optionalNamespaces = proposal.OptionalNamespaces;
 
-            var nameSpaces = new Namespaces(requiredNamespaces);
-
             // Proposals with no xrpl namespace, required or optional, are rejected before the user
             // is asked anything.
             if (!requiredNamespaces.ContainsKey("xrpl") && !optionalNamespaces.ContainsKey("xrpl"))
@@ -464,7 +462,7 @@ public sealed class WalletConnectService : IWalletConnectService
 
             var account = await _walletService.GetCurrentWalletClassicAddress();
 
-            var tran = new TransactionDetailsDto
+            var details = new TransactionDetailsDto
             {
                 Account = account,
                 ServiceName = proposal.Proposer.Metadata.Name,
@@ -480,25 +478,24 @@ public sealed class WalletConnectService : IWalletConnectService
             };
 
             // Numbering keys per kind keeps dictionary keys unique, e.g. chain_1, chain_2, event_1.
-            var i = 1;
-            int chainNo = 1, eventNo = 1, methodNo = 1;
-            foreach (var namespaceSpace in requiredNamespaces)
+            int namespaceNo = 1, chainNo = 1, eventNo = 1, methodNo = 1;
+            foreach (var requiredNamespace in requiredNamespaces)
             {
-                tran.Details.Add($"namespace_{i++}", namespaceSpace.Key);
+                details.Details.Add($"namespace_{namespaceNo++}", requiredNamespace.Key);
 
                 // Each kind numbers on from one namespace to the next, so a second namespace adds
                 // chain_2 rather than repeating chain_1.
-                foreach (var chains in namespaceSpace.Value.Chains) tran.Details.Add($"chain_{chainNo++}", chains);
+                foreach (var chain in requiredNamespace.Value.Chains) details.Details.Add($"chain_{chainNo++}", chain);
 
-                foreach (var events in namespaceSpace.Value.Events) tran.Details.Add($"event_{eventNo++}", events);
+                foreach (var eventName in requiredNamespace.Value.Events) details.Details.Add($"event_{eventNo++}", eventName);
 
-                foreach (var methods in namespaceSpace.Value.Methods) tran.Details.Add($"method_{methodNo++}", methods);
+                foreach (var method in requiredNamespace.Value.Methods) details.Details.Add($"method_{methodNo++}", method);
             }
 
             // Details are stored before navigating so the confirm page can load them again after a
             // reload.
-            await _sessionStorageService.SetAsync(SessionStorageKeys.TransactionDetails, tran);
-            _navService.GoTo("./transaction/confirm", tran);
+            await _sessionStorageService.SetAsync(SessionStorageKeys.TransactionDetails, details);
+            _navService.GoTo(PageUrls.TRANSACTION_CONFIRM, details);
         }
         catch (Exception e)
         {
@@ -517,7 +514,7 @@ public sealed class WalletConnectService : IWalletConnectService
         UnsubscribeSession();
 
         _client.Engine.SignClient.SessionRequestEvents<XrplSignTransactionRequest, XrplSignTransactionResult>()
-            .OnRequest -= OnOnRequest;
+            .OnRequest -= OnSignRequest;
         _client.Engine.SignClient.PairingDeleted -= SignClientOnPairingDeleted;
         _client.Engine.SignClient.SessionRejected -= SignClientOnSessionRejected;
         _client.Engine.SignClient.SessionApproved -= SignClientOnSessionApproved;
@@ -529,15 +526,15 @@ public sealed class WalletConnectService : IWalletConnectService
     /// </summary>
     private string GetAccount(Namespaces namespaces)
     {
-        var @namespace = namespaces.FirstOrDefault().Value.Accounts.FirstOrDefault();
-        return @namespace == null ? null : @namespace.Split(':').Last();
+        var account = namespaces.FirstOrDefault().Value.Accounts.FirstOrDefault();
+        return account == null ? null : account.Split(':').Last();
     }
 
     /// <summary>
     /// Sends no reply itself; the confirm page passes this args object to ReturnSessionResponse,
     /// carrying Error if preparing failed here.
     /// </summary>
-    private async Task OnOnRequest(RequestEventArgs<XrplSignTransactionRequest, XrplSignTransactionResult> e)
+    private async Task OnSignRequest(RequestEventArgs<XrplSignTransactionRequest, XrplSignTransactionResult> e)
     {
         var request = e.Request;
         var tx = request.Params.tx_json;
@@ -546,18 +543,18 @@ public sealed class WalletConnectService : IWalletConnectService
         {
             var session = TryGetActiveSession(e.Topic);
 
-            var tran = _transactionService.GetTransactionDetails(tx);
-            tran.ServiceType = TransactionServiceTypes.WalletConnection;
+            var details = _transactionService.GetTransactionDetails(tx);
+            details.ServiceType = TransactionServiceTypes.WalletConnection;
             // When the dApp leaves autofill unset, it defaults to true.
-            tran.Autofill = request.Params.autofill ?? true;
+            details.Autofill = request.Params.autofill ?? true;
             // Session can be null if the topic was dropped, leaving the service name and icon
             // empty.
-            tran.ServiceIconUrl = session?.Peer?.Metadata?.Icons?.FirstOrDefault();
-            tran.ServiceName = session?.Peer?.Metadata?.Name;
-            tran.DAppRequest = e;
+            details.ServiceIconUrl = session?.Peer?.Metadata?.Icons?.FirstOrDefault();
+            details.ServiceName = session?.Peer?.Metadata?.Name;
+            details.DAppRequest = e;
 
-            await _sessionStorageService.SetAsync(SessionStorageKeys.TransactionDetails, tran);
-            _navService.GoTo("./transaction/confirm", tran);
+            await _sessionStorageService.SetAsync(SessionStorageKeys.TransactionDetails, details);
+            _navService.GoTo(PageUrls.TRANSACTION_CONFIRM, details);
         }
         catch (Exception exc)
         {
