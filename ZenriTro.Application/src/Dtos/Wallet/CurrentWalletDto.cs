@@ -1,4 +1,5 @@
 using Wallet.Ex.XRPL.Models.Enums;
+using ZenriTro.Application.Constants;
 
 namespace ZenriTro.Application.Dtos.Wallet
 {
@@ -112,7 +113,7 @@ namespace ZenriTro.Application.Dtos.Wallet
             return type switch
             {
                 LedgerEntryType.RippleState => "/trustlines",
-                LedgerEntryType.Offer => "/offers",
+                LedgerEntryType.Offer => PageUrls.OFFERS,
                 LedgerEntryType.Ticket => "/tickets",
                 LedgerEntryType.Check => null,
                 LedgerEntryType.NFTokenOffer => null,

@@ -1,4 +1,5 @@
 using System.Web;
+using ZenriTro.Application.Constants;
 using ZenriTro.Application.Services.AppNavigation;
 using ZenriTro.Application.Services.Snackbar;
 
@@ -60,7 +61,7 @@ public sealed class DeepLinkService
         }
 
         _snackbarService.AddMessage(SnackMessageType.Error, "Error", "Something went wrong");
-        _appNavigation.GoTo("/");
+        _appNavigation.GoTo(PageUrls.ROOT);
         return Task.CompletedTask;
     }
 }
