@@ -149,8 +149,7 @@ public class ObservableCurrencyOffersService : IObservableCurrencyOffersService,
         // Icons have to be cached before ToDto, or it stores a generated icon for these keys.
         await offerHelper.UpdateIconDtos([currencyGets, currencyPays]);
 
-        var loOffer = offerHelper.ToDto(offer);
-        Model.Add(loOffer);
+        Model.Add(offerHelper.ToDto(offer));
     }
 
     private Task OnOfferFilledResponse(LOOffer offer)

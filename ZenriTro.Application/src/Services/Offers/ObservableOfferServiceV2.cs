@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using XRPL_Helper.Extensions;
 using ZenriTro.Application.Dtos.Offers;
-using ZenriTro.Application.Dtos.Currency;
 using ZenriTro.Application.Services.Xrpl;
 using Wallet.Ex.XRPL.Models;
 using Wallet.Ex.XRPL.Models.Ledger;
@@ -104,16 +103,16 @@ namespace ZenriTro.Application.Services.Offers
                     _account, XrplObjectType.offer.ToString(), false, _cancellationToken))
                 .Select(c => c as LOOffer).Where(IsCurrentCurrencyOffer))
             {
-                var aaa = _offerHelperService.ToDto(offer);
+                var details = _offerHelperService.ToDto(offer);
                 // An offer that a create or partial-fill event indexed while the load ran is mapped
                 // onto its listed item, so it stays listed once.
                 if (_modelIndex.TryGetValue(offer.Sequence, out var listed))
                 {
-                    _mapper(listed, aaa);
+                    _mapper(listed, details);
                     continue;
                 }
                 var item = new T();
-                _mapper(item, aaa);
+                _mapper(item, details);
                 _model.Items.Add(item);
                 _modelIndex.Add(offer.Sequence, item);
                 _model.SetIsLoaded();
@@ -240,27 +239,22 @@ namespace ZenriTro.Application.Services.Offers
             await _model.HasChangedAsync();
         }
 
-        /// <summary>
-        /// The two CurrencyBaseInfoDto values are built but not used by the rest of this method.
-        /// </summary>
         private async Task AddOffer(LOOffer offer) 
         {
-            var takerPaysBaseInfo = new CurrencyBaseInfoDto(offer.TakerPays.Issuer, offer.TakerPays.CurrencyValidName);
-            var takerGetsBaseInfo = new CurrencyBaseInfoDto(offer.TakerGets.Issuer, offer.TakerGets.CurrencyValidName);
-            var aaa = _offerHelperService.ToDto(offer);
+            var details = _offerHelperService.ToDto(offer);
             // An offer already indexed, by the load or a partial fill, is mapped onto its listed
             // item instead of being listed twice.
-            if (_modelIndex.TryGetValue(aaa.Sequence, out var listed))
+            if (_modelIndex.TryGetValue(details.Sequence, out var listed))
             {
-                _mapper(listed, aaa);
+                _mapper(listed, details);
                 return;
             }
             var item = new T();
-            _mapper(item, aaa);
+            _mapper(item, details);
             _model.Items.Add(item);
             // Indexed by the DTO's Sequence while the other paths use offer.Sequence; both must
             // agree for later updates and removals to find the item.
-            _modelIndex.Add(aaa.Sequence, item);
+            _modelIndex.Add(details.Sequence, item);
         }
         private void RemoveOffer(uint sequence)
         {
