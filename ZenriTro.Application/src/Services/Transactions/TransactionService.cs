@@ -24,13 +24,13 @@ namespace ZenriTro.Application.Services.Transactions;
 internal class TransactionService : ITransactionService
 {
     private ILocalStorageService _storage;
-    private readonly IXrplClientService _xrlpClientService;
+    private readonly IXrplClientService _xrplClientService;
     private readonly IWalletsService _walletsService;
 
-    public TransactionService(ILocalStorageService storage, IXrplClientService xrlpClientService, IWalletsService walletsService)
+    public TransactionService(ILocalStorageService storage, IXrplClientService xrplClientService, IWalletsService walletsService)
     {
         _storage = storage;
-        _xrlpClientService = xrlpClientService;
+        _xrplClientService = xrplClientService;
         _walletsService = walletsService;
     }
 
@@ -72,7 +72,7 @@ internal class TransactionService : ITransactionService
         // The memo is attached only when it has non-whitespace text. It is hex-encoded because
         // MemoData carries hex.
         var payment = new Payment {
-            Account = command.SourceWalletAddress, Sequence = accountInfo.AccountData.Sequence, Destination = command.DestinationWallet, DestinationTag = command.DestinationTag, SourceTag = XrplClientExtensions.SourceTag, Memos = ((string?)command.Memo).IsNotNullOrWhiteSpace()
+            Account = command.SourceWalletAddress, Sequence = accountInfo.AccountData.Sequence, Destination = command.DestinationWallet, DestinationTag = command.DestinationTag, SourceTag = XrplClientExtensions.SourceTag, Memos = command.Memo.IsNotNullOrWhiteSpace()
                 ? new List<MemoWrapper>(1) {
                     new()
                         {
@@ -120,7 +120,7 @@ internal class TransactionService : ITransactionService
         XrplWallet? wallet = await _walletsService.GetWalletByClassicAddress(command.Tx.Account);
 
         // The Autofill flag from the command is passed to the client's Submit.
-        Submit submit = await _xrlpClientService.Submit(command.Tx, wallet, command.Autofill);
+        Submit submit = await _xrplClientService.Submit(command.Tx, wallet, command.Autofill);
         // Success is judged from the engine result. The engine code, its message and the returned
         // transaction JSON are passed back unchanged.
         return new TransactionResultDto(submit.IsSuccessResult(), submit.EngineResult, submit.EngineResultMessage, submit.TxJson);
@@ -279,13 +279,13 @@ internal class TransactionService : ITransactionService
     {
         // These properties are never listed, because they are shown through dedicated fields of
         // the DTO or are internal.
-        var props = new HashSet<string> {
+        var hiddenProps = new HashSet<string> {
             "Account", "TransactionType", "Memos", "MemoValue"
         };
 
         // This dictionary is handed to the DTO by reference. Entries added during the loop below
         // therefore still appear in the returned Details.
-        var skippedProps = new Dictionary<string, string>();
+        var shownProps = new Dictionary<string, string>();
 
         var txType = tx.TransactionType.ToString();
 
@@ -297,13 +297,13 @@ internal class TransactionService : ITransactionService
             // When DeliverMax is present, Amount is hidden so the same value is not listed twice.
             if (tx is PaymentResponse { DeliverMax: not null })
             {
-                props.Add("Amount");
+                hiddenProps.Add("Amount");
             }
         }
 
         var details = new TransactionDetailsDto {
             Account = tx.Account,
-            Details = skippedProps,
+            Details = shownProps,
             Memo = tx.MemoValue,
             ServiceType = TransactionServiceTypes.Xrp,
             Type = txType,
@@ -316,7 +316,7 @@ internal class TransactionService : ITransactionService
             string propName = txProp.Name;
 
             // Null properties and excluded names are dropped before any other check.
-            if (txProp.GetValue(tx) is not {} propVal || props.Contains(propName))
+            if (txProp.GetValue(tx) is not {} propVal || hiddenProps.Contains(propName))
             {
                 continue;
             }
@@ -332,7 +332,7 @@ internal class TransactionService : ITransactionService
                     string uriVal = propValStr.FromHexString();
 
                     details.Uri = uriVal;
-                    skippedProps.Add(propName, uriVal);
+                    shownProps.Add(propName, uriVal);
 
                     continue;
                 }
@@ -368,12 +368,12 @@ internal class TransactionService : ITransactionService
             {
                 case XRP xrpVal: {
                     // An XRP value with no currency text is shown as an empty string.
-                    skippedProps.Add(propName, xrpVal.Currency ?? "");
+                    shownProps.Add(propName, xrpVal.Currency ?? "");
 
                     continue;
                 }
                 case IssuedCurrency icVal: {
-                    skippedProps.Add(propName, icVal.Currency.CurrencyReadableName());
+                    shownProps.Add(propName, icVal.Currency.CurrencyReadableName());
 
                     continue;
                 }
@@ -382,7 +382,7 @@ internal class TransactionService : ITransactionService
 
                     // The amount is shown as the value followed by the readable currency name, for
                     // example "25 USD".
-                    skippedProps.Add(propName, $"{num} {cVal.CurrencyValidName}");
+                    shownProps.Add(propName, $"{num} {cVal.CurrencyValidName}");
 
                     continue;
                 }
@@ -398,7 +398,7 @@ internal class TransactionService : ITransactionService
             // the details.
             if (IsSimpleType(propVal))
             {
-                skippedProps.Add(propName, propVal.ToString() ?? "");
+                shownProps.Add(propName, propVal.ToString() ?? "");
             }
         }
 
@@ -420,9 +420,7 @@ internal class TransactionService : ITransactionService
     {
         CurrentWalletDto currentWallet = await _walletsService.GetCurrentWalletAsync();
 
-        AccountInfo accInfo = await _xrlpClientService.AccountInfo(new AccountInfoRequest(currentWallet.Address));
-
-        return accInfo;
+        return await _xrplClientService.AccountInfo(new AccountInfoRequest(currentWallet.Address));
     }
 
     /// <summary>
