@@ -70,7 +70,7 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
 
             // Wallets whose FolderId matches no existing folder are gathered into one extra
             // "Unknown" group added after the sorted folders.
-            var onlyWalletsWithNotFolder = wallets
+            var walletsWithoutFolder = wallets
                 .Where(x => !folders.Select(y => y.Key).Contains(x.Key))
                 .Select(x => x.ToList())
                 .SelectMany(x => x)
@@ -84,8 +84,8 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
                 .OrderBy(x => x.Name)
                 .AsEnumerable();
 
-            if (onlyWalletsWithNotFolder.Count > 0)
-                result = result.Union([ToTreeDto(null, onlyWalletsWithNotFolder, activeWalletId)]);
+            if (walletsWithoutFolder.Count > 0)
+                result = result.Union([ToTreeDto(null, walletsWithoutFolder, activeWalletId)]);
 
             return result.ToList();
         }
@@ -131,7 +131,7 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
         {
             throw new Exception("Wallet already added");
         }
-        var cache = new Wallet
+        var wallet = new Wallet
         {
             Description = cmd.Description,
             ClassicAddress = cmd.ClassicAddress,
@@ -146,8 +146,8 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
             DestinationTag = cmd.DestinationTag
         };
 
-        await _walletRepo.AddAsync(cache);
-        return cache;
+        await _walletRepo.AddAsync(wallet);
+        return wallet;
     }
 
     public async Task<Wallet> UpdateAsync(EditWalletCommand cmd)
@@ -199,8 +199,8 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
     {
         // An empty or missing id means no wallet is selected; the first stored wallet then becomes
         // current and is persisted, and null is returned only when no wallets exist.
-        var r = await _storage.GetAsync(LocalStorageKeys.WalletId);
-        if (string.IsNullOrWhiteSpace(r))
+        var storedId = await _storage.GetAsync(LocalStorageKeys.WalletId);
+        if (string.IsNullOrWhiteSpace(storedId))
         {
             var wallet = await _walletRepo.FirstOrDefaultAsync();
 
@@ -213,7 +213,7 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
             return wallet.Id;
         }
 
-        return Convert.ToInt32(r);
+        return Convert.ToInt32(storedId);
     }
 
     public async Task<string?> GetCurrentWalletClassicAddress()
@@ -235,7 +235,7 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
 
         // Each stored key type is rebuilt into a signing wallet by its own method; a read-only
         // wallet (None) has no key and throws.
-        var xrplWalit = wallet.KeyType switch
+        return wallet.KeyType switch
         {
             AccountKeyType.Seed => await _xrplService.WalletFromSeed(DecryptKeyValue(wallet.KeyValue), wallet.Algorithm),
             AccountKeyType.XummNumbers => await _xrplService.WalletFromXumm(DecryptKeyValue(wallet.KeyValue), wallet.Algorithm),
@@ -243,8 +243,6 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
                 await _xrplService.WalletFromMnemonic(DecryptKeyValue(wallet.KeyValue), wallet.DerivationPath, wallet.Algorithm),
             _ => throw new ArgumentOutOfRangeException()
         };
-
-        return xrplWalit;
     }
 
     /// <summary>
@@ -355,7 +353,6 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
 
         var items = (await _xrplService.AllAccountObjects(_currentWalletDto.Address))
             .GroupBy(c => c.LedgerEntryType)
-            .Select(c => c)
             .ToDictionary(c => c.Key, c =>
             {
                 if (c.Key == LedgerEntryType.NfTokenPage)
@@ -369,19 +366,18 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
                     var counter = 0;
 
                     var currentWalletAddress = _currentWalletDto.Address;
-                    var items = c.Select(v => v as LORippleState);
-                    foreach (var item in items)
+                    foreach (var line in c.Select(v => v as LORippleState))
                     {
                         // A trust line counts toward this account only when its side of the line
                         // carries the reserve flag and that side's limit is issued by this
                         // account; lines reserved only by the counterparty are skipped.
-                        if (item!.Flags.HasFlag(RippleStateFlags.HighReserve)
-                            && item.HighLimit.Issuer == currentWalletAddress)
+                        if (line!.Flags.HasFlag(RippleStateFlags.HighReserve)
+                            && line.HighLimit.Issuer == currentWalletAddress)
                         {
                             counter++;
                         }
-                        else if (item.Flags.HasFlag(RippleStateFlags.LowReserve)
-                                 && item.LowLimit.Issuer == currentWalletAddress)
+                        else if (line.Flags.HasFlag(RippleStateFlags.LowReserve)
+                                 && line.LowLimit.Issuer == currentWalletAddress)
                         {
                             counter++;
                         }
