@@ -355,10 +355,10 @@ internal sealed class EventsService : IEventsService
         switch (txData.Transaction.TransactionType)
         {
             case TransactionType.NFTokenCreateOffer:
-                if (txData.Transaction is NFTokenCreateOfferResponse nftMint)
+                if (txData.Transaction is NFTokenCreateOfferResponse nftOffer)
                 {
                     // Amount is assumed non-null for NFTokenCreateOffer.
-                    iconNames.Add(GetIconName(nftMint.Amount!));
+                    iconNames.Add(GetIconName(nftOffer.Amount!));
                 }
                 break;
 
@@ -914,13 +914,13 @@ internal sealed class EventsService : IEventsService
         eventInfo.FirstIcon = GetIcon(firstAsset);
         eventInfo.SecondIcon = GetIcon(secondAsset);
 
-        var sorted = accountChanges.Where(c => c.Value.StartsWith('-')).ToArray();
+        var spent = accountChanges.Where(c => c.Value.StartsWith('-')).ToArray();
         var firstCurrency = accountChanges.Where(c => !c.Value.StartsWith('-'))
             .ToArray()
             .FirstOrDefault()
             ?.GetCurrency();
-        var tokenFirstCurrency = sorted.FirstOrDefault()?.GetCurrency();
-        var tokenSecondCurrency = sorted.Skip(1).FirstOrDefault()?.GetCurrency();
+        var tokenFirstCurrency = spent.FirstOrDefault()?.GetCurrency();
+        var tokenSecondCurrency = spent.Skip(1).FirstOrDefault()?.GetCurrency();
 
         eventInfo.Header = firstCurrency != null ? firstCurrency.ToDecimalFormat() : null;
         eventInfo.ValueFirst = tokenFirstCurrency != null ? tokenFirstCurrency.ToDecimalFormat() : null;
@@ -940,17 +940,17 @@ internal sealed class EventsService : IEventsService
         eventInfo.FirstIcon = GetIcon(firstAsset);
         eventInfo.SecondIcon = GetIcon(secondAsset);
 
-        var minusSorted = accountChanges.Where(c => c.Value.StartsWith('-')).ToArray();
-        var plusSorted = accountChanges.Where(c => !c.Value.StartsWith('-')).ToArray();
+        var spent = accountChanges.Where(c => c.Value.StartsWith('-')).ToArray();
+        var received = accountChanges.Where(c => !c.Value.StartsWith('-')).ToArray();
         Currency? firstCurrency;
         Currency? tokenFirstCurrency;
         Currency? tokenSecondCurrency;
 
         if (eventInfo.TxType.Contains("deposit") || eventInfo.TxType.Contains("create"))
         {
-            firstCurrency = plusSorted.FirstOrDefault()?.GetCurrency();
-            tokenFirstCurrency = minusSorted.FirstOrDefault()?.GetCurrency();
-            tokenSecondCurrency = minusSorted.Skip(1).FirstOrDefault()?.GetCurrency();
+            firstCurrency = received.FirstOrDefault()?.GetCurrency();
+            tokenFirstCurrency = spent.FirstOrDefault()?.GetCurrency();
+            tokenSecondCurrency = spent.Skip(1).FirstOrDefault()?.GetCurrency();
 
             eventInfo.Header = firstCurrency != null ? firstCurrency.ToDecimalFormat() : null;
             eventInfo.ValueFirst = tokenFirstCurrency != null ? tokenFirstCurrency.ToDecimalFormat() : null;
@@ -960,9 +960,9 @@ internal sealed class EventsService : IEventsService
         }
         else
         {
-            firstCurrency = minusSorted.FirstOrDefault()?.GetCurrency();
-            tokenFirstCurrency = plusSorted.FirstOrDefault()?.GetCurrency();
-            tokenSecondCurrency = plusSorted.Skip(1).FirstOrDefault()?.GetCurrency();
+            firstCurrency = spent.FirstOrDefault()?.GetCurrency();
+            tokenFirstCurrency = received.FirstOrDefault()?.GetCurrency();
+            tokenSecondCurrency = received.Skip(1).FirstOrDefault()?.GetCurrency();
 
             eventInfo.Header = firstCurrency != null ? firstCurrency.ToDecimalFormat() : null;
             eventInfo.ValueFirst = tokenFirstCurrency != null ? tokenFirstCurrency.ToDecimalFormat() : null;
