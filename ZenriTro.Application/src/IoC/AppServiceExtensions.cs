@@ -65,7 +65,7 @@ public static class AppServiceExtensions
         // here would be captured by the singleton.
         services.AddSingleton<IAppNavigationService, AppNavigationService>();
         // Scoped because NavigationManager is per circuit or scope.
-        services.AddScoped<AppNavListnerInternal>();
+        services.AddScoped<AppNavListenerInternal>();
         return services;
     }
 

@@ -4,9 +4,9 @@ using DRAROVIO.Application.Core.StartUpActions;
 
 namespace ZenriTro.Application.StartUpActions;
 
-internal sealed class InitAction_Navigation(AppNavListnerInternal appNavListnerInternal, ILogger<InitAction_Navigation> logger) : IAppInitAction
+internal sealed class InitAction_Navigation(AppNavListenerInternal appNavListenerInternal, ILogger<InitAction_Navigation> logger) : IAppInitAction
 {
-    private readonly AppNavListnerInternal _appNavListnerInternal = appNavListnerInternal;
+    private readonly AppNavListenerInternal _appNavListenerInternal = appNavListenerInternal;
     private readonly ILogger<InitAction_Navigation> _logger = logger;
 
     /// <summary>
@@ -14,7 +14,7 @@ internal sealed class InitAction_Navigation(AppNavListnerInternal appNavListnerI
     /// </summary>
     public ValueTask ExecuteAsync()
     {
-        _appNavListnerInternal.Initialize();
+        _appNavListenerInternal.Initialize();
 
         return ValueTask.CompletedTask;
     }

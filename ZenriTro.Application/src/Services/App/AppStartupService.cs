@@ -24,7 +24,7 @@ internal class AppStartupService : IAppStartupService
     private readonly IWalletFolderService _walletFolderService;
     private readonly IWalletsService _walletService;
     private readonly IServersService _serversService;
-    private readonly AppNavListnerInternal _appNavListnerInternal;
+    private readonly AppNavListenerInternal _appNavListenerInternal;
     private readonly IXrplClientService _xrplClientService;
     private readonly IWalletConnectService _walletConnect;
 
@@ -35,7 +35,7 @@ internal class AppStartupService : IAppStartupService
         IWalletFolderService walletFolder,
         IWalletsService walletService,
         IServersService serversService,
-        AppNavListnerInternal appNavListnerInternal,
+        AppNavListenerInternal appNavListenerInternal,
         IXrplClientService xrplClientService,
         IWalletConnectService walletConnect)
     {
@@ -44,7 +44,7 @@ internal class AppStartupService : IAppStartupService
         _walletFolderService = walletFolder;
         _walletService = walletService;
         _serversService = serversService;
-        _appNavListnerInternal = appNavListnerInternal;
+        _appNavListenerInternal = appNavListenerInternal;
         _xrplClientService = xrplClientService;
         _walletConnect = walletConnect;
     }
@@ -59,7 +59,7 @@ internal class AppStartupService : IAppStartupService
 
     public async Task InitializeAsync()
     {
-        _appNavListnerInternal.Initialize();
+        _appNavListenerInternal.Initialize();
     }
 
     private async Task InitializeStorageAsync(bool isFirstStartApp, AppInfo appInfo)

@@ -33,7 +33,7 @@ internal class AppNavInternal
 
     public void GoTo(Uri uri)
     {
-        // Throws if no listener is attached, that is before AppNavListnerInternal.Initialize has
+        // Throws if no listener is attached, that is before AppNavListenerInternal.Initialize has
         // run.
         OnNavigateTo.Invoke(uri.AbsoluteUri);
     }

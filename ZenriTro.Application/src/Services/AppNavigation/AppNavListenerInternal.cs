@@ -5,12 +5,12 @@ namespace ZenriTro.Application.Services.AppNavigation;
 /// <summary>
 /// Bridges AppNavInternal events to Blazor NavigationManager.
 /// </summary>
-internal class AppNavListnerInternal
+internal class AppNavListenerInternal
 {
     private readonly NavigationManager _navigation;
     private readonly AppNavInternal _appNavInternal;
 
-    public AppNavListnerInternal(NavigationManager navigation)
+    public AppNavListenerInternal(NavigationManager navigation)
     {
         _navigation = navigation;
         _appNavInternal = AppNavInternal.Instance;
