@@ -83,7 +83,7 @@ public static class ValueHelpers
     public static string ToDecimalFormat(this Currency currency)
     {
         if (currency == null) return null;
-        var val = currency?.GetValue().ToDecimalFormat();
+        var val = currency.GetValue().ToDecimalFormat();
         if (val == null) return null;
         // The currency name is cut to its first three characters by GetShotString, e.g. "12.5
         // USD".

@@ -37,15 +37,15 @@ public class OfferHelperService : IOfferHelperService
         {
             // Only keys that are not cached yet are requested, so repeat calls for known
             // currencies make no network call.
-            var currenciesNeedToUpdate = currencies.Select(x => $"{x.Issuer}-{x.Name}").Where(c => !icons.ContainsKey(c)).ToArray();
-            if (currenciesNeedToUpdate.Length == 0)
+            var uncachedKeys = currencies.Select(x => $"{x.Issuer}-{x.Name}").Where(c => !icons.ContainsKey(c)).ToArray();
+            if (uncachedKeys.Length == 0)
             {
                 return;
             }
 
             var request = new GetCoinIconsRequest()
             {
-                Names = currenciesNeedToUpdate
+                Names = uncachedKeys
             };
 
             var receivedIcons = (await _tokenIconApiService.GetByNames(request, CancellationToken.None)).ToDictionary(x => x.Name);
@@ -74,14 +74,12 @@ public class OfferHelperService : IOfferHelperService
             // Currencies without an issuer (XRP) get no icon lookup.
             if (c.TakerGets.Issuer != null)
             {
-                var dt = new CurrencyBaseInfoDto(c.TakerGets.Issuer, c.TakerGets.CurrencyCode);
-                list.Add(dt);
+                list.Add(new CurrencyBaseInfoDto(c.TakerGets.Issuer, c.TakerGets.CurrencyCode));
             }
             
             if (c.TakerPays.Issuer != null)
             {
-                var dt = new CurrencyBaseInfoDto(c.TakerPays.Issuer, c.TakerPays.CurrencyCode);
-                list.Add(dt);
+                list.Add(new CurrencyBaseInfoDto(c.TakerPays.Issuer, c.TakerPays.CurrencyCode));
             }
             
             return list;

@@ -83,7 +83,7 @@ internal class PortfolioService : IPortfolioService, IAsyncDisposable
         if (string.IsNullOrWhiteSpace(issuer) && "XRP".Equals(currencyCode, StringComparison.InvariantCultureIgnoreCase))
         {
             var xrpInfo = await _xrplService.AccountInfo(new(wallet.ClassicAddress));
-            var xrpp = new PortfolioItemDto
+            return new PortfolioItemDto
             {
                 Balance = xrpInfo.AccountData.Balance.ValueAsXrp!.Value,
                 Icon = _imageService.GeneratePixelatedCircleBase64String(null, 25),
@@ -94,16 +94,12 @@ internal class PortfolioService : IPortfolioService, IAsyncDisposable
                 Change = null,
                 Price = null
             };
-
-            return xrpp;
         }
 
         // Any other token is read as the account's ripple state with this issuer and currency, and
         // it is mapped without an icon.
         var token = await _xrplService.AccountTokenState(wallet.ClassicAddress, issuer, currencyCode);
-        var result = MapFromRippleState(token);
-
-        return result;
+        return MapFromRippleState(token);
     }
 
     public async Task<TokenInfoDto> GetTokenInfoAsync(string token)

@@ -504,10 +504,10 @@ internal class XrplClientService : IXrplClientService, IAsyncDisposable
                 Currency = currencyCode.XrplCurrencyValidCode()
             }
         };
-        LedgerEntryResponse? objects = await LedgerEntry( ledgerEntryRequest );
+        LedgerEntryResponse? response = await LedgerEntry( ledgerEntryRequest );
 
         // The result is null when the node is not a LORippleState.
-        return objects!.Node as LORippleState;
+        return response!.Node as LORippleState;
     }
     
     public Task<List<TrustLine>?> FindPeer
