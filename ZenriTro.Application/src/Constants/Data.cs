@@ -41,7 +41,7 @@ namespace ZenriTro.Application.Constants
         /// <summary>
         /// Ids are the algorithm names xrpl.js takes and reports.
         /// </summary>
-        public static readonly IEnumerable<AlgorithmDto> Algoritms =
+        public static readonly IEnumerable<AlgorithmDto> Algorithms =
         [
             new AlgorithmDto { Id = "ed25519", Name = "Ed25519" },
             new AlgorithmDto { Id = "ecdsa-secp256k1", Name = "secp256k1" },

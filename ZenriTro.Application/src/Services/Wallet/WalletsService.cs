@@ -411,7 +411,7 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
     public async Task<XrplWallet?> Generate() => await _xrplService.WalletGenerate();
 
 
-    public List<AlgorithmDto> GetAlgorithms() => Data.Algoritms.ToList();
+    public List<AlgorithmDto> GetAlgorithms() => Data.Algorithms.ToList();
 
     public async Task<WalletTransferInfoDto> GetTransferInfoAsync(string address)
     {
