@@ -42,7 +42,7 @@ public class StartUp : ComponentBase
             {
                 // A registered user goes to sign-in with the current address as returnUrl; others
                 // go to the rules page.
-                var hasPassword = await authService.IsRegistredAsync();
+                var hasPassword = await authService.IsRegisteredAsync();
                 // navigationManager.Uri is escaped, so query characters inside it stay in the
                 // returnUrl value.
                 navigationManager.NavigateTo(hasPassword ? $"sign-in?returnUrl={Uri.EscapeDataString(navigationManager.Uri)}" :  $"./rules", false, false);

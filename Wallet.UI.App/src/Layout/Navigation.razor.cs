@@ -80,5 +80,5 @@ public class Navigation : ComponentBase, IDisposable
         return base.OnInitializedAsync();
     }
 
-    public void Dispose() => values.Deattach(valuesChanged!);
+    public void Dispose() => values.Detach(valuesChanged!);
 }

@@ -21,7 +21,7 @@ namespace ZenriTro.Application.Dtos
             _callbacks.Add(callback);
         }
 
-        public void Deattach(Func<ObservableModel<T>, Task> callback)
+        public void Detach(Func<ObservableModel<T>, Task> callback)
         {
             _callbacks.Remove(callback);
         }

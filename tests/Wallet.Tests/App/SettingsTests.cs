@@ -18,7 +18,7 @@ public class SettingsTests
         await app.Get<ISystemService>().SetPasswordAsync("1234");
         var auth = app.Get<IAuthService>();
 
-        Assert.True(await auth.IsRegistredAsync());
+        Assert.True(await auth.IsRegisteredAsync());
         var stored = app.Js.Local["Password"];
         Assert.Matches("^[0-9a-f]{32}\\$[0-9a-f]{64}$", stored);
         await app.Get<ISystemService>().SetPasswordAsync("1234");

@@ -70,7 +70,7 @@ internal class AuthService : IAuthService
         return _isAuthenticated;
     }
     
-    public async Task<bool> IsRegistredAsync()
+    public async Task<bool> IsRegisteredAsync()
     {
         string passwordHash = await _storage.GetAsync(LocalStorageKeys.Password);
         return !string.IsNullOrWhiteSpace(passwordHash);

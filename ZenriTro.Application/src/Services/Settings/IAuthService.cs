@@ -16,7 +16,7 @@ namespace ZenriTro.Application.Services.Settings
 
         Task<bool> Logout();
 
-        Task<bool> IsRegistredAsync();
+        Task<bool> IsRegisteredAsync();
 
         DateTime GetAutoLockDate();
 
