@@ -85,9 +85,9 @@ public static class ValueHelpers
         if (currency == null) return null;
         var val = currency.GetValue().ToDecimalFormat();
         if (val == null) return null;
-        // The currency name is cut to its first three characters by GetShotString, e.g. "12.5
+        // The currency name is cut to its first three characters by GetShortString, e.g. "12.5
         // USD".
-        return val + " " + currency.CurrencyValidName.GetShotString(3);
+        return val + " " + currency.CurrencyValidName.GetShortString(3);
     }
 
     /// <summary>

@@ -18,7 +18,7 @@ public static class StringExtensions
     /// <summary>
     /// The first <paramref name="length"/> characters, followed by "..." when the text was longer.
     /// </summary>
-    public static string GetShotString(this string text, int length) =>
+    public static string GetShortString(this string text, int length) =>
         text == null || text.Length <= length ? text : text[..length] + "...";
 
     public static bool IsNotNullOrWhiteSpace(this string text) => !string.IsNullOrWhiteSpace(text);

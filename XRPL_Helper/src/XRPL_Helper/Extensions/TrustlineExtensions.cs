@@ -11,7 +11,7 @@ namespace XRPL_Helper.Extensions
         /// Formats a decimal string as an integer mantissa of at most 16 digits and a two-digit
         /// signed exponent, e.g. "0.0012" becomes "12e-04".
         /// </summary>
-        public static String ToScientfic(this String value)
+        public static String ToScientific(this String value)
         {
             // Only the exact text "0" skips parsing; "0.0" or "" go to double.Parse.
             if (value == "0")
@@ -27,7 +27,7 @@ namespace XRPL_Helper.Extensions
             }
         }
 
-        public static String ToScientfic(this double value)
+        public static String ToScientific(this double value)
         {
             if (value == 0)
             {
@@ -39,7 +39,7 @@ namespace XRPL_Helper.Extensions
             }
         }
 
-        public static String ToScientfic(this decimal value)
+        public static String ToScientific(this decimal value)
         {
             if (value == 0)
             {

@@ -46,8 +46,8 @@ namespace XRPL_Helper.Subscribe
         public event OnNFTokenMint OnNFTokenMint;
         public event OnNftPageCreated OnNftPageCreated;
         public event OnNftPageDeleted OnNftPageDeleted;
-        public event OnAccountCreateNtfOffer OnAccountCreateNtfOffer;
-        public event OnAccountDeleteNtfOffer OnAccountDeleteNtfOffer;
+        public event OnAccountCreateNftOffer OnAccountCreateNftOffer;
+        public event OnAccountDeleteNftOffer OnAccountDeleteNftOffer;
         public event OnTicketCreate OnTicketCreate;
         public event OnTicketRemove OnTicketRemove;
 
@@ -101,8 +101,8 @@ namespace XRPL_Helper.Subscribe
             this.OnNftPageDeleted = null;
             this.OnTicketCreate = null;
             this.OnTicketRemove = null;
-            this.OnAccountCreateNtfOffer = null;
-            this.OnAccountDeleteNtfOffer = null;
+            this.OnAccountCreateNftOffer = null;
+            this.OnAccountDeleteNftOffer = null;
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace XRPL_Helper.Subscribe
                             // destination.
                             if (nftOffer!.Owner == this._Account || nftOffer.Destination == this._Account)
                             {
-                                this.OnAccountCreateNtfOffer?.Invoke(nftOffer);
+                                this.OnAccountCreateNftOffer?.Invoke(nftOffer);
                             }
                             break;
                         case LedgerEntryType.NFTokenPage:
@@ -175,7 +175,7 @@ namespace XRPL_Helper.Subscribe
                             LONFTokenOffer? nftOffer = deletedNode.Final as LONFTokenOffer;
                             if (nftOffer!.Owner == this._Account || nftOffer.Destination == this._Account)
                             {
-                                this.OnAccountDeleteNtfOffer?.Invoke(nftOffer);
+                                this.OnAccountDeleteNftOffer?.Invoke(nftOffer);
                             }
                             break;
                         case LedgerEntryType.NFTokenPage:
@@ -383,7 +383,7 @@ namespace XRPL_Helper.Subscribe
                         break;
                     }
 
-                    string message = "Created NFT offer: " + createOfferResponse.NFTokenID.GetShotString(8);
+                    string message = "Created NFT offer: " + createOfferResponse.NFTokenID.GetShortString(8);
                     if (createOfferResponse.Amount != null)
                         message = message + Environment.NewLine + "Amount: " + createOfferResponse.Amount;
                     if (createOfferResponse.Destination.IsNotNullOrWhiteSpace())

@@ -991,7 +991,7 @@ internal sealed class EventsService : IEventsService
     {
         // The token ID is shortened for the list. It is styled negative because the token leaves
         // the account.
-        eventInfo.ValueFirst = burn.NFTokenID.GetShotString(4);
+        eventInfo.ValueFirst = burn.NFTokenID.GetShortString(4);
         eventInfo.ValueFirstStyle = NegativeStyle;
         eventInfo.TxType = "nft burn";
 
@@ -1001,14 +1001,14 @@ internal sealed class EventsService : IEventsService
     private Task HandleNFTokenMintAsync(IAccountTransaction txData, EventItemDto eventInfo)
     {
         // A mint carries no NFTokenID of its own, so the ID comes from the transaction metadata.
-        eventInfo.ValueFirst = txData.Meta.NFTokenID.GetShotString(4);
+        eventInfo.ValueFirst = txData.Meta.NFTokenID.GetShortString(4);
         eventInfo.TxType = "nft mint";
         return Task.CompletedTask;
     }
 
     private Task HandleNFTokenModifyAsync(NFTokenModifyResponse modify, EventItemDto eventInfo)
     {
-        eventInfo.ValueFirst = modify.NFTokenID.GetShotString(4);
+        eventInfo.ValueFirst = modify.NFTokenID.GetShortString(4);
         eventInfo.TxType = "nft modify";
         return Task.CompletedTask;
     }
@@ -1033,7 +1033,7 @@ internal sealed class EventsService : IEventsService
             }
         }
 
-        eventInfo.ValueFirst = txData.Meta.NFTokenID.GetShotString(4);
+        eventInfo.ValueFirst = txData.Meta.NFTokenID.GetShortString(4);
         // The payment side of the trade is shown only when this wallet's balance changed.
         var currency = accountChanges.FirstOrDefault()?.GetCurrency();
         if (currency != null)

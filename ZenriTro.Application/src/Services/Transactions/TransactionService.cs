@@ -137,7 +137,7 @@ internal class TransactionService : ITransactionService
         var trustSet = new TrustSet {
             SourceTag = XrplClientExtensions.SourceTag,
             Sequence = accountInfo.AccountData.Sequence,
-            LimitAmount = new Currency { CurrencyCode = command.Token.XrplCurrencyValidCode(), Issuer = command.Issuer, Value = command.Limit.ToScientfic() },
+            LimitAmount = new Currency { CurrencyCode = command.Token.XrplCurrencyValidCode(), Issuer = command.Issuer, Value = command.Limit.ToScientific() },
             Account = accountInfo.AccountData.Account,
             Memos = XrplClientExtensions.GetMemos("Trustline set tx"),
             Fee = null
@@ -167,7 +167,7 @@ internal class TransactionService : ITransactionService
             SourceTag = XrplClientExtensions.SourceTag,
             Sequence = accountInfo.AccountData.Sequence,
             Flags = flags,
-            LimitAmount = new Currency { CurrencyCode = command.Token.XrplCurrencyValidCode(), Issuer = command.Issuer, Value = command.Limit.ToScientfic() },
+            LimitAmount = new Currency { CurrencyCode = command.Token.XrplCurrencyValidCode(), Issuer = command.Issuer, Value = command.Limit.ToScientific() },
             Account = accountInfo.AccountData.Account,
             Memos = XrplClientExtensions.GetMemos("Trustline set tx"),
             Fee = null

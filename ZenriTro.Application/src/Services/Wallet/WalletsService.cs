@@ -515,8 +515,8 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
         _xrplService.AccountNotifier.OnAccountRoot += OnAccountRootChanged;
         _xrplService.AccountNotifier.OnAddNewTrustLine += OnAddNewTrustLine;
         _xrplService.AccountNotifier.OnRemoveTrustLine += OnTrustDelete;
-        _xrplService.AccountNotifier.OnAccountDeleteNtfOffer += OnAccountDeleteNtfOffer;
-        _xrplService.AccountNotifier.OnAccountCreateNtfOffer += OnAccountCreateNtfOffer;
+        _xrplService.AccountNotifier.OnAccountDeleteNftOffer += OnAccountDeleteNftOffer;
+        _xrplService.AccountNotifier.OnAccountCreateNftOffer += OnAccountCreateNftOffer;
         _xrplService.AccountNotifier.OnNFTokenBurn += OnNFTokenBurn;
         _xrplService.AccountNotifier.OnNFTokenMint += OnNFTokenMint;
         _xrplService.AccountNotifier.OnNFTokenAcceptOffer += OnNFTokenAcceptOffer;
@@ -539,8 +539,8 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
         _xrplService.AccountNotifier.OnAddNewTrustLine -= OnAddNewTrustLine;
         _xrplService.AccountNotifier.OnRemoveTrustLine -= OnTrustDelete;
         _xrplService.AccountNotifier.OnNFTokenBurn -= OnNFTokenBurn;
-        _xrplService.AccountNotifier.OnAccountDeleteNtfOffer -= OnAccountDeleteNtfOffer;
-        _xrplService.AccountNotifier.OnAccountCreateNtfOffer -= OnAccountCreateNtfOffer;
+        _xrplService.AccountNotifier.OnAccountDeleteNftOffer -= OnAccountDeleteNftOffer;
+        _xrplService.AccountNotifier.OnAccountCreateNftOffer -= OnAccountCreateNftOffer;
         _xrplService.AccountNotifier.OnNFTokenMint -= OnNFTokenMint;
         _xrplService.AccountNotifier.OnNFTokenAcceptOffer -= OnNFTokenAcceptOffer;
 
@@ -576,12 +576,12 @@ internal sealed class WalletsService : IWalletsService, IAsyncDisposable
         await _currentWalletDto.HasChangedAsync();
     }
 
-    async Task OnAccountCreateNtfOffer(LONFTokenOffer response)
+    async Task OnAccountCreateNftOffer(LONFTokenOffer response)
     {
         UpdateEntryCount(LedgerEntryType.NfTokenOffer, 1);
     }
 
-    async Task OnAccountDeleteNtfOffer(LONFTokenOffer response)
+    async Task OnAccountDeleteNftOffer(LONFTokenOffer response)
     {
         UpdateEntryCount(LedgerEntryType.NfTokenOffer, -1);
     }
